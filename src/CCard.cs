@@ -3434,7 +3434,7 @@ public class CCard : CObject {
                     break;
             }
         }
-        (_objectPool.GetObject(POOL_NAME.SHUFFLECARD) as ShuffleCard).SetShuffleCard(_shuffleStart, _transform.position, _currentCardId, _backSpr.spriteName, CompleteShuffleMove, _backSpr.depth, isTopOnly);
+        (_objectPool.GetObject(POOL_NAME.SHUFFLECARD) as CShuffleCard).SetShuffleCard(_shuffleStart, _transform.position, _currentCardId, _backSpr.spriteName, CompleteShuffleMove, _backSpr.depth, isTopOnly);
         while(_isShuffleMoveComplete == false) {
             yield return null;
         }

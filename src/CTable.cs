@@ -187,7 +187,7 @@ public class CTable : MonoBehaviour {
                         popup.onPopupMessage    = delegate (UIPopupBase popupBase) {
                             UIPopupBase.Pop(popupBase);
 
-                            if (popup.popupParam.msg == PopupMsg.OK)
+                            if (popup.popupParam.msg == UIPopupMsg.OK)
                             {
                                 ((UIPopupShop)UIPopupBase.GetPopupTagName("ui_popup_shop")).PurchaseTable(_tableData, false);
                             }
@@ -204,7 +204,7 @@ public class CTable : MonoBehaviour {
                         popup.onPopupMessage = delegate (UIPopupBase popupBase) {
                             UIPopupBase.Pop(popupBase);
 
-                            if (popup.popupParam.msg == PopupMsg.OK)
+                            if (popup.popupParam.msg == UIPopupMsg.OK)
                             {
                                 ((UIPopupShop)UIPopupBase.GetPopupTagName("ui_popup_shop")).OnClickItemButton();
                                 ((UIPopupShop)UIPopupBase.GetPopupTagName("ui_popup_shop")).FocusItemScroll(ITEM_SCROLL_FOCUS.STAR);

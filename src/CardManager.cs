@@ -3237,7 +3237,7 @@ public class CardManager : UnitySingleton<CardManager> {
             ReleaseAllComboCard();
             _stageManager._adsBalloon.Stop();
             SwitchAllBackCardSpr(false);
-            _gameDirectAudioSrc = _soundManager.PlayETCBGM(_soundManager.GetSoundData(SoundClip.CARD_DIRECT.ToString()).clip);
+            _gameDirectAudioSrc = _soundManager.PlayETCBGM(_soundManager.GetSoundData(SoundClip.CARD_DIRECT.ToString()).clip, false);
             _stageManager.SetGameStatus(GAME_STATUS.CARD_DIRECT);
             _directCompleteIndex = 0;
             _directWholeCompleteIndex = _wholeCardList.Count;

@@ -11,6 +11,7 @@ public class DataManager : UnitySingleton<DataManager>
 {
     // 암호키
     public const string CryptDataKey = "CRYPT_KEY_PLACEHOLDER";
+    public const string CRYPT_PASS = CryptDataKey;
 
     // 로딩 완료 체크.
     public bool IsLoadedData;

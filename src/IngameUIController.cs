@@ -224,7 +224,7 @@ public class IngameUIController : MonoBehaviour
                     //여는 상자
 					if(effect && (i == index - 1))
 					{
-						CObjectPool objectPool = UnitySingleton<ObjectPool>.Instance.GetObject(POOL_NAME.BOXOPEN);
+						CObject objectPool = UnitySingleton<ObjectPool>.Instance.GetObject(POOL_NAME.BOXOPEN);
 						objectPool.SetPosition(_themehalloweenGift[i].transform);
 					}
 
@@ -262,7 +262,7 @@ public class IngameUIController : MonoBehaviour
                     //여는 상자
 					if(effect && (i == index - 1))
 					{
-						CObjectPool objectPool = UnitySingleton<ObjectPool>.Instance.GetObject(POOL_NAME.BOXOPEN);
+						CObject objectPool = UnitySingleton<ObjectPool>.Instance.GetObject(POOL_NAME.BOXOPEN);
 						objectPool.SetPosition(_themechristmasGift[i].transform);
 					}
                     // The Christmas gauge shares the Halloween "h_gift_{0}" sprite name patterns.

@@ -61,7 +61,7 @@ public class MainScene : MonoBehaviour
                         // The popup is popped before the quit check, so Cancel only closes it.
                         UIPopupBase.Pop(popupBase);
 
-                        if (popupBase.popupParam.msg == PopupMessageType.Ok)
+                        if (popupBase.popupParam.msg == UIPopupMsg.Ok)
                         {
                             // Notifications and user info are saved before quitting so nothing is
                             // lost on exit.

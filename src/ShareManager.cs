@@ -13,6 +13,7 @@ public enum SHARE_CALL
 {
     MENU,
     TOWER,
+    GUEST,
     STAT
 }
 

@@ -252,7 +252,7 @@ public class TutorialManager : MonoBehaviour {
                                             _tutorialEndPopupOn = false;
 
                                             // 스킵을 한 것이다.
-                                            if (popupBase.popupParam.msg == UIPopupMessage.Ok) {
+                                            if (popupBase.popupParam.msg == UIPopupMsg.Ok) {
                                                 TutorialEnd();
                                             }
                                         };

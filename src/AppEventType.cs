@@ -1,0 +1,9 @@
+/// <summary>
+/// Events AppManager sends to the callbacks registered with AddAppEventCallabck.
+/// </summary>
+public enum AppEventType
+{
+    MENUPURCHASE,
+    ResolutionChange,
+    FontChange,
+}

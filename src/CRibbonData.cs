@@ -1,0 +1,11 @@
+using System;
+
+/// <summary>
+/// One ribbon level from the remote config: its star cost and coin bonus.
+/// </summary>
+[Serializable]
+public class CRibbonData
+{
+    public int star;
+    public int coin;
+}

@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class ExportCardReward
+{
+    public int id;
+    public int sid;
+}

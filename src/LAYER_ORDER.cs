@@ -1,0 +1,7 @@
+/// <summary>
+/// Layers passed to NGUITools.CreateUI as (int)LAYER_ORDER.
+/// </summary>
+public enum LAYER_ORDER
+{
+    BACKGROUND,
+}

@@ -1,0 +1,87 @@
+// Stand-in for NGUI's EventDelegate (headless NGUI stand-in): a list entry that calls a Callback.
+using System.Collections.Generic;
+
+public class EventDelegate
+{
+	public delegate void Callback();
+
+	public bool oneShot;
+	Callback mCallback;
+
+	public EventDelegate() { }
+	public EventDelegate(Callback call) { mCallback = call; }
+
+	public bool isValid { get { return mCallback != null; } }
+
+	public void Set(Callback call) { mCallback = call; }
+
+	public bool Execute()
+	{
+		if (mCallback == null) return false;
+		mCallback();
+		return true;
+	}
+
+	public static void Execute(List<EventDelegate> list)
+	{
+		if (list == null) return;
+		// A copy, so a callback may change the list.
+		EventDelegate[] copy = list.ToArray();
+		for (int i = 0; i < copy.Length; ++i)
+		{
+			EventDelegate del = copy[i];
+			if (del == null) continue;
+			if (del.oneShot) list.Remove(del);
+			del.Execute();
+		}
+	}
+
+	public static bool IsValid(List<EventDelegate> list)
+	{
+		if (list == null) return false;
+		for (int i = 0; i < list.Count; ++i) if (list[i] != null && list[i].isValid) return true;
+		return false;
+	}
+
+	public static EventDelegate Set(List<EventDelegate> list, Callback callback)
+	{
+		if (list == null) return null;
+		list.Clear();
+		return Add(list, callback);
+	}
+
+	public static EventDelegate Add(List<EventDelegate> list, Callback callback)
+	{
+		return Add(list, callback, false);
+	}
+
+	public static EventDelegate Add(List<EventDelegate> list, Callback callback, bool oneShot)
+	{
+		if (list == null) return null;
+		for (int i = 0; i < list.Count; ++i)
+			if (list[i] != null && list[i].mCallback == callback) return list[i];
+		EventDelegate del = new EventDelegate(callback);
+		del.oneShot = oneShot;
+		list.Add(del);
+		return del;
+	}
+
+	public static void Add(List<EventDelegate> list, EventDelegate ev)
+	{
+		if (list != null && ev != null && !list.Contains(ev)) list.Add(ev);
+	}
+
+	public static bool Remove(List<EventDelegate> list, Callback callback)
+	{
+		if (list == null) return false;
+		for (int i = 0; i < list.Count; ++i)
+		{
+			if (list[i] != null && list[i].mCallback == callback)
+			{
+				list.RemoveAt(i);
+				return true;
+			}
+		}
+		return false;
+	}
+}
