@@ -3,8 +3,8 @@ using System.Collections.Generic;
 
 /// <summary>
 /// A restaurant of the tower, in tower order. It opens once the store unlock_id is cleared (0 =
-/// open from the start) and is cleared once all its menus are eaten. Its name is the cook text
-/// "store_name_{sid}".
+/// open from the start); a store of an event theme opens only while that theme is shown. It is
+/// cleared once all its menus are eaten. Its name is the cook text "store_name_{sid}".
 /// </summary>
 [Serializable]
 public class ExportCookStore
@@ -33,6 +33,8 @@ public class ExportCookStore
     {
         get
         {
+            if (theme != 0 && theme != UnitySingleton<AppManager>.Instance.ThemeID)
+                return false;
             if (unlockTarget == null)
                 return true;
             return unlockTarget.IsClear;
