@@ -85,6 +85,7 @@ public class StateMachineBase : MonoBehaviour
         }
 
         _currentState = state;
+        Debug.Log(GetType().Name + " state: " + state);
 
         MethodInfo update = FindStateMethod(state + "Update");
         _stateUpdate = (update == null) ? null : (Action)Delegate.CreateDelegate(typeof(Action), this, update);
