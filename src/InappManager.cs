@@ -12,9 +12,6 @@ using UnityEngine.Purchasing;
 /// </summary>
 public class InappManager : UnitySingleton<InappManager>, IStoreListener
 {
-	// The Christmas packages give their deck and this many stars.
-	private const int _christmasStar = 100;
-
 	private IStoreController _storeController;
 
 	private IExtensionProvider _storeExtension;
@@ -351,7 +348,8 @@ public class InappManager : UnitySingleton<InappManager>, IStoreListener
 					appManager.UserOption.hasChristmas02 = true;
 					appManager.PurchaseCardDeckId((int)CARD_DECK_KIND.ALICE, true);
 				}
-				appManager.SetStarAdd(_christmasStar, false);
+				// The package's ExportIAB count is its stars.
+				appManager.SetStarAdd(dataManager.GetIabData((int)kind).count, false);
 
 				if (null != christmassalePopup)
 				{

@@ -13,9 +13,11 @@ using UnityEngine;
 /// </summary>
 public class UIResult : UnitySingleton<UIResult>
 {
-	// Main mission categories a won game adds one to: any win, and a win in three-card mode.
+	// Main mission categories a won game adds one to: any win, a win in three-card mode, and each
+	// combo run of the game.
 	private const int _missionWin = 0;
 	private const int _missionWin3Card = 2;
+	private const int _missionCombo = 12;
 
 	private const string _N = "_N";
 	private const string _R = "_R";
@@ -119,6 +121,11 @@ public class UIResult : UnitySingleton<UIResult>
 			{
 				_bonus += (int)(_coin * config._threeCardBonus);
 				_missions = string.Format("{0},{1}", _missions, _missionWin3Card);
+			}
+
+			for (int i = 0; i < _stageManager._comboRun; i++)
+			{
+				_missions = string.Format("{0},{1}", _missions, _missionCombo);
 			}
 		}
 

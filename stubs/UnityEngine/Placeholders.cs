@@ -9,6 +9,7 @@
 //   Root: TypeA, TypeB            (scene) a root object named Root with its components
 //   Root/child/path: TypeC        (scene) a child of that root
 //   path: TypeC(field=Value; f2=V) the inspector values the asset held, for fields the code never sets itself
+//   path: inactive                the asset held this object inactive (the word stands in a type list)
 // A type is a short or full type name from any loaded assembly (the game's or the stand-ins'); an unknown name is
 // skipped with one WARNING line. Every object made here is a placeholder.
 using System;
@@ -149,6 +150,7 @@ namespace UnityEngine
 					int paren = name.IndexOf('(');
 					if (paren > 0) { values = name.Substring(paren + 1).TrimEnd(')'); name = name.Substring(0, paren).Trim(); }
 					if (name.Length == 0) continue;
+					if (name == "inactive") { go.m_ActiveSelf = false; continue; }
 					Type t = ResolveType(name);
 					if (t == null) { Debug.LogWarning("unknown type " + name + " in " + source + ", skipped"); continue; }
 					Component comp = go.m_Components.Find(c => c.GetType() == t) ?? Engine.AddComponent(go, t, false);
