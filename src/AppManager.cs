@@ -372,9 +372,20 @@ public class AppManager : UnitySingleton<AppManager>
     #endregion
 
     #region STATE
+    /// <summary>
+    /// The main scene starts here; a player in the GDPR region who has not confirmed the data
+    /// policy gets the consent popup (ui_popup_gdpr) first.
+    /// </summary>
     public void SetStageManager(StageManager stageManager)
     {
         _stageManager = stageManager;
+
+        if (IsOpenGdpr() && !UserOption.confirmPolicy)
+        {
+            UIPopupBase popup = UIPopupBase.Push("ui_popup_gdpr", true);
+            popup.IsKeyBackUsed = false;
+            popup.onPopupMessage = UIPopupBase.Pop;
+        }
     }
 
     public void SetFirstCallLobby(bool value)
@@ -666,11 +677,12 @@ public class AppManager : UnitySingleton<AppManager>
     /// <summary>
     /// Records a finished game of game_time seconds. A win adds to the wins and the winning
     /// streak, and updates the best and average win times; a loss leaves the streak to
-    /// InitWinningStreak.
+    /// InitWinningStreak. The times are kept in ticks, as the record popup reads them.
     /// </summary>
     public void SetGameRecord(int game_time, bool is_win)
     {
-        UserPlay.totalGameTime += game_time;
+        long ticks = game_time * TimeSpan.TicksPerSecond;
+        UserPlay.totalGameTime += ticks;
 
         if (is_win)
         {
@@ -680,15 +692,16 @@ public class AppManager : UnitySingleton<AppManager>
             {
                 UserPlay.bestWinningStreak = UserPlay.winningStreak;
             }
+            UserDailyMission.SetDailyWiningStreakPoint(UserPlay.winningStreak);
 
-            if (UserPlay.bestWinTime == 0 || game_time < UserPlay.bestWinTime)
+            if (UserPlay.bestWinTime == 0 || ticks < UserPlay.bestWinTime)
             {
-                UserPlay.bestWinTime = game_time;
+                UserPlay.bestWinTime = ticks;
             }
 
             // 평균 = (이전 평균 * (승수 - 1) + 이번 시간) / 승수
             long wins = UserPlay.winGameCount;
-            UserPlay.avgWinTime = (UserPlay.avgWinTime * (wins - 1) + game_time) / wins;
+            UserPlay.avgWinTime = (UserPlay.avgWinTime * (wins - 1) + ticks) / wins;
         }
     }
 
@@ -700,6 +713,7 @@ public class AppManager : UnitySingleton<AppManager>
     public void InitWinningStreak()
     {
         UserPlay.winningStreak = 0;
+        UserDailyMission.SetDailyWiningStreakPoint(0);
     }
 
     public void SetBestCoinCount(int coin)
@@ -782,6 +796,7 @@ public class AppManager : UnitySingleton<AppManager>
         soundManager.UserVolumeBGM = UserOption.bgm ? 1f : 0f;
         soundManager.UserVolumeETF = UserOption.effect ? 1f : 0f;
         soundManager.UserGuestVolumeETF = UserOption.voice ? 1f : 0f;
+        soundManager.VolumeSave();
     }
 
     public void SetConfirmPolicy()
@@ -809,7 +824,7 @@ public class AppManager : UnitySingleton<AppManager>
         string region;
         try
         {
-            region = RegionInfo.CurrentRegion.TwoLetterISORegionName;
+            region = new RegionInfo(CultureInfo.CurrentCulture.Name).TwoLetterISORegionName;
         }
         catch (Exception)
         {

@@ -650,9 +650,9 @@ public class UserLuckyCardData
 
     public bool IsLuckySpinCharge()
     {
-        // True only when exactly one spin is recorded since the last free reset. A free spin sets
-        // the count to 1, so one paid spin follows it and the count then becomes 2.
-        if (!IsLuckySpinFree() && daySpinCount == 1) return true;
+        // True only when exactly one spin is recorded since the last free reset. A spin writes its
+        // result twice (start and stop), so a free spin leaves the count at 2 and a paid one at 4.
+        if (!IsLuckySpinFree() && daySpinCount == 2) return true;
 
         return false;
     }

@@ -114,6 +114,14 @@ public class UIResult : UnitySingleton<UIResult>
 			ResultCoinStar deck = _appManager.GetResultCardEffect();
 
 			_bonus = GetTimeBonus(_coin, gameTime) + deck._coin;
+
+			// The lucky card's coins, when this game was played with the lucky deck.
+			CardManager cardManager = UnitySingleton<CardManager>.Instance;
+			if (cardManager._isLuckyBonus && cardManager._luckyBonusKind == LUCKY_CARD_ITEM.Coin)
+			{
+				_bonus += cardManager._luckyBonusCount;
+			}
+
 			_star = _stageManager._comboStar + deck._star + GetStreakStar();
 			_missions = _missionWin.ToString();
 

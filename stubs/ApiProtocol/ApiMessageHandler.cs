@@ -1,4 +1,5 @@
-// Stand-in for the game server's client (ApiProtocol): a local server that keeps pushed data in <data folder>/ServerData/<key>.json. No address is ever contacted.
+// Stand-in for the game server's client (ApiProtocol): a local server that keeps pushed data in ServerData/<key>.json beside the data folder
+// (one server for every data folder in the same parent folder, as for devices). No address is ever contacted.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -56,7 +57,7 @@ namespace ApiProtocol
 		public int HTTP_REQUEST_TIMEOUT;
 		List<string> _log = new List<string>();
 
-		static string Folder { get { return Path.Combine(HostEnvironment.DataPath ?? ".", "ServerData"); } }
+		static string Folder { get { return Path.Combine(Path.GetDirectoryName(Path.TrimEndingDirectorySeparator(Path.GetFullPath(HostEnvironment.DataPath))), "ServerData"); } }
 
 		static string KeyPath(string key)
 		{

@@ -46,7 +46,7 @@ public static class Host
 	}
 	public static void Seconds(float s) { Frames((int)Math.Ceiling(s * 30f - 1e-4f)); }
 
-	// OnApplicationQuit to all, PlayerPrefs saved, the exception count printed.
+	// OnApplicationFocus(false) and OnApplicationQuit to all, PlayerPrefs saved, the exception count printed.
 	public static void Quit()
 	{
 		if (Quitting) return;
@@ -132,6 +132,24 @@ public static class Host
 				Engine.Broadcast(cmd == "focus" ? "OnApplicationFocus" : "OnApplicationPause", rest.Trim().ToLowerInvariant() != "false");
 				Frames(1);
 				break;
+			case "get":
+			{
+				// get ID|PATH Type.member[.member...]: prints a value of one of the object's components
+				string chain;
+				if ((go = FindPrefix(rest, out chain)) == null) break;
+				string[] names = chain.Split('.');
+				object v = ComponentNamed(go, names[0]);
+				for (int i = 1; i < names.Length && v != null; i++)
+				{
+					const BindingFlags all = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+					FieldInfo f = v.GetType().GetField(names[i], all);
+					PropertyInfo p = f == null ? v.GetType().GetProperty(names[i], all) : null;
+					if (f == null && p == null) { Console.WriteLine("get: no member " + names[i]); v = null; break; }
+					v = f != null ? f.GetValue(v) : p.GetValue(v);
+				}
+				Console.WriteLine(chain + " = " + Show(v));
+				break;
+			}
 			case "quit": Quit(); break;
 			default: Console.WriteLine("unknown command: " + cmd); break;
 		}
@@ -195,6 +213,16 @@ public static class Host
 		rest = "";
 		Console.WriteLine("not found: " + text);
 		return null;
+	}
+
+	// A component as its object's id, a collection as [a, b, ...]
+	static string Show(object v)
+	{
+		if (v is Component) return "#" + ((Component)v).gameObject.GetInstanceID();
+		if (!(v is System.Collections.IEnumerable) || v is string) return v == null ? "null" : v.ToString();
+		List<string> items = new List<string>();
+		foreach (object o in (System.Collections.IEnumerable)v) items.Add(Show(o));
+		return "[" + string.Join(", ", items) + "]";
 	}
 
 	static Component ComponentNamed(GameObject go, string typeName)

@@ -139,6 +139,8 @@ namespace UnityEngine
 		public float frameRate { get; set; } = 60f;
 		public WrapMode wrapMode { get; set; }
 		public bool legacy { get; set; } = true;
+		// The child paths (space-separated) whose m_IsActive curves the clip turns on, as the scene's clip held them.
+		public string activates;
 	}
 
 	// ---------------- graphics ----------------
@@ -300,6 +302,8 @@ namespace UnityEngine
 			if (animation == null || !m_Clips.TryGetValue(animation, out c)) c = clip;
 			m_Playing = animation ?? "";
 			m_Until = Time.s_Time + (c == null ? 1f : c.length);
+			if (c != null && c.activates != null)
+				foreach (string p in c.activates.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)) { Transform t = transform.Find(p); if (t != null) t.gameObject.SetActive(true); }
 			return true;
 		}
 		public void CrossFade(string animation) { Play(animation); }

@@ -57,8 +57,8 @@ namespace UnityEngine
 
 		public static void Reset()
 		{
-			// objects of an earlier run are destroyed, so that references kept in statics compare == null
-			foreach (GameObject r in s_Roots.ToArray()) Safe(() => DestroyNow(r));
+			// objects of an earlier run are destroyed, so that references kept in statics compare == null (and those made on the way too)
+			for (int i = 0; i < 5 && s_Roots.Count > 0; i++) foreach (GameObject r in s_Roots.ToArray()) Safe(() => DestroyNow(r));
 			Frame = 0; ExceptionCount = 0; QuitRequested = false;
 			s_Roots.Clear(); s_Behaviours.Clear(); s_StartQueue.Clear(); s_Coroutines.Clear(); s_Invokes.Clear();
 			s_Destroys.Clear(); s_Later.Clear(); s_ReportedStacks.Clear();
@@ -385,6 +385,8 @@ namespace UnityEngine
 						MonoBehaviour b = c as MonoBehaviour;
 						if (b != null && b.m_Awoken && !b.m_Destroyed) Call(b, "OnDestroy");
 					}
+				// children added by those OnDestroy calls go with the tree
+				list.Clear(); Subtree(go, list, false);
 				foreach (GameObject g in list)
 				{
 					g.m_Destroyed = true;
@@ -651,6 +653,8 @@ namespace UnityEngine
 
 		public static void Quit()
 		{
+			// A phone app loses focus before it is closed.
+			Broadcast("OnApplicationFocus", false);
 			Broadcast("OnApplicationQuit", null);
 			PlayerPrefs.Save();
 		}

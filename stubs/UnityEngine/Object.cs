@@ -124,7 +124,7 @@ namespace UnityEngine
 		public bool CompareTag(string t) { return tag == t; }
 
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
-		public Component AddComponent(Type type) { return Engine.AddComponent(this, type, false); }
+		public Component AddComponent(Type type) { return Engine.AddComponent(this, type, true); }  // as in Unity, no inspector values
 
 		internal Component FindComponent(Type type)
 		{
@@ -229,7 +229,7 @@ namespace UnityEngine
 	public class Component : Object
 	{
 		internal GameObject m_GameObject;
-		internal bool m_NoFill;  // added by placeholder rule 4: its own fields are not filled
+		internal bool m_NoFill;  // added by the code or by placeholder rule 4: its own fields are not filled
 
 		public GameObject gameObject { get { return m_GameObject; } }
 		public Transform transform { get { return m_GameObject == null ? null : m_GameObject.m_Transform; } }

@@ -9,6 +9,9 @@
 //   Root: TypeA, TypeB            (scene) a root object named Root with its components
 //   Root/child/path: TypeC        (scene) a child of that root
 //   path: TypeC(field=Value; f2=V) the inspector values the asset held, for fields the code never sets itself
+//   path: TypeC(field=null)       the asset left this reference unassigned: rule 4 does not fill it
+//   path: TypeC(f.g=V; h=@a/b)    a field of a [Serializable] field; a reference to the object a/b under the root
+//   path: TypeC(arr=@a @b/c)      an array field: references, space-separated
 //   path: inactive                the asset held this object inactive (the word stands in a type list)
 // A type is a short or full type name from any loaded assembly (the game's or the stand-ins'); an unknown name is
 // skipped with one WARNING line. Every object made here is a placeholder.
@@ -25,6 +28,7 @@ namespace UnityEngine
 		static readonly Dictionary<string, Type> s_Types = new Dictionary<string, Type>();
 		static readonly Assembly s_Stubs = typeof(Engine).Assembly;
 		static bool s_GameLoaded;
+		static readonly HashSet<FieldInfo> s_KeepNull = new HashSet<FieldInfo>();
 
 		internal static Type ResolveType(string name)
 		{
@@ -72,7 +76,7 @@ namespace UnityEngine
 			{
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					if (!Serialized(f) || f.GetValue(b) != null) continue;
+					if (!Serialized(f) || f.GetValue(b) != null || s_KeepNull.Contains(f)) continue;
 					Type ft = f.FieldType;
 					object value = null;
 					if (ft.IsArray && ft.GetArrayRank() == 1) value = Array.CreateInstance(ft.GetElementType(), 0);
@@ -95,16 +99,42 @@ namespace UnityEngine
 		}
 
 		// The inspector values a scene held: "field=Value; field=Value" (enum member names, numbers, strings, bools).
-		static void SetFields(Component comp, string values)
+		static void SetFields(Component comp, string values, GameObject top)
 		{
 			foreach (string pair in values.Split(';'))
 			{
 				int eq = pair.IndexOf('=');
 				if (eq < 0) continue;
-				FieldInfo f = comp.GetType().GetField(pair.Substring(0, eq).Trim(), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+				object target = comp;
+				string[] names = pair.Substring(0, eq).Trim().Split('.');
+				FieldInfo f = null;
+				for (int i = 0; target != null; i++)
+				{
+					f = target.GetType().GetField(names[i], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+					if (f == null || i == names.Length - 1) break;
+					object inner = f.GetValue(target) ?? Activator.CreateInstance(f.FieldType, true);
+					f.SetValue(target, inner);
+					target = inner;
+				}
 				string v = pair.Substring(eq + 1).Trim();
 				if (f == null) { Debug.LogWarning("unknown field in " + pair); continue; }
-				f.SetValue(comp, f.FieldType.IsEnum ? Enum.Parse(f.FieldType, v) : Convert.ChangeType(v, f.FieldType, System.Globalization.CultureInfo.InvariantCulture));
+				if (v == "null") { s_KeepNull.Add(f); continue; }
+				if (v.StartsWith("@"))
+				{
+					string[] refs = v.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+					Type et = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType;
+					Array arr = Array.CreateInstance(et, refs.Length);
+					for (int r = 0; r < refs.Length; r++)
+					{
+						GameObject go = top;
+						foreach (string part in refs[r].Substring(1).Split(new char[] { '/' }, StringSplitOptions.RemoveEmptyEntries))
+							go = (go.m_Transform.m_Children.Find(c => c.m_GameObject.m_Name == part) ?? MakeChild(go.m_Transform, part).m_Transform).m_GameObject;
+						arr.SetValue(et == typeof(GameObject) ? go : (object)(go.m_Components.Find(c => et.IsInstanceOfType(c)) ?? Engine.AddComponent(go, et, false)), r);
+					}
+					f.SetValue(target, f.FieldType.IsArray ? arr : arr.GetValue(0));
+					continue;
+				}
+				f.SetValue(target, f.FieldType.IsEnum ? Enum.Parse(f.FieldType, v) : Convert.ChangeType(v, f.FieldType, System.Globalization.CultureInfo.InvariantCulture));
 			}
 		}
 
@@ -154,7 +184,7 @@ namespace UnityEngine
 					Type t = ResolveType(name);
 					if (t == null) { Debug.LogWarning("unknown type " + name + " in " + source + ", skipped"); continue; }
 					Component comp = go.m_Components.Find(c => c.GetType() == t) ?? Engine.AddComponent(go, t, false);
-					if (values != null) SetFields(comp, values);
+					if (values != null) SetFields(comp, values, prefabRoot != null ? root : roots.Find(r => r.m_Name == parts[0]));
 				}
 			}
 			return roots;
