@@ -1565,7 +1565,7 @@ public class BotUI : UnitySingleton<BotUI>
         if (!_stageManager._canStart)
             return;
 
-        Application.OpenURL(UnitySingleton<FirebaseDatabaseManager>.Instance._stickyHandsPage);
+        Application.OpenURL(UnitySingleton<FirebaseDatabaseManager>.Instance._calteTecPage);
     }
 
     private void OnClickHowto() {

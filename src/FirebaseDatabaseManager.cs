@@ -103,7 +103,6 @@ public class FirebaseDatabaseManager : UnitySingleton<FirebaseDatabaseManager>
     public float _balloonFirstAppearTime { get; private set; }
 
     public string _calteTecPage { get; private set; }
-    public string _stickyHandsPage = "https://store.example/apps/dev?id=example-developer";
 
     public List<int> _menuPrice { get; private set; }
 

@@ -101,6 +101,7 @@ public class AdsTests
             Assert.Equal("Watch a short video to get a bonus item?", UIPopupBase.GetPopupTagName("ui_popup_okcancel").PopupText);
             Assert.Contains("[Ads] rewarded video shown", Host.Run("click ui_popup_okcancel/btn_ok"));
             Assert.False(balloon.activeInHierarchy);
+            Assert.NotNull(UIPopupBase.GetPopupTagName("ui_popup_progress"));
             Host.Seconds(3);
             AppManager app = UnitySingleton<AppManager>.Instance;
             int before = Items(app.UserItem);
@@ -114,28 +115,31 @@ public class AdsTests
         finally { Host.Quit(); }
     }
 
-    // The ad-skip owner gets the item at the tap without the video; No leaves the balloon walking without one.
+    // The ad-skip owner gets the item at the tap without the video; No leaves the balloon walking; offline, Yes only tells so.
     [Theory]
-    [InlineData(true)]
-    [InlineData(false)]
-    public void BalloonWithoutTheVideo(bool adsSkip)
+    [InlineData("skip", true, false)]
+    [InlineData("btn_cancel", false, true)]
+    [InlineData("offline", false, false)]
+    public void BalloonWithoutTheVideo(string way, bool bonus, bool walking)
     {
         CardManager cards = FirstGame();
         try
         {
             Host.Run("click " + cards.AppearCardList.FindLast(c => c._status == CARD_STATUS.BACK).gameObject.GetInstanceID());
             Host.Seconds(50);
-            AppManager app = UnitySingleton<AppManager>.Instance;
-            app.UserOption.hasAdsSkip = adsSkip;
+            UnitySingleton<AppManager>.Instance.UserOption.hasAdsSkip = way == "skip";
+            if (way == "offline")
+                Application.internetReachability = NetworkReachability.NotReachable;
             AdsBalloon balloon = Host.Find("AdsBalloon").GetComponent<AdsBalloon>();
             string shown = Host.Run("send AdsBalloon OnClickBalloon");
-            if (!adsSkip)
-                shown += Host.Run("click ui_popup_okcancel/btn_cancel");
+            if (way != "skip")
+                shown += Host.Run("click ui_popup_okcancel/" + (way == "offline" ? "btn_ok" : way));
             Host.Seconds(3);
             Assert.DoesNotContain("[Ads]", shown);
-            Assert.Equal(adsSkip, UIPopupBase.GetPopupTagName("ui_popup_bonusitem") != null);
-            Assert.Equal(adsSkip, !Host.Find("AdsBalloon/Balloon").activeInHierarchy);
-            Assert.Equal(adsSkip, balloon._isAdsBalloonComplete);
+            Assert.Equal(bonus, UIPopupBase.GetPopupTagName("ui_popup_bonusitem") != null);
+            Assert.Equal(way == "offline", UIPopupBase.GetPopupTagName("ui_popup_ok") != null);
+            Assert.Equal(walking, Host.Find("AdsBalloon/Balloon").activeInHierarchy);
+            Assert.Equal(bonus, balloon._isAdsBalloonComplete);
             Assert.Equal(0, Host.ExceptionCount);
         }
         finally { Host.Quit(); }
@@ -164,6 +168,10 @@ public class AdsTests
             Host.Seconds(2);
             string banner = Host.Run("send ui_popup_pause OnClickResume") + Host.Run("wait 1") + Host.Run("key Escape") + Host.Run("wait 2");
             Assert.Equal(noAds ? "" : "[Ads] banner hidden|[Ads] banner shown", string.Join("|", Array.FindAll(banner.Split('\n'), l => l.StartsWith("[Ads] banner"))));
+            // The pause popup's new-game button deals again and takes the banner away.
+            string newGame = Host.Run("send ui_popup_pause/Bg/NewGame OnPopupCustomEvent");
+            Assert.Contains("StageManager state: CARDMOVING", newGame);
+            Assert.Equal(!noAds, newGame.Contains("[Ads] banner hidden"));
             Assert.Equal(0, Host.ExceptionCount);
         }
         finally { Host.Quit(); }

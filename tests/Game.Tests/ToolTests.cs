@@ -172,4 +172,51 @@ public class ToolTests
         }
         finally { Host.Quit(); }
     }
+
+    [Fact]
+    public void MatchHintTurnsTheCardsUpForAHintUpToTheGameLimit()
+    {
+        // a player past the tutorials with the five menus that open the first store's ribbon, and 30 stars
+        string dir = StartTests.NewDataDir(), player = "tools" + Path.GetFileName(dir);
+        Host.Start(dir, 1, player);
+        Host.Seconds(30);
+        App.UserPlay.tutorialIndex = 3;
+        App.SetStarAdd(30);
+        App.SetHintItem(10);
+        foreach (int m in new[] { 1, 2, 3, 4, 5 }) App.UserCook.AddMenuClear(m);
+        App.UserInfoSave();
+        Host.Quit();
+
+        Host.Start(dir, 1, player);
+        try
+        {
+            Host.Seconds(30);
+            for (int i = 0; i < 40 && !(Stage._canStart && UIPopupBase.PopupCount == 0); i++)
+            {
+                if (UIPopupBase.CurrentPopup() != null) UIPopupBase.CurrentPopup().OnPopupCancel();
+                Host.Seconds(2);
+            }
+            foreach (string c in new[] { "click store_1(Clone)/ui_ribbon", "wait 2", "click ui_popup_ribbon/btn_group/btn_play", "wait 3", "click ui_popup_matchresult/Start/btn_start", "wait 12" })
+                Host.Run(c);
+            Assert.Equal(GAME_STATUS.MATCHGAMEPLAY, (GAME_STATUS)Stage.CurrentState);
+            CMatchCard[] match = Object.FindObjectsOfType<CMatchCard>().Where(c => c.gameObject.activeInHierarchy).ToArray();
+            Assert.NotEmpty(match);
+            int limit = UnitySingleton<FirebaseDatabaseManager>.Instance._matchHintCount, hints = App.UserItem.hint;
+            for (int n = 1; n <= limit; n++)
+            {
+                Host.Run("click UI Root/BotUI/MatchItemIcons/Hint");
+                Assert.Equal(hints - n, App.UserItem.hint);
+                Assert.Equal((hints - n).ToString(), Host.Find("UI Root/BotUI/MatchItemIcons/Hint/Label").GetComponent<UILabel>().text);
+                Host.Seconds(2);
+                Assert.All(match, c => Assert.Equal(CARD_STATUS.FRONT, c._status));
+                Host.Seconds(8);
+                Assert.All(match, c => Assert.Equal(CARD_STATUS.BACK, c._status));
+            }
+            Host.Run("click UI Root/BotUI/MatchItemIcons/Hint");
+            Assert.Equal(hints - limit, App.UserItem.hint);
+            Assert.Contains(limit.ToString(), Host.Find("ui_popup_ok/popupText").GetComponent<UILabel>().text);
+            Assert.Equal(0, Host.ExceptionCount);
+        }
+        finally { Host.Quit(); }
+    }
 }
