@@ -65,7 +65,9 @@ public class AppManager : UnitySingleton<AppManager>
 
     protected override void Init()
     {
-        AppStartTime = DateTime.Now.Ticks;
+        _clockStart = DateTime.Now.AddSeconds(-Time.realtimeSinceStartup);
+        _clockStartUTC = DateTime.UtcNow.AddSeconds(-Time.realtimeSinceStartup);
+        AppStartTime = Now.Ticks;
 
         UserInfoLoad();
         UserSystemLoad();
@@ -259,8 +261,12 @@ public class AppManager : UnitySingleton<AppManager>
     #endregion
 
     #region TIME
-    public DateTime Now { get { return DateTime.Now + _timeOffset; } }
-    public DateTime NowUTC { get { return DateTime.UtcNow + _timeOffset; } }
+    // The clock runs on from the start by Time.realtimeSinceStartup, as DateTime.Now does.
+    static DateTime _clockStart;
+    static DateTime _clockStartUTC;
+
+    public DateTime Now { get { return _clockStart.AddSeconds(Time.realtimeSinceStartup) + _timeOffset; } }
+    public DateTime NowUTC { get { return _clockStartUTC.AddSeconds(Time.realtimeSinceStartup) + _timeOffset; } }
 
     public static void SetTimeScale(float scale)
     {
