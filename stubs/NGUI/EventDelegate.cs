@@ -1,22 +1,30 @@
-// Stand-in for NGUI's EventDelegate (headless NGUI stand-in): a list entry that calls a Callback.
+// Stand-in for NGUI's EventDelegate (headless NGUI stand-in): a list entry that calls a Callback, or the method that an
+// asset bound in the inspector (a target component and a method name, as the asset lists hold them).
 using System.Collections.Generic;
+using UnityEngine;
 
+[System.Serializable]
 public class EventDelegate
 {
 	public delegate void Callback();
 
 	public bool oneShot;
 	Callback mCallback;
+	[SerializeField] MonoBehaviour mTarget;
+	[SerializeField] string mMethodName;
 
 	public EventDelegate() { }
 	public EventDelegate(Callback call) { mCallback = call; }
+	public EventDelegate(MonoBehaviour target, string methodName) { mTarget = target; mMethodName = methodName; }
 
-	public bool isValid { get { return mCallback != null; } }
+	public bool isValid { get { return mCallback != null || mTarget != null; } }
 
 	public void Set(Callback call) { mCallback = call; }
 
 	public bool Execute()
 	{
+		if (mCallback == null && mTarget != null)
+			mCallback = (Callback)System.Delegate.CreateDelegate(typeof(Callback), mTarget, mMethodName);
 		if (mCallback == null) return false;
 		mCallback();
 		return true;

@@ -12,6 +12,8 @@
 //   path: TypeC(field=null)       the asset left this reference unassigned: rule 4 does not fill it
 //   path: TypeC(f.g=V; h=@a/b)    a field of a [Serializable] field; a reference to the object a/b under the root
 //   path: TypeC(arr=@a @b/c)      an array field: references, space-separated
+//   path: UIButton(onClick=@a/b.Method) an event list: the method of a component on the object a/b under the root that
+//                                 the asset bound in the inspector (@.Method: on the root); several, space-separated
 //   path: inactive                the asset held this object inactive (the word stands in a type list)
 // A type is a short or full type name from any loaded assembly (the game's or the stand-ins'); an unknown name is
 // skipped with one WARNING line. Every object made here is a placeholder.
@@ -122,19 +124,39 @@ namespace UnityEngine
 				if (v.StartsWith("@"))
 				{
 					string[] refs = v.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+					if (f.FieldType == typeof(List<EventDelegate>)) { Bind((List<EventDelegate>)f.GetValue(target), refs, top); continue; }
 					Type et = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType;
 					Array arr = Array.CreateInstance(et, refs.Length);
 					for (int r = 0; r < refs.Length; r++)
 					{
-						GameObject go = top;
-						foreach (string part in refs[r].Substring(1).Split(new char[] { '/' }, StringSplitOptions.RemoveEmptyEntries))
-							go = (go.m_Transform.m_Children.Find(c => c.m_GameObject.m_Name == part) ?? MakeChild(go.m_Transform, part).m_Transform).m_GameObject;
+						GameObject go = At(top, refs[r].Substring(1));
 						arr.SetValue(et == typeof(GameObject) ? go : (object)(go.m_Components.Find(c => et.IsInstanceOfType(c)) ?? Engine.AddComponent(go, et, false)), r);
 					}
 					f.SetValue(target, f.FieldType.IsArray ? arr : arr.GetValue(0));
 					continue;
 				}
 				f.SetValue(target, f.FieldType.IsEnum ? Enum.Parse(f.FieldType, v) : Convert.ChangeType(v, f.FieldType, System.Globalization.CultureInfo.InvariantCulture));
+			}
+		}
+
+		static GameObject At(GameObject top, string path)
+		{
+			GameObject go = top;
+			foreach (string part in path.Split(new char[] { '/' }, StringSplitOptions.RemoveEmptyEntries))
+				go = (go.m_Transform.m_Children.Find(c => c.m_GameObject.m_Name == part) ?? MakeChild(go.m_Transform, part).m_Transform).m_GameObject;
+			return go;
+		}
+
+		// "@a/b.Method": the inspector binding of a button to the public method of a component on a/b.
+		static void Bind(List<EventDelegate> list, string[] refs, GameObject top)
+		{
+			foreach (string r in refs)
+			{
+				int dot = r.LastIndexOf('.');
+				string method = r.Substring(dot + 1);
+				Component comp = At(top, r.Substring(1, dot - 1)).m_Components.Find(c => c.GetType().GetMethod(method, Type.EmptyTypes) != null);
+				if (comp == null) Debug.LogWarning("no component with " + r);
+				else list.Add(new EventDelegate((MonoBehaviour)comp, method));
 			}
 		}
 
