@@ -278,24 +278,27 @@ public class SettingsTests
         ToLobby(dir, "player1");
         try
         {
-            // A push message's items, as OnMessageReceived keeps them, shown at the lobby's check.
-            FirebaseMessageManager messages = UnitySingleton<FirebaseMessageManager>.Instance;
-            messages._recieveItem = new CRecieveItem();
-            messages._recieveItem.SetShuffle(3);
-            int shuffle = App.UserItem.shuffle;
-            messages.CheckRecieveItem();
-            Run("send ui_popup_pushmessage OnClickReward", "wait 1");
-            Assert.Equal(shuffle + 3, App.UserItem.shuffle);
-            Assert.False(messages._isProcEnd);
-            messages.CheckRecieveItem();
-            Assert.Equal(0, UIPopupBase.PopupCount);
-
             // The mailbox from the database's ConfigData: once, and not again after a restart.
             CRecieveItem mail = UnitySingleton<FirebaseDatabaseManager>.Instance.CheckMailBox();
             Assert.Equal(new[] { 20, 2 }, new[] { mail._star, mail._hint });
             Assert.Null(UnitySingleton<FirebaseDatabaseManager>.Instance.CheckMailBox());
+
+            // A returning player (past the tutorial, today's gift taken); a push message waits for the device.
+            App.UserPlay.tutorialIndex = 3;
+            App.UserPlay.dailyRewardTime = App.Now.AddDays(1).Ticks;
+            App.UserInfoSave();
+            Host.Quit();
+            File.WriteAllText(Path.Combine(dir, "PushMessages.json"), @"[{""h"":""2"",""star"":""10""}]");
+            ToLobby(dir, "player1");
+            Assert.Contains(GameText("hint") + " x 2", Text("ui_popup_pushmessage/Bg/CountText"));
+            Assert.Contains(GameText("star") + " x 10", Text("ui_popup_pushmessage/Bg/CountText"));
+            int[] items = { App.UserItem.hint + 2, App.UserItem.star + 10 };
+            Run("send ui_popup_pushmessage OnClickReward", "wait 1");
+            Assert.Equal(items, new[] { App.UserItem.hint, App.UserItem.star });
             Host.Quit();
             ToLobby(dir, "player1");
+            Assert.Null(UIPopupBase.GetPopupTagName("ui_popup_pushmessage"));
+            Assert.Equal(items, new[] { App.UserItem.hint, App.UserItem.star });
             Assert.Equal(1, App.UserSystem.mailBoxId);
             Assert.Null(UnitySingleton<FirebaseDatabaseManager>.Instance.CheckMailBox());
             Assert.Equal(0, Host.ExceptionCount);
