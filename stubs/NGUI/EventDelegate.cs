@@ -24,10 +24,28 @@ public class EventDelegate
 	public bool Execute()
 	{
 		if (mCallback == null && mTarget != null)
-			mCallback = (Callback)System.Delegate.CreateDelegate(typeof(Callback), mTarget, mMethodName);
+		{
+			// A bound method's parameters take the values the inspector leaves them: an optional one its default, others none.
+			MonoBehaviour target = mTarget;
+			System.Reflection.MethodInfo m = Bound(target.GetType(), mMethodName);
+			object[] args = System.Array.ConvertAll(m.GetParameters(), p => p.IsOptional ? p.DefaultValue : null);
+			mCallback = delegate
+			{
+				try { m.Invoke(target, args); }
+				catch (System.Reflection.TargetInvocationException e) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
+			};
+		}
 		if (mCallback == null) return false;
 		mCallback();
 		return true;
+	}
+
+	// The public void method of that name that the inspector offers a button.
+	public static System.Reflection.MethodInfo Bound(System.Type type, string name)
+	{
+		foreach (System.Reflection.MethodInfo m in type.GetMethods(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public))
+			if (m.Name == name && m.ReturnType == typeof(void)) return m;
+		return null;
 	}
 
 	public static void Execute(List<EventDelegate> list)

@@ -154,7 +154,7 @@ namespace UnityEngine
 			{
 				int dot = r.LastIndexOf('.');
 				string method = r.Substring(dot + 1);
-				Component comp = At(top, r.Substring(1, dot - 1)).m_Components.Find(c => c.GetType().GetMethod(method, Type.EmptyTypes) != null);
+				Component comp = At(top, r.Substring(1, dot - 1)).m_Components.Find(c => EventDelegate.Bound(c.GetType(), method) != null);
 				if (comp == null) Debug.LogWarning("no component with " + r);
 				else list.Add(new EventDelegate((MonoBehaviour)comp, method));
 			}

@@ -50,7 +50,7 @@ public class AdsTests
         Host.Seconds(30);
         Host.Run("click MenuPurchase/restaurant/BtnObj/Btn");
         Host.Seconds(10);
-        Host.Run("send TutorialManager SkipTutorial");
+        Host.Run("click TutorialManager/Popup/Bubble/Skip");
         Host.Run("click ui_popup_okcancel/btn_ok");
         Host.Seconds(2);
         return UnitySingleton<CardManager>.Instance;
@@ -97,7 +97,7 @@ public class AdsTests
             Host.Seconds(10);
             Assert.True(balloon.activeInHierarchy);
 
-            Host.Run("send AdsBalloon OnClickBalloon");
+            Host.Run("click AdsBalloon/Balloon");
             Assert.Equal("Watch a short video to get a bonus item?", UIPopupBase.GetPopupTagName("ui_popup_okcancel").PopupText);
             Assert.Contains("[Ads] rewarded video shown", Host.Run("click ui_popup_okcancel/btn_ok"));
             Assert.False(balloon.activeInHierarchy);
@@ -131,7 +131,7 @@ public class AdsTests
             if (way == "offline")
                 Application.internetReachability = NetworkReachability.NotReachable;
             AdsBalloon balloon = Host.Find("AdsBalloon").GetComponent<AdsBalloon>();
-            string shown = Host.Run("send AdsBalloon OnClickBalloon");
+            string shown = Host.Run("click AdsBalloon/Balloon");
             if (way != "skip")
                 shown += Host.Run("click ui_popup_okcancel/" + (way == "offline" ? "btn_ok" : way));
             Host.Seconds(3);
@@ -158,7 +158,7 @@ public class AdsTests
             string[] starts = new string[4];
             for (int i = 0; i < 4; i++)
             {
-                starts[i] = Host.Run("send BotUI OnClickNewGame");
+                starts[i] = Host.Run("click BotUI/ItemIcons/NewGame") + Host.Run("click NewGamePanel/NewGame/NewGame");
                 Host.Seconds(5);
             }
             for (int i = 0; i < 4; i++)
@@ -166,10 +166,10 @@ public class AdsTests
 
             Host.Run("key Escape");
             Host.Seconds(2);
-            string banner = Host.Run("send ui_popup_pause OnClickResume") + Host.Run("wait 1") + Host.Run("key Escape") + Host.Run("wait 2");
+            string banner = Host.Run("click ui_popup_pause/Bg/Resume") + Host.Run("wait 1") + Host.Run("key Escape") + Host.Run("wait 2");
             Assert.Equal(noAds ? "" : "[Ads] banner hidden|[Ads] banner shown", string.Join("|", Array.FindAll(banner.Split('\n'), l => l.StartsWith("[Ads] banner"))));
             // The pause popup's new-game button deals again and takes the banner away.
-            string newGame = Host.Run("send ui_popup_pause/Bg/NewGame OnPopupCustomEvent");
+            string newGame = Host.Run("click ui_popup_pause/Bg/NewGame");
             Assert.Contains("StageManager state: CARDMOVING", newGame);
             Assert.Equal(!noAds, newGame.Contains("[Ads] banner hidden"));
             Assert.Equal(0, Host.ExceptionCount);
@@ -283,8 +283,10 @@ public class AdsTests
             UnitySingleton<FacebookManager>.Instance.Login(ok => { });
             Host.Seconds(1);
             Assert.True(ingame.CheckFbShareBtn());
+            // The button shows with the lobby's play tab: the table lowered and raised again.
+            foreach (string c in new[] { "click CardParent/BG/DropObj/DropBtn", "wait 2", "click CardParent/BG/DropObj/DropBtn", "wait 2" }) Host.Run(c);
             int star = app.UserItem.star;
-            Assert.Contains("OpenURL: " + UnitySingleton<FirebaseDatabaseManager>.Instance._fbShareUrl, Host.Run("send UI Root/IngameUI ClickFbShare"));
+            Assert.Contains("OpenURL: " + UnitySingleton<FirebaseDatabaseManager>.Instance._fbShareUrl, Host.Run("click IngameUI/FBShare/Container/Obj"));
             Host.Run("focus false");
             Host.Run("focus true");
             Host.Seconds(1);

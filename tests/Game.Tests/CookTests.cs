@@ -319,7 +319,7 @@ public class CookTests
         {
             Start(dir);
             PassLobbyPopups();
-            Run("send ui_cookingtower ScreenCaptureTower", "wait 1");
+            Run("click ui_cookingtower/btn_screenshot", "wait 1");
             Assert.Contains("[Share] intent to twi", Host.Run("click ui_popup_towerscreen/ui_group/btn_twiter"));
             Run("click ui_popup_towerscreen/ui_group/btn_close", "wait 1", "click store_1(Clone)/ui_menu_1/ui_menu", "wait 2");
             Assert.Equal("Croissant", Host.Find("ui_popup_cookmenuinfo/ui_name").GetComponent<UILabel>().text);

@@ -97,7 +97,7 @@ public class PlayTests
             Assert.True(earned > 0);
             Host.Run("key Escape");
             Assert.Equal(GAME_STATUS.PAUSE, (GAME_STATUS)stage.CurrentState);
-            Host.Run("send ui_popup_pause OnClickExit");
+            Host.Run("click ui_popup_pause/Bg/Exit");
             Host.Seconds(2);
             Assert.Equal(GAME_STATUS.EALRYRESULT, (GAME_STATUS)stage.CurrentState);
             Assert.Equal(UnitySingleton<DataManager>.Instance.GetGameText("gameover"), Label("UIResult/Obj/Title"));
@@ -147,6 +147,40 @@ public class PlayTests
             Tap(s13);
             Assert.Equal(CARD_POSITION.BOTTOM, s13._position);
             Assert.Equal(CARD_LINE.ONE, s13._cardLine);
+            Assert.Equal(0, Host.ExceptionCount);
+        }
+        finally { Host.Quit(); }
+    }
+    // The empty stock turns the waste back over on a tap, in its order; a pass with no waste card played costs
+    // _APPEARONECIRCLE coins, one with a card played costs nothing; Undo lays the waste out again.
+    [Fact]
+    public void TappingTheEmptyStockTurnsTheWasteBackAndChargesOnlyAPassWithNoCardPlayed()
+    {
+        StageManager stage = StartEasyDeal(StartTests.NewDataDir());
+        try
+        {
+            CardManager cards = UnitySingleton<CardManager>.Instance;
+            System.Collections.Generic.List<CCard> order = new System.Collections.Generic.List<CCard>(cards.AppearCardList);
+            order.Remove(Card(POOL_NAME.HEART, 1));
+            Tap(Card(POOL_NAME.HEART, 1));
+            Tap(Card(POOL_NAME.HEART, 1));
+            int[] paid = new int[2];
+            for (int pass = 0; pass < 2; pass++)
+            {
+                while (cards._currentAppearIndex < cards.AppearCardList.Count) Tap(cards.AppearCardList[cards.AppearCardList.Count - 1 - cards._currentAppearIndex]);
+                int coin = stage._coin;
+                Host.Run("click CardParent/CardManager/BackCard/Back");
+                Host.Seconds(4);
+                Assert.Equal(0, cards._currentAppearIndex);
+                Assert.True(cards.AppearCardList.TrueForAll(c => c._status == CARD_STATUS.BACK));
+                paid[pass] = stage._coin - coin;
+            }
+            Assert.Equal(order, cards.AppearCardList);
+            Assert.Equal(new[] { 0, CardManager._APPEARONECIRCLE }, paid);
+            UnitySingleton<AppManager>.Instance.SetUndoItem(1);
+            Host.Run("click BotUI/ItemIcons/Undo");
+            Host.Seconds(4);
+            Assert.Equal(cards.AppearCardList.Count, cards._currentAppearIndex);
             Assert.Equal(0, Host.ExceptionCount);
         }
         finally { Host.Quit(); }

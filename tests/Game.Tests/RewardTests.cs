@@ -28,8 +28,8 @@ public class RewardTests
     static AppManager NewPlayerPastTutorial(string dir)
     {
         AppManager app = Start(dir, 0);
-        Run("click MenuPurchase/restaurant/BtnObj/Btn", "wait 10", "send TutorialManager SkipTutorial", "click ui_popup_okcancel/btn_ok", "wait 3",
-            "click BotUI/ItemIcons/NewGame", "send BotUI OnClickExit", "wait 10");
+        Run("click MenuPurchase/restaurant/BtnObj/Btn", "wait 10", "click TutorialManager/Popup/Bubble/Skip", "click ui_popup_okcancel/btn_ok", "wait 3",
+            "click BotUI/ItemIcons/NewGame", "click NewGamePanel/NewGame/Exit", "wait 10");
         return app;
     }
 
@@ -267,7 +267,8 @@ public class RewardTests
             Stage.SetCanStart(true);
             int deck = luckyDeck ? app.UserItem.currentCardDeck : app.UserItem.currentCardDeck + 1;
             app.UserLuckyCard.SetLuckyCardItem(deck, LUCKY_CARD_ITEM.Coin, 30);
-            Run("send CardManager DropDownHide", "wait 5");
+            app.SetTutorialIndex();
+            Run("click MenuPurchase/restaurant/BtnObj/Btn", "wait 5");
             Assert.Equal(luckyDeck, UnitySingleton<CardManager>.Instance._isLuckyBonus);
 
             Stage.SetGameStatus(GAME_STATUS.RESULT);

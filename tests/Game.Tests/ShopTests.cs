@@ -41,7 +41,8 @@ public class ShopTests
 
             Shop.OnClickClose();
             Host.Seconds(2);
-            Host.Run("send CardManager DropDownHide");
+            app.SetTutorialIndex();
+            Host.Run("click MenuPurchase/restaurant/BtnObj/Btn");
             Host.Seconds(5);
             Assert.Equal(GAME_STATUS.GAMEPLAY, (GAME_STATUS)Object.FindObjectOfType<StageManager>().CurrentState);
             Assert.All(Object.FindObjectsOfType<CCard>(), c => Assert.Equal("3_back", c.transform.Find("PressTr/Card/Back").GetComponent<UISprite>().spriteName));
@@ -164,13 +165,14 @@ public class ShopTests
                     buy = () => Host.Run("send ui_popup_package OnClickPurchase");
                     break;
                 case "CHRISTMAS_OZ":
-                    Host.Run("send IngameUI ClickChristmasSale");
+                    Host.Run("click IngameUI/ChristmasSale/Container/Obj");
                     buy = () => Host.Run("click ui_popup_christmassale/Item1/PriceBtn");
                     break;
                 default:
                     app.UserEvent.SetEventPackage_CurrentId(EVENT_PACKAGE_ID.ID_01);
                     app.UserEvent.SetEventPackage_CurrentExpireTime(app.Now.AddHours(1).Ticks);
-                    Host.Run("send IngameUI OnClickSuperSale");
+                    Host.Find("UI Root/IngameUI").GetComponent<IngameUIController>().SetSuperSale();
+                    Host.Run("click IngameUI/SuperSale/Container/Obj");
                     buy = () => Host.Run("click ui_popup_supersale/ui_bg/PriceBtn");
                     break;
             }

@@ -17,7 +17,7 @@ public class ToolTests
         Host.Seconds(30);
         Host.Run("click MenuPurchase/restaurant/BtnObj/Btn");
         Host.Seconds(10);
-        Host.Run("send TutorialManager SkipTutorial");
+        Host.Run("click TutorialManager/Popup/Bubble/Skip");
         Host.Run("click ui_popup_okcancel/btn_ok");
         Host.Seconds(2);
         Assert.Equal(GAME_STATUS.GAMEPLAY, (GAME_STATUS)Stage.CurrentState);
@@ -50,7 +50,7 @@ public class ToolTests
         {
             if (mode == GameMode.Three)
             {
-                Host.Run("send UI Root/BotUI SetGameModeInfo");
+                Host.Run("click BotUI/GameMode");
                 Host.Run("click ui_popup_okcancel/btn_ok");
                 Host.Seconds(8);
                 Assert.Equal(GameMode.Three, App.UserOption.game_mode);

@@ -31,7 +31,7 @@ public class TutorialTests
             {
                 if (!tutorial._canClickTutorialCard)
                 {
-                    Host.Run("send TutorialManager ClickBubble");
+                    Host.Run("click TutorialManager/Popup/Bubble");
                 }
                 else
                 {
@@ -78,9 +78,9 @@ public class TutorialTests
             TutorialManager tutorial = UnitySingleton<CardManager>.Instance._tutorialManager;
             tutorial.StartTutorialBackup();
             // One tap on data save reaches the tutorial's handler and the one the popup's prefab binds.
-            foreach (string tap in new[] { "send TutorialManager ClickBubble", "click TutorialManager/Popup/Setting",
-                "send TutorialManager ClickBubble", "click TutorialManager/Popup/DataSave;send ui_popup_config OnClickSave",
-                "send TutorialManager ClickBubble", "send TutorialManager ClickBubble" })
+            foreach (string tap in new[] { "click TutorialManager/Popup/Bubble", "click TutorialManager/Popup/Setting",
+                "click TutorialManager/Popup/Bubble", "click TutorialManager/Popup/DataSave;send ui_popup_config OnClickSave",
+                "click TutorialManager/Popup/Bubble", "click TutorialManager/Popup/Bubble" })
             {
                 Host.Seconds(3);
                 foreach (string cmd in tap.Split(';')) Host.Run(cmd);
@@ -102,7 +102,7 @@ public class TutorialTests
         TutorialManager tutorial = StartTutorialGame();
         try
         {
-            Host.Run("send TutorialManager SkipTutorial");
+            Host.Run("click TutorialManager/Popup/Bubble/Skip");
             Assert.True(tutorial._tutorialEndPopupOn);
             Host.Run("click ui_popup_okcancel/" + button);
             Host.Seconds(1);
