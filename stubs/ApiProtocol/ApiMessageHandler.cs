@@ -1,5 +1,6 @@
 // Stand-in for the game server's client (ApiProtocol): a local server that keeps pushed data in ServerData/<key>.json beside the data folder
-// (one server for every data folder in the same parent folder, as for devices). No address is ever contacted.
+// (one server for every data folder in the same parent folder, as for devices), and reads its coupons from ServerData/coupons.json.
+// No address is ever contacted.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -45,13 +46,16 @@ namespace ApiProtocol
 
 	/// <summary>
 	/// Each call is a coroutine that answers one frame later, like a web request. Data push/pull
-	/// really keep the data; coupons are unknown (code 1005); pay calls answer an error (no store
-	/// server); log upload appends to ServerData/log.txt.
+	/// really keep the data; coupons come from the table ServerData/coupons.json (code: its reward
+	/// items), each rewarded once per player uid (the used pairs kept in ServerData/coupons_used.json),
+	/// again answering 2003, an unknown code 1005; pay calls answer an error (no store server); log
+	/// upload appends to ServerData/log.txt.
 	/// </summary>
 	public class ApiMessageHandler
 	{
 		const int CodeOk = 0;
 		const int CodeCouponInvalid = 1005;
+		const int CodeCouponUsed = 2003;
 		const int CodePayUnavailable = 5000;
 
 		public int HTTP_REQUEST_TIMEOUT;
@@ -91,8 +95,30 @@ namespace ApiProtocol
 		public IEnumerator ApiCouponReward(ApiCouponRewardRequest request, Action<ApiResult, ApiCouponRewardNotify> onComplete)
 		{
 			yield return null;
-			Debug.Log("[Server] coupon " + request.coupon_no + ": unknown");
-			if (onComplete != null) onComplete(new ApiResult(false, CodeCouponInvalid, "invalid coupon"), new ApiCouponRewardNotify());
+			Dictionary<string, List<ApiRewardItem>> coupons = ReadTable<List<ApiRewardItem>>("coupons.json");
+			Dictionary<string, List<string>> used = ReadTable<List<string>>("coupons_used.json");
+			ApiCouponRewardNotify notify = new ApiCouponRewardNotify();
+			ApiResult result = new ApiResult(true, CodeOk, null);
+			if (!coupons.ContainsKey(request.coupon_no))
+				result = new ApiResult(false, CodeCouponInvalid, "unknown");
+			else if (used.ContainsKey(request.coupon_no) && used[request.coupon_no].Contains(request.uid))
+				result = new ApiResult(false, CodeCouponUsed, "already used");
+			else
+			{
+				if (!used.ContainsKey(request.coupon_no)) used[request.coupon_no] = new List<string>();
+				used[request.coupon_no].Add(request.uid);
+				File.WriteAllText(Path.Combine(Folder, "coupons_used.json"), JsonConvert.SerializeObject(used, Formatting.Indented));
+				notify.reward = coupons[request.coupon_no];
+			}
+			Debug.Log("[Server] coupon " + request.coupon_no + ": " + (result.success ? "rewarded " + JsonConvert.SerializeObject(notify.reward) : result.msg));
+			if (onComplete != null) onComplete(result, notify);
+		}
+
+		/// <summary>A ServerData table file of code → value; none yet is an empty table.</summary>
+		static Dictionary<string, T> ReadTable<T>(string name)
+		{
+			string path = Path.Combine(Folder, name);
+			return File.Exists(path) ? JsonConvert.DeserializeObject<Dictionary<string, T>>(File.ReadAllText(path)) : new Dictionary<string, T>();
 		}
 
 		public IEnumerator ApiPayOrder(ApiPayOrderRequest request, Action<ApiResult, ApiPayOrderNotify> onComplete)

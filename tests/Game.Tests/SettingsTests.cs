@@ -243,19 +243,37 @@ public class SettingsTests
     }
 
     [Fact]
-    public void CouponFieldIsCheckedAndAnUnknownCodeIsRefusedByTheServer()
+    public void CouponFieldIsCheckedAndAServerCodeRewardsOncePerPlayer()
     {
-        ToLobby(StartTests.NewDataDir(), "player1");
+        // The data folder inside the test's own folder, so that the server's ServerData beside it is the test's too.
+        string dir = Path.Combine(StartTests.NewDataDir(), "data");
+        string server = Path.Combine(Path.GetDirectoryName(dir), "ServerData");
+        Directory.CreateDirectory(server);
+        File.WriteAllText(Path.Combine(server, "coupons.json"), @"{""FREE100"":[{""ItemType"":1,""ItemCount"":20},{""ItemType"":3,""ItemCount"":2}]}");
+        ToLobby(dir, "player1");
         try
         {
-            int star = App.UserItem.star;
+            int star = App.UserItem.star, hint = App.UserItem.hint;
             Run("click BotUI/LobbyIcons/Setting", "wait 1", "send ui_popup_config OnClickCoupon", "wait 1");
             Assert.DoesNotContain("[Server]", Run("click ui_popup_coupon/btn_group/btn_save", "wait 1"));
             Assert.Equal(GameText("couponinvalid"), Text("ui_popup_ok/popupText"));
             Run("click ui_popup_ok/btn_ok", "wait 1", "type ui_popup_coupon/Coupon/value free100");
-            Assert.Contains("[Server] coupon FREE100: unknown", Run("click ui_popup_coupon/btn_group/btn_save", "wait 1"));
-            Assert.Equal(GameText("couponinvalid"), Text("ui_popup_ok/popupText"));
+            Assert.Contains("[Server] coupon FREE100: rewarded", Run("click ui_popup_coupon/btn_group/btn_save", "wait 1"));
+            // Credited only when the reward popup is dismissed, and saved.
             Assert.Equal(star, App.UserItem.star);
+            Run("send ui_popup_pushmessage OnClickReward", "wait 1");
+            Assert.Equal(new[] { star + 20, hint + 2 }, new[] { App.UserItem.star, App.UserItem.hint });
+            Host.Quit();
+
+            ToLobby(dir, "player1");
+            Assert.Equal(new[] { star + 20, hint + 2 }, new[] { App.UserItem.star, App.UserItem.hint });
+            Run("click BotUI/LobbyIcons/Setting", "wait 1", "send ui_popup_config OnClickCoupon", "wait 1", "type ui_popup_coupon/Coupon/value free100");
+            Assert.Contains("[Server] coupon FREE100: already used", Run("click ui_popup_coupon/btn_group/btn_save", "wait 1"));
+            Assert.Equal(GameText("couponalready"), Text("ui_popup_ok/popupText"));
+            Run("click ui_popup_ok/btn_ok", "wait 1", "type ui_popup_coupon/Coupon/value nope5");
+            Assert.Contains("[Server] coupon NOPE5: unknown", Run("click ui_popup_coupon/btn_group/btn_save", "wait 1"));
+            Assert.Equal(GameText("couponinvalid"), Text("ui_popup_ok/popupText"));
+            Assert.Equal(star + 20, App.UserItem.star);
             Run("click ui_popup_ok/btn_ok", "click ui_popup_coupon/btn_group/btn_close", "wait 1");
             Assert.NotNull(UIPopupBase.GetPopupTagName("ui_popup_config"));
             Assert.Equal(0, Host.ExceptionCount);
