@@ -439,6 +439,7 @@ public class AppManager : UnitySingleton<AppManager>
 
         if (count > 0)
         {
+            UserMission.UpdateCount(16, count);
             SendAppEvent(AppEventType.MENUPURCHASE);
         }
     }
@@ -449,6 +450,8 @@ public class AppManager : UnitySingleton<AppManager>
     public void SetStarAdd(int count, bool is_refresh = false)
     {
         UserItem.star = Math.Max(0, UserItem.star + count);
+        if (count > 0)
+            UserMission.UpdateCount(11, count);
 
         if (is_refresh)
         {
@@ -540,6 +543,8 @@ public class AppManager : UnitySingleton<AppManager>
 
     public void SetEquipCardDeckId(int sid)
     {
+        if (UserItem.currentCardDeck != sid)
+            UserMission.UpdateCount(17, 1);
         UserItem.currentCardDeck = sid;
     }
 
@@ -694,6 +699,7 @@ public class AppManager : UnitySingleton<AppManager>
         {
             UserPlay.winGameCount++;
             UserPlay.winningStreak++;
+            UserMission.UpdateCount(4, 1);
             if (UserPlay.bestWinningStreak < UserPlay.winningStreak)
             {
                 UserPlay.bestWinningStreak = UserPlay.winningStreak;
@@ -719,6 +725,7 @@ public class AppManager : UnitySingleton<AppManager>
     public void InitWinningStreak()
     {
         UserPlay.winningStreak = 0;
+        UserMission.InitCount(4);
         UserDailyMission.SetDailyWiningStreakPoint(0);
     }
 

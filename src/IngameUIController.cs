@@ -1007,6 +1007,7 @@ public class IngameUIController : MonoBehaviour
             UIPopupBase.Pop(popupBase);
 
             AppManager appManager = UnitySingleton<AppManager>.Instance;
+            appManager.UserMission.UpdateCount(13, 1);
 
             // 아이템 지급
             if (recvItem._hint > 0)

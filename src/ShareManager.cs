@@ -48,6 +48,7 @@ public class ShareManager : UnitySingleton<ShareManager>
     private void DailyMissionShareCheck()
     {
         bool check = false;
+        UnitySingleton<AppManager>.Instance.UserMission.UpdateCount(13, 1);
 
         switch (_shareCall)
         {

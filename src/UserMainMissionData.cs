@@ -60,11 +60,29 @@ public class UserMainMissionData
 
     public MainMissionData GetCurrentAppearData(int index)
     {
+        // 보유 총계는 다른 곳에서 바뀌므로 읽을 때 완료를 갱신
+        RefreshComplete();
         return missionData[index];
     }
 
+    /// <summary>
+    /// The missions about a total the player owns read it from the saved data (5 open restaurants,
+    /// 6 collected guests, 7 owned decks, 14 open dishes, 15 cleared restaurants); the others read
+    /// the count kept here.
+    /// </summary>
     public int GetCurrentCount(int category)
     {
+        AppManager appManager = UnitySingleton<AppManager>.Instance;
+        List<ExportCookStore> stores = UnitySingleton<DataManager>.Instance.GetCookStoreList();
+        switch (category)
+        {
+            case 5: return stores.FindAll(a => a.IsUnlock).Count;
+            case 6: return appManager.UserCook.GetGuestCollectedCount();
+            case 7: return appManager.UserItem.CardDeckOwnCount();
+            case 14: return appManager.UserCook.clearMenu.Count;
+            case 15: return stores.FindAll(a => a.IsClear).Count;
+        }
+
         int count;
         if (currentCount != null && currentCount.TryGetValue(category, out count))
         {

@@ -184,6 +184,41 @@ public class RewardTests
         finally { Host.Quit(); }
     }
 
+    // Main missions count where their event happens: owned decks are read from the save; wins in a
+    // row, stars, coins and a deck change are counted. A finished step's stars are given once.
+    [Fact]
+    public void MainMissionsCountTheirEventsAndAFinishedStepPaysOnce()
+    {
+        AppManager app = Start(StartTests.NewDataDir(), 0);
+        try
+        {
+            Stage.SetCanStart(true);
+            UserMainMissionData mission = app.UserMission;
+            app.PurchaseCardDeckId(3, false);
+            app.PurchaseCardDeckId(4, false);
+            app.SetEquipCardDeckId(4);
+            for (int i = 0; i < 3; i++) app.SetGameRecord(60, true);
+            app.InitWinningStreak();
+            app.SetStarAdd(19);
+            Assert.Equal(new[] { 3, 0, 19, 1 }, new[] { mission.GetCurrentCount(7), mission.GetCurrentCount(4), mission.GetCurrentCount(11), mission.GetCurrentCount(17) });
+            Assert.True(mission.missionData[4].isComplete);
+
+            Run("click LobbyIcons/Mission", "wait 1");
+            Func<MissionItem> decks = () => Array.Find(Host.Find("ui_popup_mission/Bg/ScrollObj/Scroll View").GetComponentsInChildren<MissionItem>(), m => m._data.category == 7);
+            Assert.Equal("3/3", decks().transform.Find("GuageBack/GuageLabel").GetComponent<UILabel>().text);
+            int star = app.UserItem.star;
+            decks().OnClickRewardBtn();
+            Host.Seconds(2);
+            Assert.Equal(star + 5, app.UserItem.star);
+            Assert.Equal(0, mission.GetReward(7, 0));
+            Assert.Equal("3/5", decks().transform.Find("GuageBack/GuageLabel").GetComponent<UILabel>().text);
+            app.SetCoinAdd(1000);
+            Assert.Equal(1000, mission.GetCurrentCount(16));
+            Assert.Equal(0, Host.ExceptionCount);
+        }
+        finally { Host.Quit(); }
+    }
+
     // Daily missions: once the three of the day are done by play, the popup's reward is given once.
     [Fact]
     public void DailyMissionsDoneByPlayGiveTheirRewardOnce()
