@@ -59,7 +59,18 @@ public class AppManager : UnitySingleton<AppManager>
     public int ThemeID
     {
         get { return UserCook.themeID; }
-        set { UserCook.themeID = value; }
+        set
+        {
+            UserCook.themeID = value;
+
+            // Each theme has its own coins, so the top bar's coin icon and count follow the theme.
+            TopUI topUi = FindObjectOfType<TopUI>();
+            if (topUi != null)
+            {
+                topUi.RefreshCoinIcon();
+                topUi.InitCoin();
+            }
+        }
     }
     #endregion
 

@@ -4,7 +4,7 @@ using UnityEngine;
 
 /// <summary>
 /// The result screen after a game. RESULT (a won game) pays the game's coins plus the time,
-/// three-card and deck bonuses, and the combo stars plus the deck and winning streak stars, and
+/// three-card, deck and ribbon bonuses, and the combo stars plus the deck and winning streak stars, and
 /// counts the win missions. EALRYRESULT (a game left with coins) pays only the coins; closing it
 /// runs the action the leaving flow gave. The totals are first stored in EncryptedPlayerPrefs
 /// (_N coins, _R stars, _M missions, _RUN combo runs, _E time, _EARLY 0 for a won game) and are
@@ -113,7 +113,7 @@ public class UIResult : UnitySingleton<UIResult>
 			FirebaseDatabaseManager config = UnitySingleton<FirebaseDatabaseManager>.Instance;
 			ResultCoinStar deck = _appManager.GetResultCardEffect();
 
-			_bonus = GetTimeBonus(_coin, gameTime) + deck._coin;
+			_bonus = GetTimeBonus(_coin, gameTime) + deck._coin + UICookingTower.Instance.TowerRibbonBonus;
 
 			// The lucky card's coins, when this game was played with the lucky deck.
 			CardManager cardManager = UnitySingleton<CardManager>.Instance;

@@ -210,6 +210,12 @@ public class CookTests
             Assert.Equal(GAME_STATUS.LOBBY, State);
             Assert.Equal(1, App.UserCook.GetUserCookStoreData(1).ribbonLevel);
             Assert.Equal(5, Tower.TowerRibbonBonus);
+            // The next win pays the ribbon bonus in coins with the result's bonus.
+            int coin = App.GetCoinTheme() + App.GetResultCardEffect()._coin + 5;
+            Stage.SetGameStatus(GAME_STATUS.RESULT);
+            Host.Seconds(2);
+            Run("click UIResult/Obj/BtnOk", "wait 1");
+            Assert.Equal(coin, App.GetCoinTheme());
             Assert.Equal(0, Host.ExceptionCount);
         }
         finally { Host.Quit(); }
@@ -276,9 +282,13 @@ public class CookTests
             Assert.Equal(2000, App.ThemeID);
             Assert.Equal("store_2001(Clone)", Tower.CurrentCookeStore.name);
             Assert.Equal(0, App.GetCoinTheme());
+            Assert.Equal("0", Host.Find("TopUI/Coin/Label").GetComponent<UILabel>().text);
+            Assert.Equal("ingameCoin_2000", Host.Find("TopUI/Coin/Icon").GetComponent<UISprite>().spriteName);
             Run("click ui_cookingtower/btn_left", "wait 6");
             Assert.Equal(0, App.ThemeID);
             Assert.Equal(50, App.GetCoinTheme());
+            Assert.Equal("50", Host.Find("TopUI/Coin/Label").GetComponent<UILabel>().text);
+            Assert.Equal("ingameCoin", Host.Find("TopUI/Coin/Icon").GetComponent<UISprite>().spriteName);
             Assert.Equal("store_1(Clone)", Tower.CurrentCookeStore.name);
             Assert.Equal(0, Host.ExceptionCount);
         }
