@@ -60,7 +60,7 @@ public class UserMainMissionData
 
     public MainMissionData GetCurrentAppearData(int index)
     {
-        // 보유 총계는 다른 곳에서 바뀌므로 읽을 때 완료를 갱신
+        // The owned totals change elsewhere, so completion is refreshed on each read.
         RefreshComplete();
         return missionData[index];
     }
