@@ -302,8 +302,7 @@ public class RewardTests
             Stage.SetCanStart(true);
             int deck = luckyDeck ? app.UserItem.currentCardDeck : app.UserItem.currentCardDeck + 1;
             app.UserLuckyCard.SetLuckyCardItem(deck, LUCKY_CARD_ITEM.Coin, 30);
-            app.SetTutorialIndex();
-            Run("click MenuPurchase/restaurant/BtnObj/Btn", "wait 5");
+            Run("click IngameUI/TouchToStart", "wait 5");
             Assert.Equal(luckyDeck, UnitySingleton<CardManager>.Instance._isLuckyBonus);
 
             Stage.SetGameStatus(GAME_STATUS.RESULT);

@@ -41,8 +41,7 @@ public class ShopTests
 
             Shop.OnClickClose();
             Host.Seconds(2);
-            app.SetTutorialIndex();
-            Host.Run("click MenuPurchase/restaurant/BtnObj/Btn");
+            Host.Run("click IngameUI/TouchToStart");
             Host.Seconds(5);
             Assert.Equal(GAME_STATUS.GAMEPLAY, (GAME_STATUS)Object.FindObjectOfType<StageManager>().CurrentState);
             Assert.All(Object.FindObjectsOfType<CCard>(), c => Assert.Equal("3_back", c.transform.Find("PressTr/Card/Back").GetComponent<UISprite>().spriteName));
