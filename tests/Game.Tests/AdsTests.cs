@@ -190,9 +190,9 @@ public class AdsTests
 
     // The second menu served opens the review prompt back in the lobby: OK opens the market, Never ends the prompt, Later keeps it.
     [Theory]
-    [InlineData("OnClickOK", true, true)]
-    [InlineData("OnClickLater", false, false)]
-    [InlineData("OnClickNope", true, false)]
+    [InlineData("Ok", true, true)]
+    [InlineData("Later", false, false)]
+    [InlineData("Nope", true, false)]
     public void ReviewPromptAfterTheSecondMenu(string answer, bool complete, bool market)
     {
         AppManager app = Returning(StartTests.NewDataDir(), Calm, a => { a.UserItem.coin[0] = 200; a.UserCook.clearMenu[1] = true; });
@@ -202,7 +202,7 @@ public class AdsTests
             Host.Run("key Escape");
             Host.Seconds(10);
             Assert.NotNull(UIPopupBase.GetPopupTagName("ui_popup_review"));
-            Assert.Equal(market, Host.Run("send ui_popup_review " + answer).Contains("OpenURL: " + app.MarketUrl));
+            Assert.Equal(market, Host.Run("click ui_popup_review/Bg/" + answer).Contains("OpenURL: " + app.MarketUrl));
             Host.Seconds(1);
             Assert.Null(UIPopupBase.GetPopupTagName("ui_popup_review"));
             Assert.Equal(complete, app.UserPlay.isReviewComplete);

@@ -30,7 +30,7 @@ public class SettingsTests
     // Config → Save → (platform: Google Play Games) → the data-sync popup with the server copy read.
     static string OpenDataSync()
     {
-        return Run("click BotUI/LobbyIcons/Setting", "wait 1", "send ui_popup_config OnClickSave", "wait 1", "click ui_popup_platform/UIGrid/GoogleGames", "wait 2");
+        return Run("click BotUI/LobbyIcons/Setting", "wait 1", "click ui_popup_config/Bg/DataSave", "wait 1", "click ui_popup_platform/UIGrid/GoogleGames", "wait 2");
     }
 
     [Fact]
@@ -44,20 +44,20 @@ public class SettingsTests
             string[] names = new string[9];
             for (int i = 0; i < 9; i++)
             {
-                Run("send ui_popup_config OnClickRightLanguage");
+                Run("click ui_popup_config/Bg/Language/Right");
                 names[i] = Text("ui_popup_config/Bg/Language/Label");
             }
             Assert.Equal(9, names.Distinct().Count());
             Assert.Equal(AppLanguage.ENG, AppManager.Language);
-            Run("send ui_popup_config OnClickLeftLanguage");
+            Run("click ui_popup_config/Bg/Language/Left");
             Assert.Equal(AppLanguage.TUR, App.UserOption.language);
-            Run("send ui_popup_config OnClickRightLanguage", "send ui_popup_config OnClickRightLanguage");
+            Run("click ui_popup_config/Bg/Language/Right", "click ui_popup_config/Bg/Language/Right");
             Assert.Equal("한국어", Text("ui_popup_config/Bg/Language/Label"));
 
-            Run("send ui_popup_config OnClickCardPosRight", "send ui_popup_config OnClickThreeCardGameMode");
-            Assert.Contains("cancel all", Run("send ui_popup_config OnClickLocalNoti"));
-            Assert.Contains("OpenURL: https://www.facebook.com/", Run("send ui_popup_config OnClickFanPage"));
-            Run("send ui_popup_config OnClickClose", "wait 1");
+            Run("click ui_popup_config/Bg/CardPos/Right", "click ui_popup_config/Bg/GameMode/Right");
+            Assert.Contains("cancel all", Run("click ui_popup_config/Bg/LocalNoti"));
+            Assert.Contains("OpenURL: https://www.facebook.com/", Run("click ui_popup_config/Bg/FanPage"));
+            Run("click ui_popup_config/Bg/Close", "wait 1");
             Assert.Equal(0, UIPopupBase.PopupCount);
             Host.Quit();
 
@@ -70,7 +70,7 @@ public class SettingsTests
             // button (UILocaleText).
             Run("click BotUI/LobbyIcons/Setting", "wait 1");
             Assert.Equal("한국어", Text("ui_popup_config/Bg/Language/Label"));
-            Run("send ui_popup_config OnClickCoupon", "wait 1", "click ui_popup_coupon/btn_group/btn_save", "wait 1");
+            Run("click ui_popup_config/Bg/Coupon", "wait 1", "click ui_popup_coupon/btn_group/btn_save", "wait 1");
             Assert.Equal("알림", Text("ui_popup_ok/popupTitle"));
             Assert.Equal("확인", Text("ui_popup_ok/btn_ok/Label"));
             Assert.Equal(0, Host.ExceptionCount);
@@ -93,8 +93,8 @@ public class SettingsTests
             Assert.Equal(eu, UIPopupBase.GetPopupTagName("ui_popup_gdpr") != null);
             if (eu)
             {
-                Assert.Contains("OpenURL: ", Run("send ui_popup_gdpr OnClickOpenPolicy"));
-                Run("send ui_popup_gdpr OnClickAccept", "send ui_popup_gdpr OnClickConfirm", "wait 1");
+                Assert.Contains("OpenURL: ", Run("click ui_popup_gdpr/Bg/Policy"));
+                Run("click ui_popup_gdpr/Bg/Accept", "click ui_popup_gdpr/Bg/Confirm", "wait 1");
                 Assert.True(App.UserOption.confirmPolicy);
                 Host.Quit();
                 ToLobby(dir, "player1");
@@ -106,9 +106,9 @@ public class SettingsTests
             Assert.Equal(eu, Host.Find("ui_popup_config/Bg/DataPrivacy").activeSelf);
             if (eu)
             {
-                Run("send ui_popup_config OnClickDataPrivacyPolicy", "wait 1");
-                Assert.Contains("OpenURL: ", Run("send ui_popup_datapolicy OnClickStickyPolicy"));
-                Run("send ui_popup_datapolicy OnClickClose", "wait 1");
+                Run("click ui_popup_config/Bg/DataPrivacy", "wait 1");
+                Assert.Contains("OpenURL: ", Run("click ui_popup_datapolicy/Bg/Policy"));
+                Run("click ui_popup_datapolicy/Bg/Close", "wait 1");
                 Assert.NotNull(UIPopupBase.GetPopupTagName("ui_popup_config"));
             }
             Assert.Equal(0, Host.ExceptionCount);
@@ -126,22 +126,22 @@ public class SettingsTests
         ToLobby(StartTests.NewDataDir(), "player1");
         try
         {
-            Run("click BotUI/LobbyIcons/Setting", "wait 1", "send ui_popup_config OnClickSoundConfig", "wait 1");
-            Run("send ui_popup_soundconfig OnClickBgm", "send ui_popup_soundconfig OnClickEffect", "send ui_popup_soundconfig OnClickVoice");
+            Run("click BotUI/LobbyIcons/Setting", "wait 1", "click ui_popup_config/Bg/Sound", "wait 1");
+            Run("click ui_popup_soundconfig/Bg/Bgm", "click ui_popup_soundconfig/Bg/Effect", "click ui_popup_soundconfig/Bg/Voice");
             Assert.False(App.UserOption.bgm || App.UserOption.effect || App.UserOption.voice);
             Assert.Equal(0f, PlayerPrefs.GetFloat("UserVolumeBGM", 1f) + PlayerPrefs.GetFloat("UserVolumeETF", 1f) + PlayerPrefs.GetFloat("UserGuestVolumeETF", 1f));
 
-            Run("send BgmItem_1 OnClickCheck");
+            Run("click BgmItem_1/CheckBox");
             Assert.DoesNotContain(2, App.UserOption.bgmList);
             Assert.False(Host.Find("ui_popup_soundconfig/Bg/SelectAll/CheckBox/Check").GetComponent<UISprite>().enabled);
-            Run("send ui_popup_soundconfig OnClickSelectAll");
+            Run("click ui_popup_soundconfig/Bg/SelectAll");
             Assert.Equal(new[] { 1, 2, 3 }, App.UserOption.bgmList.OrderBy(id => id));
 
             // A preview plays with the music off for a while; closing turns the music off again.
-            Run("send BgmItem_2 OnClickPlay");
+            Run("click BgmItem_2/Play");
             Assert.True(App.UserOption.bgm);
             Assert.Equal("grahp", Host.Find("BgmItem_2/Play").GetComponent<UISprite>().spriteName);
-            Run("send ui_popup_soundconfig OnClickClose", "wait 1");
+            Run("click ui_popup_soundconfig/Bg/Close", "wait 1");
             Assert.False(App.UserOption.bgm);
             Assert.Equal(0f, PlayerPrefs.GetFloat("UserVolumeBGM", 1f));
             Assert.NotNull(UIPopupBase.GetPopupTagName("ui_popup_config"));
@@ -226,7 +226,7 @@ public class SettingsTests
             Run("click ui_popup_datasync/Bg/btn_save", "click ui_popup_okcancel/btn_ok", "wait 2", "click ui_popup_ok/btn_ok", "click ui_popup_datasync/Bg/btn_close", "wait 1");
             // Fewer coins here than in the server copy read on opening: turning auto sync on is refused.
             App.UserItem.AddCoin(0, -300);
-            Run("send ui_popup_config OnClickSave", "wait 2", "click ui_popup_datasync/Bg/AutoSync/Right");
+            Run("click ui_popup_config/Bg/DataSave", "wait 2", "click ui_popup_datasync/Bg/AutoSync/Right");
             Assert.Equal(GameText("auto_sync_first"), Text("ui_popup_ok/popupText"));
             Run("click ui_popup_ok/btn_ok", "wait 1");
             Assert.False(App.UserOption.autoSync);
@@ -249,7 +249,7 @@ public class SettingsTests
         try
         {
             int star = App.UserItem.star;
-            Run("click BotUI/LobbyIcons/Setting", "wait 1", "send ui_popup_config OnClickCoupon", "wait 1");
+            Run("click BotUI/LobbyIcons/Setting", "wait 1", "click ui_popup_config/Bg/Coupon", "wait 1");
             Assert.DoesNotContain("[Server]", Run("click ui_popup_coupon/btn_group/btn_save", "wait 1"));
             Assert.Equal(GameText("couponinvalid"), Text("ui_popup_ok/popupText"));
             Run("click ui_popup_ok/btn_ok", "wait 1", "type ui_popup_coupon/Coupon/value free100");

@@ -79,7 +79,7 @@ public class TutorialTests
             tutorial.StartTutorialBackup();
             // One tap on data save reaches the tutorial's handler and the one the popup's prefab binds.
             foreach (string tap in new[] { "send TutorialManager ClickBubble", "click TutorialManager/Popup/Setting",
-                "send TutorialManager ClickBubble", "click TutorialManager/Popup/DataSave;send ui_popup_config OnClickSave",
+                "send TutorialManager ClickBubble", "click TutorialManager/Popup/DataSave",
                 "send TutorialManager ClickBubble", "send TutorialManager ClickBubble" })
             {
                 Host.Seconds(3);
