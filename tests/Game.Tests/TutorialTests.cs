@@ -79,11 +79,11 @@ public class TutorialTests
             tutorial.StartTutorialBackup();
             // One tap on data save reaches the tutorial's handler and the one the popup's prefab binds.
             foreach (string tap in new[] { "click TutorialManager/Popup/Bubble", "click TutorialManager/Popup/Setting",
-                "click TutorialManager/Popup/Bubble", "click TutorialManager/Popup/DataSave;send ui_popup_config OnClickSave",
+                "click TutorialManager/Popup/Bubble", "click TutorialManager/Popup/DataSave",
                 "click TutorialManager/Popup/Bubble", "click TutorialManager/Popup/Bubble" })
             {
                 Host.Seconds(3);
-                foreach (string cmd in tap.Split(';')) Host.Run(cmd);
+                Host.Run(tap);
             }
             Host.Seconds(1);
             Assert.False(tutorial._isTutorialOn);
