@@ -1,5 +1,6 @@
 // Stand-in for NGUI's EventDelegate (headless NGUI stand-in): a list entry that calls a Callback, or the method that an
-// asset bound in the inspector (a target component and a method name, as the asset lists hold them).
+// asset bound in the inspector (a target component and a method name, as the asset lists hold them; a parameter that the
+// inspector left unset is passed as null, as NGUI passes it).
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -24,7 +25,16 @@ public class EventDelegate
 	public bool Execute()
 	{
 		if (mCallback == null && mTarget != null)
-			mCallback = (Callback)System.Delegate.CreateDelegate(typeof(Callback), mTarget, mMethodName);
+		{
+			System.Reflection.MethodInfo m = mTarget.GetType().GetMethod(mMethodName, System.Type.EmptyTypes);
+			if (m != null) mCallback = (Callback)System.Delegate.CreateDelegate(typeof(Callback), mTarget, m);
+			else
+			{
+				m = System.Array.Find(mTarget.GetType().GetMethods(), x => x.Name == mMethodName);
+				object[] args = new object[m.GetParameters().Length];
+				mCallback = delegate { m.Invoke(mTarget, System.Reflection.BindingFlags.DoNotWrapExceptions, null, args, null); };
+			}
+		}
 		if (mCallback == null) return false;
 		mCallback();
 		return true;

@@ -8,7 +8,12 @@ public class UIButton : UIWidgetContainer
 
 	public List<EventDelegate> onClick = new List<EventDelegate>();
 
-	public bool isEnabled { get { return enabled; } set { enabled = value; } }
+	// As NGUI's: a button whose collider the code switched off takes no click.
+	public bool isEnabled
+	{
+		get { Collider2D c = NGUITools.FindComponent<Collider2D>(gameObject); return enabled && (c == null || c.enabled); }
+		set { enabled = value; }
+	}
 
 	protected void OnPress(bool isPressed)
 	{

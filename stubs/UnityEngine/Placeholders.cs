@@ -12,8 +12,9 @@
 //   path: TypeC(field=null)       the asset left this reference unassigned: rule 4 does not fill it
 //   path: TypeC(f.g=V; h=@a/b)    a field of a [Serializable] field; a reference to the object a/b under the root
 //   path: TypeC(arr=@a @b/c)      an array field: references, space-separated
-//   path: UIButton(onClick=@a/b.Method) an event list: the method of a component on the object a/b under the root that
-//                                 the asset bound in the inspector (@.Method: on the root); several, space-separated
+//   path: UIButton(onClick=@a/b.Method) an event list: the public method of a component on the object a/b under the root
+//                                 that the asset bound in the inspector (@.Method: on the root; its parameters, left unset
+//                                 in the inspector, come as null); several, space-separated
 //   path: inactive                the asset held this object inactive (the word stands in a type list)
 // A type is a short or full type name from any loaded assembly (the game's or the stand-ins'); an unknown name is
 // skipped with one WARNING line. Every object made here is a placeholder.
@@ -154,7 +155,7 @@ namespace UnityEngine
 			{
 				int dot = r.LastIndexOf('.');
 				string method = r.Substring(dot + 1);
-				Component comp = At(top, r.Substring(1, dot - 1)).m_Components.Find(c => c.GetType().GetMethod(method, Type.EmptyTypes) != null);
+				Component comp = At(top, r.Substring(1, dot - 1)).m_Components.Find(c => Array.Exists(c.GetType().GetMethods(), m => m.Name == method));
 				if (comp == null) Debug.LogWarning("no component with " + r);
 				else list.Add(new EventDelegate((MonoBehaviour)comp, method));
 			}

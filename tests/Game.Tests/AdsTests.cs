@@ -106,7 +106,7 @@ public class AdsTests
             AppManager app = UnitySingleton<AppManager>.Instance;
             int before = Items(app.UserItem);
             Assert.NotNull(UIPopupBase.GetPopupTagName("ui_popup_bonusitem"));
-            Host.Run("send ui_popup_bonusitem OnClickReward");
+            Host.Run("click ui_popup_bonusitem/Bg/RewardBtn");
             Assert.InRange(Items(app.UserItem) - before, 1, 2);
             Assert.Equal(Items(app.UserItem), Items(Saved().item));
             Assert.Equal(0, UIPopupBase.PopupCount);
@@ -231,7 +231,7 @@ public class AdsTests
             if (eventOn)
             {
                 Assert.Equal("D-26", popup.transform.Find("timeLabel").GetComponent<UILabel>().text);
-                Host.Run("send ui_popup_christmas_event OnClickBtn");
+                Host.Run("click ui_popup_christmas_event/Btn");
                 Host.Seconds(15);
                 Assert.Equal(2000, app.ThemeID);
             }
@@ -260,11 +260,11 @@ public class AdsTests
             UIPopupBase popup = UIPopupBase.GetPopupTagName("ui_popup_reward_christmas");
             Assert.Equal("x10", popup.transform.Find("ui_item_grid/transStar/count").GetComponent<UILabel>().text);
             int star = app.UserItem.star;
-            Host.Run("send ui_popup_reward_christmas OnClickReward");
+            Host.Run("click ui_popup_reward_christmas/btn_reward");
             Host.Seconds(2);
             Assert.Equal(star + 10, Saved().item.star);
             Assert.False(app.IsOwnCard(36));
-            Host.Run("send ui_popup_reward_card OnClickBtn");
+            Host.Run("click ui_popup_reward_card/btn_ok");
             Assert.True(app.IsOwnCard(36));
             Assert.Equal(0, Host.ExceptionCount);
         }
@@ -288,7 +288,7 @@ public class AdsTests
             Host.Run("focus false");
             Host.Run("focus true");
             Host.Seconds(1);
-            Host.Run("send ui_popup_pushmessage OnClickReward");
+            Host.Run("click ui_popup_pushmessage/Bg/RewardBtn");
             Assert.Equal(star + 10, app.UserItem.star);
             Assert.Equal(star + 10, Saved().item.star);
             Assert.True(JsonHelper.DeserializeObject<UserSystemData>(DataManager.GetPrefsDataString(PrefsDefine.UserSystem)).fbShare);

@@ -61,7 +61,7 @@ public class CookTests
     static void BuyShownMenu()
     {
         Run("click ui_popup_cookmenuinfo/btn_ok", "wait 5", "click ui_popup_cookmenuinfo/btn_cancel", "wait 3",
-            "click MenuPurchase/Menu/BtnObj/Btn", "wait 3", "send ui_popup_pushmessage OnClickReward", "wait 5");
+            "click MenuPurchase/Menu/BtnObj/Btn", "wait 3", "click ui_popup_pushmessage/Bg/RewardBtn", "wait 5");
     }
 
     static void PlayMatch(bool wrongPair)
@@ -124,7 +124,7 @@ public class CookTests
             Assert.False(App.UserCook.IsGuestCollected(12));
             BuyShownMenu();
             Assert.Equal("Bakery complete!", Host.Find("MenuPurchase/restaurant/TitleObj/Title").GetComponent<UILabel>().text);
-            Run("click MenuPurchase/restaurant/BtnObj/Btn", "wait 3", "send ui_popup_pushmessage OnClickReward", "wait 8");
+            Run("click MenuPurchase/restaurant/BtnObj/Btn", "wait 3", "click ui_popup_pushmessage/Bg/RewardBtn", "wait 8");
             Assert.Equal(3 + 10, App.UserItem.star);
             Assert.Equal("store_2(Clone)", Tower.CurrentCookeStore.name);
             Assert.True(App.UserCook.GetClearStoreTime(1) > 0);

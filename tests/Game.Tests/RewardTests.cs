@@ -36,10 +36,9 @@ public class RewardTests
     // The first card that is not coins (coins would buy the first dish, whose flow comes before the queue).
     static void TakeDailyGift()
     {
-        string[] cards = { "One", "Two", "Three", "Four" };
         int i = 0;
         while (Host.Find("ui_popup_daily/popup/Bg/" + (i + 1) + "/Front/one").GetComponent<UISprite>().spriteName == "dailycoin") i++;
-        Run("send ui_popup_daily Click" + cards[i] + "Card", "wait 8", "send ui_popup_daily ClickRecv", "wait 3");
+        Run("click ui_popup_daily/popup/Bg/" + (i + 1), "wait 8", "click ui_popup_daily/popup/Bg/RecvBtn", "wait 3");
     }
 
     static int Items(AppManager app) { return app.UserItem.hint + app.UserItem.undo + app.UserItem.shuffle + app.GetCoinTheme(); }
@@ -82,12 +81,12 @@ public class RewardTests
         {
             AppManager app = NewPlayerPastTutorial(dir);
             TakeDailyGift();
-            Run("send ui_popup_mission OnClickClose", "wait 2");
+            Run("click ui_popup_mission/Bg/Close", "wait 2");
             Assert.Equal(15, Host.Find("ui_popup_attendance/ui_grid").transform.childCount);
             Assert.False(Host.Find("ui_popup_attendance/btn_close").activeSelf);
             int coin = app.GetCoinTheme();
             int day1 = UnitySingleton<DataManager>.Instance.GetAttendRewardByDay(app.UserEvent.attendGroupID, 1).count;
-            Run("click ui_popup_attendance/btn_reward", "wait 2", "send ui_popup_pushmessage OnClickReward", "wait 1");
+            Run("click ui_popup_attendance/btn_reward", "wait 2", "click ui_popup_pushmessage/Bg/RewardBtn", "wait 1");
             Assert.Equal(coin + day1, app.GetCoinTheme());
             Assert.Equal(1, app.UserEvent.attendCount);
             Assert.True(Host.Find("ui_popup_attendance/btn_close").activeSelf);
@@ -108,7 +107,7 @@ public class RewardTests
             UIPopupBase.Push("ui_popup_attendance", true);
             Assert.False(Host.Find("ui_popup_attendance/btn_close").activeSelf);
             int hint = app.UserItem.hint;
-            Run("click ui_popup_attendance/btn_reward", "wait 2", "send ui_popup_pushmessage OnClickReward", "wait 1");
+            Run("click ui_popup_attendance/btn_reward", "wait 2", "click ui_popup_pushmessage/Bg/RewardBtn", "wait 1");
             Assert.Equal(hint + UnitySingleton<DataManager>.Instance.GetAttendRewardByDay(app.UserEvent.attendGroupID, 2).count, app.UserItem.hint);
             Assert.Equal(2, app.UserEvent.attendCount);
             Assert.Equal(0, Host.ExceptionCount);
@@ -168,10 +167,10 @@ public class RewardTests
             Assert.False(next.isComplete);
             Assert.Equal(0, app.UserMission.GetReward(1, 0));
 
-            Run("send ui_popup_mission OnClickDailyBtn");
+            Run("click ui_popup_mission/Bg/DailyBtnObj/DailyBtn");
             Assert.True(Host.Find("ui_popup_mission/Bg/DailyMissionObj").activeSelf);
             Assert.False(Host.Find("ui_popup_mission/Bg/ScrollObj").activeSelf);
-            Run("send ui_popup_mission OnClickClose", "wait 1");
+            Run("click ui_popup_mission/Bg/Close", "wait 1");
             Assert.Null(Popup("ui_popup_mission"));
             Host.Quit();
 
@@ -206,7 +205,7 @@ public class RewardTests
             Assert.True(button.enabled);
             int hint = app.UserItem.hint, star = app.UserItem.star;
             FirebaseDatabaseManager config = UnitySingleton<FirebaseDatabaseManager>.Instance;
-            Run("send ui_popup_mission OnClickGetReward", "wait 1", "send ui_popup_pushmessage OnClickReward", "wait 1");
+            Run("click ui_popup_mission/Bg/DailyMissionObj/RewardBtn", "wait 1", "click ui_popup_pushmessage/Bg/RewardBtn", "wait 1");
             Assert.Equal(hint + config._dailyMissionRewardCount, app.UserItem.hint);
             Assert.Equal(star + config._dailyMissionStarCount, app.UserItem.star);
             Assert.False(button.enabled);
@@ -240,7 +239,7 @@ public class RewardTests
 
             UserLuckyCardData.LUCKY_STAR_COST = 50;  // the default (a remote LuckySetting is process-wide)
             app.SetStarAdd(60);
-            Run("click ui_popup_luckycards/btn_group/btn_retry", "wait 1", "send ui_popup_itemvalue OnPopupOk", "wait 15");
+            Run("click ui_popup_luckycards/btn_group/btn_retry", "wait 1", "click ui_popup_itemvalue/btn_ok", "wait 15");
             Assert.Equal(10, app.UserItem.star);
             Assert.False(Host.Find("ui_popup_luckycards/btn_group/btn_retry").activeSelf);
 

@@ -284,7 +284,7 @@ public class SettingsTests
             messages._recieveItem.SetShuffle(3);
             int shuffle = App.UserItem.shuffle;
             messages.CheckRecieveItem();
-            Run("send ui_popup_pushmessage OnClickReward", "wait 1");
+            Run("click ui_popup_pushmessage/Bg/RewardBtn", "wait 1");
             Assert.Equal(shuffle + 3, App.UserItem.shuffle);
             Assert.False(messages._isProcEnd);
             messages.CheckRecieveItem();

@@ -30,7 +30,7 @@ public class ShopTests
             Host.Run("click LobbyIcons/CardDeckShop");
             Shop.OnClickCardButton();
             Host.Find("CardDeck_2").GetComponent<CCardDeck>().OnClickBtn();
-            Host.Run("send ui_popup_purchase OnClickYes");
+            Host.Run("click ui_popup_purchase/btn_yes");
             Host.Find("CardDeck_2").GetComponent<CCardDeck>().OnClickBtn();
             Shop.OnClickBgButton();
             Host.Find("TableItem_1").GetComponent<CTable>().OnClickBtn();
@@ -161,7 +161,7 @@ public class ShopTests
                 case "Limited01":
                     Host.Run("click LobbyIcons/ItemShop");
                     Shop.OnClickLimitedPackage();
-                    buy = () => Host.Run("send ui_popup_package OnClickPurchase");
+                    buy = () => Host.Run("click ui_popup_package/Bg/PackageDetail/DetailObj/Btn");
                     break;
                 case "CHRISTMAS_OZ":
                     Host.Run("send IngameUI ClickChristmasSale");
