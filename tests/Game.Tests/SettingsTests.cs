@@ -261,13 +261,13 @@ public class SettingsTests
             Assert.Contains("[Server] coupon FREE100: rewarded", Run("click ui_popup_coupon/btn_group/btn_save", "wait 1"));
             // Credited only when the reward popup is dismissed, and saved.
             Assert.Equal(star, App.UserItem.star);
-            Run("send ui_popup_pushmessage OnClickReward", "wait 1");
+            Run("click ui_popup_pushmessage/Bg/RewardBtn", "wait 1");
             Assert.Equal(new[] { star + 20, hint + 2 }, new[] { App.UserItem.star, App.UserItem.hint });
             Host.Quit();
 
             ToLobby(dir, "player1");
             Assert.Equal(new[] { star + 20, hint + 2 }, new[] { App.UserItem.star, App.UserItem.hint });
-            Run("click BotUI/LobbyIcons/Setting", "wait 1", "send ui_popup_config OnClickCoupon", "wait 1", "type ui_popup_coupon/Coupon/value free100");
+            Run("click BotUI/LobbyIcons/Setting", "wait 1", "click ui_popup_config/Bg/Coupon", "wait 1", "type ui_popup_coupon/Coupon/value free100");
             Assert.Contains("[Server] coupon FREE100: already used", Run("click ui_popup_coupon/btn_group/btn_save", "wait 1"));
             Assert.Equal(GameText("couponalready"), Text("ui_popup_ok/popupText"));
             Run("click ui_popup_ok/btn_ok", "wait 1", "type ui_popup_coupon/Coupon/value nope5");
@@ -311,7 +311,7 @@ public class SettingsTests
             Assert.Contains(GameText("hint") + " x 2", Text("ui_popup_pushmessage/Bg/CountText"));
             Assert.Contains(GameText("star") + " x 10", Text("ui_popup_pushmessage/Bg/CountText"));
             int[] items = { App.UserItem.hint + 2, App.UserItem.star + 10 };
-            Run("send ui_popup_pushmessage OnClickReward", "wait 1");
+            Run("click ui_popup_pushmessage/Bg/RewardBtn", "wait 1");
             Assert.Equal(items, new[] { App.UserItem.hint, App.UserItem.star });
             Host.Quit();
             ToLobby(dir, "player1");
