@@ -91,19 +91,6 @@ public static class Host
 				go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
 				Frames(1);
 				break;
-			case "send":
-			{
-				string method, arg;
-				if ((go = FindPrefix(rest, out method)) == null) break;
-				int s2 = method.IndexOf(' ');
-				arg = s2 < 0 ? null : method.Substring(s2 + 1);
-				method = s2 < 0 ? method : method.Substring(0, s2);
-				if (method.Length == 0) { Console.WriteLine("send: no method"); break; }
-				if (arg == null) go.SendMessage(method, SendMessageOptions.RequireReceiver);
-				else go.SendMessage(method, arg, SendMessageOptions.RequireReceiver);
-				Frames(1);
-				break;
-			}
 			case "type":
 			{
 				string text;

@@ -240,7 +240,7 @@ public class RewardTests
             Assert.True(button.enabled);
             int hint = app.UserItem.hint, star = app.UserItem.star;
             FirebaseDatabaseManager config = UnitySingleton<FirebaseDatabaseManager>.Instance;
-            Run("click ui_popup_mission/Bg/DailyMissionObj/RewardBtn", "wait 1", "click ui_popup_pushmessage/Bg/RewardBtn", "wait 1");
+            Run("click ui_popup_mission/Bg/DailyBtnObj/DailyBtn", "click ui_popup_mission/Bg/DailyMissionObj/RewardBtn", "wait 1", "click ui_popup_pushmessage/Bg/RewardBtn", "wait 1");
             Assert.Equal(hint + config._dailyMissionRewardCount, app.UserItem.hint);
             Assert.Equal(star + config._dailyMissionStarCount, app.UserItem.star);
             Assert.False(button.enabled);
