@@ -116,7 +116,7 @@ public class UICookStoreTime : MonoBehaviour
         // The reward is due retime minutes after the stored clear time; e.g. cleared at 10:00 with
         // retime 90 gives 11:30.
         rewardCompleteTime = clearStoreTime.AddMinutes(cookStoreData.retime);
-        if (rewardCompleteTime.Ticks < now.Ticks)
+        if (rewardCompleteTime.Ticks <= now.Ticks)
         {
             result = cookStoreData.restar;
         }

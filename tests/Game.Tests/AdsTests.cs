@@ -6,7 +6,7 @@ using Xunit;
 public class AdsTests
 {
     // A whole ConfigData node (the code reads AppVersion last, after every other key); the spin cost it sets is a static.
-    static string Config(string appVersion)
+    internal static string Config(string appVersion)
     {
         return "{\"ConfigData\":{\"AOS\":{\"Version\":\"1.2.6\",\"MarketUrl\":\"market://test\",\"GameCountFullBanner\":[5,4,3],\"CalteTecPage\":\"x\",\"AppVersion\":\"" + appVersion + "\"},"
             + "\"COMMON\":{\"DailyMissionReward\":5,\"DailyMissionStar\":5,\"WInsInARowReward\":10,\"RotateOrEmpty\":2,\"UpToResult\":5,\"DownFromWaste\":1,\"AppearOneCircle\":-3,\"ComboComplete\":7,"

@@ -171,13 +171,23 @@ public class CookTests
             PassLobbyPopups();
             Host.Quit();
 
+            // The server config pays the store's 2 stars every minute.
+            System.IO.File.WriteAllText(System.IO.Path.Combine(dir, "FirebaseDatabase.json"),
+                AdsTests.Config("1.2.6").Replace("\"RestaurantConfig\":[]", "\"RestaurantConfig\":[{\"star\":2,\"time\":1}]"));
             Start(dir, 61);
             PassLobbyPopups("ui_popup_towerstar");
             Assert.Equal("Your restaurants made 2 stars!", Host.Find("ui_popup_towerstar/ui_text").GetComponent<UILabel>().text);
-            Run("click ui_popup_towerstar/btn_ok", "wait 3");
+            // OK taken 5 minutes on, where the gauge's 1-second tick lands exactly on the due time.
+            Run("wait 300", "click ui_popup_towerstar/btn_ok", "wait 3");
             Assert.Null(Popup("ui_popup_towerstar"));
             Assert.Equal(2, App.UserItem.star);
             Assert.Equal(0, Tower.CurrentStoreTimeRewardCount());
+
+            // The lobby stays open till the timer comes due: the tile offers the stars, and a tap takes them once.
+            Run("wait 60");
+            Assert.True(Host.Find("store_1(Clone)/ui_store_time/ui_coin_set").activeSelf);
+            Run("click store_1(Clone)/ui_store_time", "wait 2", "click store_1(Clone)/ui_store_time", "wait 2");
+            Assert.Equal(4, App.UserItem.star);
             Assert.Equal(0, Host.ExceptionCount);
         }
         finally { Host.Quit(); }
