@@ -159,7 +159,7 @@ public class RewardTests
             Assert.Equal(1, item._data.category);
             Assert.True(item.transform.Find("Reward").GetComponent<BoxCollider2D>().enabled);
             int star = app.UserItem.star;
-            item.OnClickRewardBtn();
+            Run("click ui_popup_mission/Bg/ScrollObj/Scroll View/MissionObj_0/Reward");
             Host.Seconds(2);
             Assert.Equal(star + 5, app.UserItem.star);
             MainMissionData next = app.UserMission.missionData[1];
@@ -206,7 +206,7 @@ public class RewardTests
             Func<MissionItem> decks = () => Array.Find(Host.Find("ui_popup_mission/Bg/ScrollObj/Scroll View").GetComponentsInChildren<MissionItem>(), m => m._data.category == 7);
             Assert.Equal("3/3", decks().transform.Find("GuageBack/GuageLabel").GetComponent<UILabel>().text);
             int star = app.UserItem.star;
-            decks().OnClickRewardBtn();
+            Run("click " + decks().transform.Find("Reward").gameObject.GetInstanceID());
             Host.Seconds(2);
             Assert.Equal(star + 5, app.UserItem.star);
             Assert.Equal(0, mission.GetReward(7, 0));

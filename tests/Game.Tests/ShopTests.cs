@@ -28,18 +28,12 @@ public class ShopTests
             AppManager app = ToLobby();
             app.SetStarAdd(300);
             Host.Run("click LobbyIcons/CardDeckShop");
-            Shop.OnClickCardButton();
-            Host.Find("CardDeck_2").GetComponent<CCardDeck>().OnClickBtn();
-            Host.Run("click ui_popup_purchase/btn_yes");
-            Host.Find("CardDeck_2").GetComponent<CCardDeck>().OnClickBtn();
-            Shop.OnClickBgButton();
-            Host.Find("TableItem_1").GetComponent<CTable>().OnClickBtn();
-            Host.Run("click ui_popup_okcancel/btn_ok");
-            Host.Find("TableItem_1").GetComponent<CTable>().OnClickBtn();
+            foreach (string tap in new[] { "CardBtn", "CardDeck_2/Btn", "ui_popup_purchase/btn_yes", "CardDeck_2/Btn", "BgBtn", "TableItem_1/Btn", "ui_popup_okcancel/btn_ok", "TableItem_1/Btn" })
+                Host.Run("click " + tap);
             Assert.Equal(50, app.UserItem.star);
             Assert.Equal("[A0D468]2[-]/3", Host.Find("BackgroundShop/Count").GetComponent<UILabel>().text);
 
-            Shop.OnClickClose();
+            Host.Run("click ui_popup_shop/Bg/Close");
             Host.Seconds(2);
             Host.Run("click IngameUI/TouchToStart");
             Host.Seconds(5);
@@ -78,24 +72,14 @@ public class ShopTests
             AppManager app = ToLobby();
             app.SetStarAdd(star);
             Host.Run("click LobbyIcons/CardDeckShop");
-            if (target == "TableItem_1")
+            if (target != "TableItem_1") Host.Run("click CardBtn");
+            if (target.StartsWith("detail"))
             {
-                Host.Find(target).GetComponent<CTable>().OnClickBtn();
+                Host.Run("click CardDeck_" + (int.Parse(target.Substring(7)) - 1) + "/Card");
+                Host.Seconds(2);
+                Host.Run("click DetailBtnUiPanel/Btn");
             }
-            else
-            {
-                Shop.OnClickCardButton();
-                if (target.StartsWith("detail"))
-                {
-                    Shop.OnClickDetail(int.Parse(target.Substring(7)));
-                    Host.Seconds(2);
-                    Shop.OnClickDetailButton();
-                }
-                else
-                {
-                    Host.Find(target).GetComponent<CCardDeck>().OnClickBtn();
-                }
-            }
+            else Host.Run("click " + target + "/Btn");
             Host.Frames(1);
 
             if (message == null)
@@ -152,15 +136,15 @@ public class ShopTests
             {
                 case "HINT5":
                     Host.Run("click LobbyIcons/ItemShop");
-                    buy = () => Shop.OnClickHint5();
+                    buy = () => Host.Run("click Grid/Hint/Button1");
                     break;
                 case "STAR100":
                     Host.Run("click LobbyIcons/ItemShop");
-                    buy = () => Shop.OnClickStar100();
+                    buy = () => Host.Run("click Grid/Star/Button1");
                     break;
                 case "Limited01":
                     Host.Run("click LobbyIcons/ItemShop");
-                    Shop.OnClickLimitedPackage();
+                    Host.Run("click ShopLimited/Button1");
                     buy = () => Host.Run("click ui_popup_package/Bg/PackageDetail/DetailObj/Btn");
                     break;
                 case "CHRISTMAS_OZ":

@@ -96,7 +96,7 @@ public class ToolTests
             for (int n = 0; n < 3; n++)
             {
                 int hints = App.UserItem.hint;
-                Cards.ClickHint();
+                Host.Run("click BotUI/ItemIcons/Hint");
                 // the ghost card shows the hinted card
                 CHintCard ghost = Object.FindObjectsOfType<CHintCard>().Single(h => h.gameObject.activeInHierarchy);
                 string number = ghost.transform.Find("Number").GetComponent<UISprite>().spriteName;
