@@ -225,9 +225,9 @@ public class CCardDeck : MonoBehaviour
                         _btnSpr.spriteName = _btnSprNames[1];
                         _useLabel.color = _useLabelColor[1];
 
-                        // With a limit date the label is written by the countdown coroutine
+                        // While a countdown runs the label is written by the countdown coroutine
                         // instead, so it is left alone here.
-                        if (_limitedTick == 0L)
+                        if (_limitedTick == 0L || null == _limitedTimeCheck)
                         {
                             _useLabel.text = UnitySingleton<DataManager>.Instance.GetGameText("use");
                         }
