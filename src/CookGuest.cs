@@ -250,7 +250,14 @@ public class CookGuest : GuestBase
 		if (state != GuestState.None)
 		{
 			// 재 로그인 시의 문제 해결을 위해 OnEnable 마다 상태 재지정
-			SetGuestState(state);
+			GuestState current = state;
+			GuestState prev = prevState;
+			guestState = GuestState.None;
+			SetGuestState(current);
+			if (state == current)
+			{
+				prevState = prev;
+			}
 		}
 	}
 
