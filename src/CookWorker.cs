@@ -184,7 +184,7 @@ public class CookWorker : GuestBase
         if (state == WorkerState.Wait)
         {
             //랜덤 이동속도 부여
-            MoveSpeed = Random.Range(3, 10) * DefaultMoveSpeed;
+            MoveSpeed = Random.Range(3, 10);
 
             //이동
             SetState(WorkerState.Move);
@@ -209,7 +209,7 @@ public class CookWorker : GuestBase
         else if (state == WorkerState.Greeting)
         {
             //랜덤 이동속도 부여
-            MoveSpeed = Random.Range(3, 10) * DefaultMoveSpeed;
+            MoveSpeed = Random.Range(3, 10);
 
             //이동
             SetState(WorkerState.Move);
