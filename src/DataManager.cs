@@ -1117,6 +1117,7 @@ public class DataManager : UnitySingleton<DataManager>
         if (!string.IsNullOrEmpty(data_str))
         {
             var py_data = JsonHelper.DeserializeObject<List<ExportMainMission>>(data_str);
+            exportMainMission.Clear();
             // The counter starts at 0, so even an empty table leaves one entry, key 0 with an
             // empty list, after the final Add below.
             int categoryIndex = 0;
@@ -1573,6 +1574,7 @@ public class DataManager : UnitySingleton<DataManager>
         if (!string.IsNullOrEmpty(data_str))
         {
             var py_data = JsonHelper.DeserializeObject<List<ExportTutorial>>(data_str);
+            exportTutorialDic.Clear();
             int categoryIndex = 0;
             List<ExportTutorial> newList = new List<ExportTutorial>();
             for (int i = 0; i < py_data.Count; ++i)
@@ -1599,6 +1601,7 @@ public class DataManager : UnitySingleton<DataManager>
         if (!string.IsNullOrEmpty(data_str))
         {
             var py_data = JsonHelper.DeserializeObject<List<ExportTutorialText>>(data_str);
+            exportTutorialTextDic.Clear();
             int categoryIndex = 0;
             List<ExportTutorialText> newList = new List<ExportTutorialText>();
             for (int i = 0; i < py_data.Count; ++i)
@@ -1625,6 +1628,7 @@ public class DataManager : UnitySingleton<DataManager>
         if (!string.IsNullOrEmpty(data_str))
         {
             var py_data = JsonHelper.DeserializeObject<List<ExportHowto>>(data_str);
+            exportHowtoDic.Clear();
             int categoryIndex = 0;
             List<ExportHowto> newList = new List<ExportHowto>();
             for (int i = 0; i < py_data.Count; ++i)
@@ -1650,6 +1654,7 @@ public class DataManager : UnitySingleton<DataManager>
         if (!string.IsNullOrEmpty(data_str))
         {
             var py_data = JsonHelper.DeserializeObject<List<ExportHowtoText>>(data_str);
+            exportHowtoTextDic.Clear();
             int categoryIndex = 0;
             List<ExportHowtoText> newList = new List<ExportHowtoText>();
             for (int i = 0; i < py_data.Count; ++i)
