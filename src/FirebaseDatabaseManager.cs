@@ -302,7 +302,17 @@ public class FirebaseDatabaseManager : UnitySingleton<FirebaseDatabaseManager>
         _waitLimitTime = WaitLimitTimeProc();
         StartCoroutine(_waitLimitTime);
 
-        _reference.Child(_configData).GetValueAsync().ContinueWith(OnConfigData);
+        StartCoroutine(WaitConfigDataProc(_reference.Child(_configData).GetValueAsync()));
+    }
+
+    private IEnumerator WaitConfigDataProc(System.Threading.Tasks.Task<DataSnapshot> task)
+    {
+        while (!task.IsCompleted)
+        {
+            yield return null;
+        }
+
+        OnConfigData(task);
     }
 
     /// <summary>
