@@ -117,9 +117,9 @@ public class FirebaseMessageManager : UnitySingleton<FirebaseMessageManager>
 
                 switch (popupBase.popupParam.msg)
                 {
-                    // OK only closes the popup. Nothing is granted, _recieveItem keeps its items
-                    // and _isProcEnd stays true.
+                    // OK only closes the popup. Nothing is granted and _recieveItem keeps its items.
                     case UIPopupMsg.OK:
+                        _isProcEnd = false;
                         break;
                     case UIPopupMsg.Custom:
                         int param = popupBase.popupParam.param;
