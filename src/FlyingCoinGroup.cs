@@ -167,11 +167,13 @@ public class FlyingCoinGroup : CObject
 		}
 		_isMove = false;
 		
-		// _count is never reset here, so a reused pooled instance keeps its last count unless
+		// _count is cleared once granted, so a reused pooled instance grants nothing unless
 		// SetPositionWithCount is called again.
 		if (_count > 0)
 		{
-			AppManager.Instance.SetStarAdd(_count, true);
+			int count = _count;
+			_count = 0;
+			AppManager.Instance.SetStarAdd(count, true);
 			AppManager.Instance.UserInfoSave();
 		}
 		TopUI.Instance.PlayCoinAni(true);
