@@ -198,8 +198,8 @@ public class GameWin : UnitySingleton<GameWin>
     }
 
     /// <summary>
-    /// forced hides the roots at once and does not stop any coroutine, so characters can still be
-    /// running. A normal stop plays the out animation first and then hides the roots.
+    /// forced stops the character coroutines, hides the characters and hides the roots at once.
+    /// A normal stop plays the out animation first and then hides the roots.
     /// </summary>
     public void StopGameWin(bool forced = false)
     {
@@ -207,6 +207,8 @@ public class GameWin : UnitySingleton<GameWin>
 
         if (forced)
         {
+            StartCoroutine(GuestOffProc());
+
             if (_gameWinObj.activeSelf == true)
                 _gameWinObj.SetActive(false);
 
@@ -829,31 +831,35 @@ public class GameWin : UnitySingleton<GameWin>
     }
 
     /// <summary>
-    /// Reads the clip length right after setting the parameter, before the Animator has changed
-    /// state. The wait therefore uses the length of the state that was playing then, not the out
-    /// clip.
+    /// Reads the clip length one frame after setting the parameter, taking the state the Animator
+    /// is moving to when it is in a transition, so the wait follows the out clip.
     /// </summary>
     IEnumerator GameWinStopProc()
     {
         StartCoroutine(GuestOffProc());
 
         AnimatorStateInfo? info = null;
+        Animator anim = null;
 
         switch ((CARD_DECK_KIND)UnitySingleton<AppManager>.Instance.UserItem.currentCardDeck)
         {
             case CARD_DECK_KIND.ALICE:
                 _gameWin_AliceAnimator.SetInteger(_paramId, 2);
-                info = _gameWin_AliceAnimator.GetCurrentAnimatorStateInfo(0);
+                anim = _gameWin_AliceAnimator;
                 break;
             case CARD_DECK_KIND.OZ:
                 _gameWin_OzAnimator.SetInteger(_paramId, 2);
-                info = _gameWin_OzAnimator.GetCurrentAnimatorStateInfo(0);
+                anim = _gameWin_OzAnimator;
                 break;
             default:
                 _animator.SetInteger(_paramId, 2);
-                info = _animator.GetCurrentAnimatorStateInfo(0);
+                anim = _animator;
                 break;
         }
+
+        yield return null;
+
+        info = anim.IsInTransition(0) ? anim.GetNextAnimatorStateInfo(0) : anim.GetCurrentAnimatorStateInfo(0);
 
         float fs = 0f;
 

@@ -401,6 +401,9 @@ namespace UnityEngine
 			i.m_Hash = m_State; i.m_Length = 1f; i.m_Normalized = (float)((Time.s_Time - m_StateStart) * speed);
 			return i;
 		}
+		// The stand-in switches states at once, so it is never between two.
+		public bool IsInTransition(int layerIndex) { return false; }
+		public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(); }
 	}
 
 	// ---------------- audio ----------------
