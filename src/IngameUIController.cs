@@ -252,9 +252,8 @@ public class IngameUIController : MonoBehaviour
 				index++;
             
             _themeChristmasGauge.value = _gaugePercent[index];
-            // This loop walks only four of the five gift sprites collected in IngameUiInit, so the
-            // fifth Christmas box keeps whatever sprite it already has.
-            for (int i = 0; i < 4; i++)
+            // This loop walks all five gift sprites collected in IngameUiInit.
+            for (int i = 0; i < 5; i++)
             {
 
                 if (i < index)
@@ -1147,9 +1146,9 @@ public class IngameUIController : MonoBehaviour
             }
             
             popup.theme_id = cur_theme_id;
-            // recieveItem stays null when the cleared menu has no reward list. In that case the
-            // null goes to SetRewardItem, and it is also dereferenced in the callback below.
-            popup.SetRewardItem(recieveItem);
+            // recieveItem stays null when the cleared menu has no reward list. In that case an
+            // empty item goes to SetRewardItem, and the callback below checks for it.
+            popup.SetRewardItem(recieveItem ?? new CRecieveItem());
 
             popup.onPopupMessage = (popupBase) =>
             {
@@ -1158,7 +1157,7 @@ public class IngameUIController : MonoBehaviour
                 // _isPumpkinGraphProc is cleared only once the last popup in the chain closes,
                 // either the reward popup or the follow-up card popup. Until then, gauge refreshes
                 // that are not forced stay suppressed.
-                if (recieveItem._cardId > 0)
+                if (recieveItem != null && recieveItem._cardId > 0)
                 {
                     // 카드팩 있을 떼만 팝업
 

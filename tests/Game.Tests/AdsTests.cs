@@ -258,6 +258,8 @@ public class AdsTests
             Host.Run("click MenuPurchase/restaurant/BtnObj/Btn");
             Host.Seconds(10);
             UIPopupBase popup = UIPopupBase.GetPopupTagName("ui_popup_reward_christmas");
+            // The gauge opens the fifth box too.
+            Assert.Equal("h_gift_5_O", Host.Find("UI Root/IngameUI/ChristmasGuage/Container/Obj/Gauge2/4/Gift").GetComponent<UISprite>().spriteName);
             Assert.Equal("x10", popup.transform.Find("ui_item_grid/transStar/count").GetComponent<UILabel>().text);
             int star = app.UserItem.star;
             Host.Run("click ui_popup_reward_christmas/btn_reward");
