@@ -65,6 +65,10 @@ public class ParticleExtention : MonoBehaviour
         {
             _gameobject.SetActive(true);
         }
+        if (null != _playProc)
+        {
+            StopCoroutine(_playProc);
+        }
         _playProc = PlayParticle();
         StartCoroutine(_playProc);
     }
@@ -81,6 +85,10 @@ public class ParticleExtention : MonoBehaviour
             _gameobject.SetActive(true);
         }
         _withChildren = withChildren;
+        if (null != _playProc)
+        {
+            StopCoroutine(_playProc);
+        }
         _playProc = PlayParticle();
         StartCoroutine(_playProc);
     }
@@ -141,7 +149,7 @@ public class ParticleExtention : MonoBehaviour
         else
         {
             _particle.Play();
-            while (_particle.isPlaying)
+            while (_particle.isPlaying && _isPlaying)
             {
                 yield return null;
             }
