@@ -29,6 +29,7 @@ public class QuestItemCompare : IComparer<MainMissionData> {
         if (!a.isReward && !b.isReward) {
             // Between two non-reward entries, a completed entry always goes before an incomplete
             // one; with equal completion, the lower category goes first.
+            if (a.isComplete != b.isComplete) return a.isComplete ? -1 : 1;
             if (a.category > b.category) { // 퀘스트 a의 카테고리가 큼 
                 if (a.isComplete == false && b.isComplete == true) {
                     // 미션 b map/unit 업적  완료
@@ -52,7 +53,7 @@ public class QuestItemCompare : IComparer<MainMissionData> {
             }
         }
 
-        // Equal category, or two reward entries with equal category, compare as equal.
+        // Equal category with equal completion, or two reward entries with equal category, compare as equal.
         return 0;
     }
 }
