@@ -1852,7 +1852,7 @@ public class StageManager : StateMachineBase
 	/// </summary>
 	private IEnumerator CamShake(float time, float shakeAmount, float decreaseFactor)
     {
-		Transform camTr = null;
+		Transform camTr = Camera.main.transform;
 		while (time > 0)
 		{
 			camTr.localPosition = _originalMainCamPos + UnityEngine.Random.insideUnitSphere * shakeAmount;
