@@ -442,6 +442,8 @@ public class UICookStore : MonoBehaviour
         {
             guestList = dataManager.GetCookGuestThemeList(theme_id);
         }
+
+        bool isThemeList = guestList != null && guestList.Count > 0;
             
         if (guestList == null || guestList.Count == 0)
         {
@@ -470,9 +472,13 @@ public class UICookStore : MonoBehaviour
             // 입장 조건
             if (!storeGuestHelper.IsEnterStoreGuest(dataTemp, theme_id))
             {
-                // Each rejected pick recurses with no depth limit; if every candidate in the
-                // chosen list keeps failing the entry rules, this call keeps recursing on the same
-                // frame and can exhaust the stack.
+                // Each rejected pick recurses to pick again; a theme list in which no candidate
+                // can enter right now spawns nothing instead.
+                if (isThemeList && !guestList.Exists(a => storeGuestHelper.IsEnterStoreGuest(a, theme_id)))
+                {
+                    return;
+                }
+
                 LoadCookGuest(add_delay);
                 return;
             }
