@@ -1245,6 +1245,7 @@ public class UICookingTower : MonoBehaviour
 	}
 	private void OnPressCameraBox(bool is_press)
 	{
+		is_multi_touch = false;
 		if (IsForceMenuBuyFlow)
 		{
 			return;
@@ -1278,10 +1279,21 @@ public class UICookingTower : MonoBehaviour
 			}
 			if (pos == 2)
 			{
+				if (is_multi_touch == false)
+				{
+					multi_start_pos[0] = multi_pos[0];
+					multi_start_pos[1] = multi_pos[1];
+					multi_start_zoom = ZoomScale;
+					is_multi_touch = true;
+				}
 				float start_pos = Vector2.Distance(multi_start_pos[0], multi_start_pos[1]);
 				float end_pos = Vector2.Distance(multi_pos[0], multi_pos[1]);
 				float delta_pos = (start_pos - end_pos) * 0.005f;
 				ZoomScale = multi_start_zoom + delta_pos;
+			}
+			else
+			{
+				is_multi_touch = false;
 			}
 		}
 	}
