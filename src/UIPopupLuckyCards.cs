@@ -263,7 +263,7 @@ public class UIPopupLuckyCards : UIPopupBase
   {
     if (appManager.UserLuckyCard.IsLuckySpinFree())
     {
-      _closeObj.SetActive(true);
+      _closeObj.SetActive(appManager.UserLuckyCard.IsLuckyCardApplying());
       btn_ok.gameObject.SetActive(false);
       btn_spin.gameObject.SetActive(true);
       btn_retry.gameObject.SetActive(false);

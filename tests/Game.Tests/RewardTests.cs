@@ -261,6 +261,8 @@ public class RewardTests
             ingame.OnClickLuckSpin();
             Host.Seconds(1);
             Assert.True(Host.Find("ui_popup_luckycards/btn_group/btn_spin").activeSelf);
+            // The free spin is taken before the popup can be closed.
+            Assert.False(Host.Find("ui_popup_luckycards/btn_close").activeSelf);
             Run("click ui_popup_luckycards/btn_group/btn_spin", "wait 15");
 
             var card = (UILuckyCardSpin.UILuckyCardItem)Host.Find("ui_popup_luckycards/ui_spin_card").GetComponent<UILuckyCardSpin>().SelectItem;
