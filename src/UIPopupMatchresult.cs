@@ -330,9 +330,10 @@ public class UIPopupMatchresult : UIPopupBase
                 // For FAIL the popup stays hidden while the background fades in over 1s, then it
                 // appears and scales up from 0.9.
                 gameObject.SetActive(false);
-                // With NoTween the object is left inactive after onFinish.
+                // With NoTween the object is shown again at once, before onFinish.
                 if (popupTween == UIPopupTween.NoTween)
                 {
+                    gameObject.SetActive(true);
                     if (onFinish != null)
                     {
                         onFinish();
