@@ -32,6 +32,7 @@ public class UIPopupRewardItem : UIPopupBase {
     private int count_shuffle;
     private int count_hint;
     private int count_undo;
+    private bool is_rewarded;
 
     private List<CookGuest> guestList = new List<CookGuest>();
     #endregion
@@ -91,6 +92,7 @@ public class UIPopupRewardItem : UIPopupBase {
         count_shuffle = _shuffle;
         count_hint = _hint;
         count_undo = _undo;
+        is_rewarded = false;
 
         int count = 0;
         if (SetItemCount(transStar, count_star)) {
@@ -227,6 +229,10 @@ public class UIPopupRewardItem : UIPopupBase {
 
     // 버튼 콜백
     public void OnClickReward() {
+        if (is_rewarded) {
+            return;
+        }
+        is_rewarded = true;
         PlaySoundBtnClick();
 
         RewardProc();
