@@ -71,7 +71,7 @@ public class UriParam : System.Uri
 					if (equalbars.Length == 2)
 					{
 						// = 로 구분해 딕셔너리 추가
-						dic_params.Add(equalbars[0], equalbars[1]);
+						dic_params[equalbars[0]] = equalbars[1];
 					}
 				}
 			}
