@@ -24,7 +24,7 @@ public class AdsManager : UnitySingleton<AdsManager>
     bool _callPosManager = false; //배너 사이즈 조회 함수가 호출됐는지 여부
     bool _isBannerShowingNow = false; //배너 광고가 현재 화면에 켜져있는지 여부
     IEnumerator _delayLoadBanner = null;    //광고 로딩을 무한히 기다리지 않기 위해서 일정 시간 지나면 건너 뛸 수 있도록 설정
-    float _fullBannerDelay;
+    float _lastFullBannerTime;
     public bool _isAdShow { get; set; } //광고가 켜져 있는 상황을 대비
     public bool _isBannerOn { get; private set; }
 
@@ -94,7 +94,7 @@ public class AdsManager : UnitySingleton<AdsManager>
         });
         // Marks the start of the interstitial cooldown, so the first interstitial also waits the
         // remote delay.
-        _fullBannerDelay = Time.time;
+        _lastFullBannerTime = Time.time;
 
         _appId = "YOUR_ADMOB_APP_ID";
 
@@ -463,7 +463,7 @@ public class AdsManager : UnitySingleton<AdsManager>
         // The local field holds the last show time, and the remote value is the minimum gap in
         // seconds. Example: with a gap of 60 and the last show at 100, calls before 160 are
         // refused.
-        if (!isForced && Time.time - _fullBannerDelay < UnitySingleton<FirebaseDatabaseManager>.Instance._fullBannerDelay)
+        if (!isForced && Time.time - _lastFullBannerTime < UnitySingleton<FirebaseDatabaseManager>.Instance._fullBannerDelay)
         {
             return false;
         }
@@ -472,7 +472,7 @@ public class AdsManager : UnitySingleton<AdsManager>
         {
             _isFullBannerShow = true;
             _isAdShow = true;
-            _fullBannerDelay = Time.time;
+            _lastFullBannerTime = Time.time;
             _interstitial.Show();
             return true;
         }
