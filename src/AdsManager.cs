@@ -341,8 +341,7 @@ public class AdsManager : UnitySingleton<AdsManager>
         _action = action;
         // Reset so a reward from an earlier video does not carry over.
         _isRewarded = false;
-        NetworkReachability retworkStatus = Application.internetReachability;
-        switch (retworkStatus)
+        switch (Application.internetReachability)
         {
             case NetworkReachability.ReachableViaLocalAreaNetwork:
             case NetworkReachability.ReachableViaCarrierDataNetwork:
