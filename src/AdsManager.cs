@@ -185,8 +185,8 @@ public class AdsManager : UnitySingleton<AdsManager>
         if (!UnitySingleton<AppManager>.Instance.UserOption.hasNoAdsItem)
         {
             _isBannerLoaded = false;
-            int width = (int)(Screen.width / 2);
-            int height = (int)(Screen.height / 2);
+            int width = Screen.width / 2;
+            int height = Screen.height / 2;
             _bannerView = new BannerView(_bannerId, AdSize.MediumRectangle, 10, 10);
 
             _bannerView.OnAdLoaded += HandleOnBannerAdLoaded;
