@@ -532,8 +532,7 @@ public class AdsManager : UnitySingleton<AdsManager>
         // Called when the ad click triggered an exit from the app.
         _interstitial.OnAdLeavingApplication += HandleOnAdLeavingApplication;
 
-        AdRequest.Builder builder = new AdRequest.Builder();
-        AdRequest request = builder.Build();
+        AdRequest request = new AdRequest.Builder().Build();
         _interstitial.LoadAd(request);
     }
     #endregion
