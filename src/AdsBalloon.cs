@@ -53,8 +53,7 @@ public class AdsBalloon : MonoBehaviour
         get { return _depth; }
         set
         {
-            int befor = _depth;
-            int depth = value - befor;
+            int depth = value - _depth;
             _depth = value;
             for (int i = 0; i < _sprites.Length; ++i)
             {
