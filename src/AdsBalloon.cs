@@ -53,11 +53,11 @@ public class AdsBalloon : MonoBehaviour
         get { return _depth; }
         set
         {
-            int depth = value - _depth;
+            int delta = value - _depth;
             _depth = value;
             for (int i = 0; i < _sprites.Length; ++i)
             {
-                _sprites[i].depth += depth;
+                _sprites[i].depth += delta;
             }
         }
     }
