@@ -39,7 +39,7 @@ public class Big_CardDirEff_B : CObject
 		// Random.Range(int, int) excludes the max, so one of six clips from Card_Select_0 to
 		// Card_Select_0 + 5 plays.
 		_particle.Play ();
-		UnitySingleton<SoundManager>.Instance.PlayEFT ((SoundClip)(SoundClip.Card_Select_0 + Random.Range (0, 6)), 1f);
+		UnitySingleton<SoundManager>.Instance.PlayEFT (SoundClip.Card_Select_0 + Random.Range (0, 6), 1f);
 		// Polls once per frame until the particle finishes, then goes back to the pool.
 		while (_particle.isPlaying) {
 			yield return null;
