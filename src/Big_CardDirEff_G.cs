@@ -37,7 +37,7 @@ public class Big_CardDirEff_G : CObject
 	IEnumerator Wait()
 	{
 		// Integer range 0 to 5 picks one of six consecutive clips starting at Card_Select_0.
-		UnitySingleton<SoundManager>.Instance.PlayEFT ((SoundClip)(SoundClip.Card_Select_0 + Random.Range (0, 6)), 1f);
+		UnitySingleton<SoundManager>.Instance.PlayEFT (SoundClip.Card_Select_0 + Random.Range (0, 6), 1f);
 		_particle.Play ();
 
 		// Waits frame by frame until the particle stops, then returns this object to the pool.
