@@ -33,7 +33,7 @@ public class Big_CardDirEff_R : CObject
 	public override void ObjectOn ()
 	{
 		// Random.Range(0, 6) gives 0 to 5, so one of six clips from Card_Select_0 plays.
-		UnitySingleton<SoundManager>.Instance.PlayEFT ((SoundClip)(SoundClip.Card_Select_0 + Random.Range (0, 6)), 1f);
+		UnitySingleton<SoundManager>.Instance.PlayEFT (SoundClip.Card_Select_0 + Random.Range (0, 6), 1f);
 		_gameobject.SetActive (true);
 		StartCoroutine (Wait ());
 	}
