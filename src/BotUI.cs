@@ -420,14 +420,14 @@ public class BotUI : UnitySingleton<BotUI>
         var noti = false;
         var shortTargetSid = -1;
         var shortTargetCost = 0;
-        var sids = DataManager.Instance.GetAllCardDeckDataToList();
-        for (var i = 0; i < sids.Count; i++)
+        var decks = DataManager.Instance.GetAllCardDeckDataToList();
+        for (var i = 0; i < decks.Count; i++)
         {
-            if (UnitySingleton<AppManager>.Instance.UserItem.cardOwnDeck.Contains(sids[i].sid))
+            if (UnitySingleton<AppManager>.Instance.UserItem.cardOwnDeck.Contains(decks[i].sid))
                 continue;
 
             var isNoti = false;
-            switch (sids[i].costkind)
+            switch (decks[i].costkind)
             {
                 case CARD_COST_KIND.STAR:
                 case CARD_COST_KIND.FREE:
@@ -438,13 +438,13 @@ public class BotUI : UnitySingleton<BotUI>
                 case CARD_COST_KIND.STAR_RIBBON_1LV_COUNT:
                 case CARD_COST_KIND.STAR_RIBBON_2LV_COUNT:
                 case CARD_COST_KIND.STAR_RIBBON_3LV_COUNT:
-                    if (!string.IsNullOrEmpty(sids[i].limitdate))
+                    if (!string.IsNullOrEmpty(decks[i].limitdate))
                         continue;
-                    if (!sids[i].IsUnLock())
+                    if (!decks[i].IsUnLock())
                         continue;
                     // Affordable means the user's star count is at least the cost. Equal counts,
                     // for example 50 stars for a 50-star deck, qualify.
-                    if (UnitySingleton<AppManager>.Instance.UserItem.star >= sids[i].cost)
+                    if (UnitySingleton<AppManager>.Instance.UserItem.star >= decks[i].cost)
                     {
                         isNoti = true;
                     }
@@ -456,13 +456,13 @@ public class BotUI : UnitySingleton<BotUI>
                 noti = true;
                 if(shortTargetSid == -1)
                 {
-                    shortTargetSid = sids[i].sid;
-                    shortTargetCost = sids[i].cost;
+                    shortTargetSid = decks[i].sid;
+                    shortTargetCost = decks[i].cost;
                 } else
                 {
-                    if(sids[i].cost > shortTargetCost)
+                    if(decks[i].cost > shortTargetCost)
                     {
-                        shortTargetSid = sids[i].sid;
+                        shortTargetSid = decks[i].sid;
                     }
                 }
             }
