@@ -843,7 +843,7 @@ public class BotUI : UnitySingleton<BotUI>
         {
             // A message value of 0 means OK. The mode is flipped and saved, then the game
             // restarts, so the new mode takes effect on a fresh deal.
-            if ((int) popupBase.popupParam.msg == 0)
+            if (popupBase.popupParam.msg == UIPopupMsg.Ok)
             {
                 switch (UnitySingleton<AppManager>.Instance.UserOption.game_mode)
                 {
@@ -1244,7 +1244,7 @@ public class BotUI : UnitySingleton<BotUI>
             {
                 UIPopupBase.Pop(popupBase);
 
-                if ((int) popupBase.popupParam.msg == 0)
+                if (popupBase.popupParam.msg == UIPopupMsg.Ok)
                 {
                     _stageManager._adsBalloon.Stop();
                     _cardManager.SwitchKSpr(false, true);
@@ -1339,7 +1339,7 @@ public class BotUI : UnitySingleton<BotUI>
             popup.onPopupMessage = delegate (UIPopupBase popupBase) {
                 UIPopupBase.Pop(popupBase);
 
-                if ((int) popupBase.popupParam.msg == 0)
+                if (popupBase.popupParam.msg == UIPopupMsg.Ok)
                 {
                     if (_stageManager._coin > 0 && UICookingTower.Instance.IsExistNextRestaurant)
                     {
@@ -1409,7 +1409,7 @@ public class BotUI : UnitySingleton<BotUI>
         var popup = UIPopupBase.Push("ui_popup_record", true);
         popup.onPopupMessage = delegate (UIPopupBase popupBase)
         {
-            if ((int)popupBase.popupParam.msg == 0)
+            if (popupBase.popupParam.msg == UIPopupMsg.Ok)
             {
 
             }
@@ -1470,7 +1470,7 @@ public class BotUI : UnitySingleton<BotUI>
         popup.onPopupMessage = delegate (UIPopupBase popupBase)
         {
             UIPopupBase.Pop(popupBase);
-            if ((int)popupBase.popupParam.msg == 0)
+            if (popupBase.popupParam.msg == UIPopupMsg.Ok)
             {
 
             }
@@ -1512,7 +1512,7 @@ public class BotUI : UnitySingleton<BotUI>
         popup.onPopupMessage = delegate (UIPopupBase popupBase)
         {
             UIPopupBase.Pop(popupBase);
-            if ((int)popupBase.popupParam.msg == 0)
+            if (popupBase.popupParam.msg == UIPopupMsg.Ok)
             {
 
             }
@@ -1547,7 +1547,7 @@ public class BotUI : UnitySingleton<BotUI>
         popup.onPopupMessage = delegate (UIPopupBase popupBase)
         {
             UIPopupBase.Pop(popupBase);
-            if ((int)popupBase.popupParam.msg == 0) 
+            if (popupBase.popupParam.msg == UIPopupMsg.Ok) 
             {
 
             }
