@@ -555,8 +555,7 @@ public class CCard : CObject {
     /// </summary>
     /// <returns> true or false </returns>
     private bool isDoubleFront() {
-        bool dFront = _dataManager.IsDoubleFront(_currentCardId);
-        return dFront;
+        return _dataManager.IsDoubleFront(_currentCardId);
     }
 
     /// <summary>
@@ -564,8 +563,7 @@ public class CCard : CObject {
     /// </summary>
     /// <returns> true or false </returns>
     private bool isAcard() {
-        bool jqK = _dataManager.IsAcard(_currentCardId);
-        return jqK;
+        return _dataManager.IsAcard(_currentCardId);
     }
 
     /// <summary>
@@ -573,8 +571,7 @@ public class CCard : CObject {
     /// </summary>
     /// <returns> true or false</returns>
     private bool isNoJQK() {
-        bool isNoJQK = _dataManager.IsNoJQK(_currentCardId);
-        return isNoJQK;
+        return _dataManager.IsNoJQK(_currentCardId);
     }
 
     /// <summary>
