@@ -478,11 +478,11 @@ public class CCard : CObject {
 
     private bool _isMoveResultCheck;
 
-    private Transform isMoveResultTransform;
+    private Transform _moveResultTransform;
 
     private bool _isUptoAnotherCardCheck;
 
-    private Transform isUptoAnotherCardTransform;
+    private Transform _uptoAnotherCardTransform;
 
     private CComboCard _comboCard;
 
@@ -1590,15 +1590,15 @@ public class CCard : CObject {
             _rotBack2FrontCheck = false;
             _isUptoAnotherCardCheck = false;
             _rotBack2FrontTransform = null;
-            isMoveResultTransform = null;
-            isUptoAnotherCardTransform = null;
+            _moveResultTransform = null;
+            _uptoAnotherCardTransform = null;
             return;
         }
         if(_isMoveResultCheck) {
             _stageManager.SetAddCombo();
             // Combo counters still add up after the game is cleared, but no popups are shown then.
             if(_cardManager._gameClear == false) {
-                (_objectPool.GetObject(POOL_NAME.COMBOCOUNT) as ComboCount).SetComboCount(isMoveResultTransform, _stageManager._combo);
+                (_objectPool.GetObject(POOL_NAME.COMBOCOUNT) as ComboCount).SetComboCount(_moveResultTransform, _stageManager._combo);
             }
         }
 
@@ -1612,7 +1612,7 @@ public class CCard : CObject {
         if(_isUptoAnotherCardCheck) {
             _stageManager.SetAddCombo();
             if(_cardManager._gameClear == false) {
-                (_objectPool.GetObject(POOL_NAME.COMBOCOUNT) as ComboCount).SetComboCount(isUptoAnotherCardTransform, _stageManager._combo);
+                (_objectPool.GetObject(POOL_NAME.COMBOCOUNT) as ComboCount).SetComboCount(_uptoAnotherCardTransform, _stageManager._combo);
             }
         }
         // These flags are cleared after every check, so each move is judged on its own.
@@ -1621,8 +1621,8 @@ public class CCard : CObject {
         _isUptoAnotherCardCheck = false;
 
         _rotBack2FrontTransform = null;
-        isMoveResultTransform = null;
-        isUptoAnotherCardTransform = null;
+        _moveResultTransform = null;
+        _uptoAnotherCardTransform = null;
     }
 
     /// <summary>
@@ -1850,7 +1850,7 @@ public class CCard : CObject {
                             _cardManager.PullAppearCard();
                             if(_currentParentCard._position == CARD_POSITION.BOTTOM) {
                                 _isUptoAnotherCardCheck = true;
-                                isUptoAnotherCardTransform = _currentParentCard._transform;
+                                _uptoAnotherCardTransform = _currentParentCard._transform;
                             }
                             break;
                         case CARD_POSITION.BOTTOM:
@@ -1860,7 +1860,7 @@ public class CCard : CObject {
                                 _stageManager.SetAddGameCoin(CardManager._ROTATEOREMPTY, false);
                                 if(_currentParentCard._position == CARD_POSITION.BOTTOM) {
                                     _isUptoAnotherCardCheck = true;
-                                    isUptoAnotherCardTransform = _currentParentCard._transform;
+                                    _uptoAnotherCardTransform = _currentParentCard._transform;
                                 }
                             }
                             break;
@@ -1925,7 +1925,7 @@ public class CCard : CObject {
                                 _isComboComplete = true;
                             }
                             _isMoveResultCheck = true;
-                            isMoveResultTransform = _currentParentCard.transform;
+                            _moveResultTransform = _currentParentCard.transform;
 
                             (_objectPool.GetObject(POOL_NAME.CARDEFFECT) as CCardEffect).SetPosition(_transform);
                             break;
@@ -1951,7 +1951,7 @@ public class CCard : CObject {
                         case CARD_POSITION.TOP:
                             _cardManager.PullAppearCard();
                             _isUptoAnotherCardCheck = true;
-                            isUptoAnotherCardTransform = _checkBasePos._transform;
+                            _uptoAnotherCardTransform = _checkBasePos._transform;
                             break;
                         case CARD_POSITION.BOTTOM:
                             // A 13 moved from one empty column base to another earns no coin and
@@ -1959,7 +1959,7 @@ public class CCard : CObject {
                             if(null == _parentCard && _cardNum < 13) {
                                 _stageManager.SetAddGameCoin(CardManager._ROTATEOREMPTY, false);
                                 _isUptoAnotherCardCheck = true;
-                                isUptoAnotherCardTransform = _cardManager._cardBasePoses[FastEnumConvert.ToInt32<CARD_LINE>(_cardLine)];
+                                _uptoAnotherCardTransform = _cardManager._cardBasePoses[FastEnumConvert.ToInt32<CARD_LINE>(_cardLine)];
                             }
                             break;
                     }
@@ -2027,7 +2027,7 @@ public class CCard : CObject {
                             if(null == _parentCard) {
                                 _stageManager.SetAddGameCoin(CardManager._ROTATEOREMPTY, false);
                                 _isUptoAnotherCardCheck = true;
-                                isUptoAnotherCardTransform = _cardManager._cardBasePoses[FastEnumConvert.ToInt32<CARD_LINE>(_cardLine)];
+                                _uptoAnotherCardTransform = _cardManager._cardBasePoses[FastEnumConvert.ToInt32<CARD_LINE>(_cardLine)];
                             }
                             break;
                     }
@@ -2078,7 +2078,7 @@ public class CCard : CObject {
                     // This overload is called with checkCard true, so the child chain is re-sorted
                     // in the manager's check lists before the line changes.
                     SetStatus(CARD_STATUS.FRONT, CARD_POSITION.RESULT, true, true, _checkResultBasePos._cardLine);
-                    isMoveResultTransform = _checkResultBasePos._transform;
+                    _moveResultTransform = _checkResultBasePos._transform;
 
                     (_objectPool.GetObject(POOL_NAME.CARDEFFECT) as CCardEffect).SetPosition(_transform);
 
@@ -2216,7 +2216,7 @@ public class CCard : CObject {
                     _stageManager.SetAddGameCoin(CardManager._ROTATEOREMPTY, false);
 
                     _isUptoAnotherCardCheck = true;
-                    isUptoAnotherCardTransform = _cardManager._cardBasePoses[FastEnumConvert.ToInt32<CARD_LINE>(_cardLine)];
+                    _uptoAnotherCardTransform = _cardManager._cardBasePoses[FastEnumConvert.ToInt32<CARD_LINE>(_cardLine)];
                 }
                 break;
         }
@@ -2256,7 +2256,7 @@ public class CCard : CObject {
         // place.
         SetParent(_checkResultBasePos, CARD_POSITION.RESULT, false);
         moveInfo._resultIndex = _cardResultPos._index;
-        isMoveResultTransform = _checkResultBasePos.transform;
+        _moveResultTransform = _checkResultBasePos.transform;
 
         if(_position.Equals(CARD_POSITION.BOTTOM)) {
             // The count is taken off the old column before SetStatus changes _cardLine at the end
@@ -2367,7 +2367,7 @@ public class CCard : CObject {
                 }
                 if(_currentParentCard._position.Equals(CARD_POSITION.BOTTOM)) {
                     _isUptoAnotherCardCheck = true;
-                    isUptoAnotherCardTransform = _currentParentCard._transform;
+                    _uptoAnotherCardTransform = _currentParentCard._transform;
                 }
                 break;
             case CARD_POSITION.BOTTOM:
@@ -2375,7 +2375,7 @@ public class CCard : CObject {
                     _stageManager.SetAddGameCoin(CardManager._ROTATEOREMPTY, false);
                     if(_currentParentCard._position.Equals(CARD_POSITION.BOTTOM)) {
                         _isUptoAnotherCardCheck = true;
-                        isUptoAnotherCardTransform = _cardManager._cardBasePoses[FastEnumConvert.ToInt32<CARD_LINE>(_cardLine)];
+                        _uptoAnotherCardTransform = _cardManager._cardBasePoses[FastEnumConvert.ToInt32<CARD_LINE>(_cardLine)];
                     }
                 }
                 break;
@@ -2447,7 +2447,7 @@ public class CCard : CObject {
             case CARD_POSITION.RESULT:
                 _soundManager.PlayEFT(_soundManager.GetNoteClip(), 0.7f);
                 _isMoveResultCheck = true;
-                isMoveResultTransform = _currentParentCard.transform;
+                _moveResultTransform = _currentParentCard.transform;
                 if(_isComboCard) {
                     _isComboComplete = true;
                 }
@@ -2527,7 +2527,7 @@ public class CCard : CObject {
             case CARD_POSITION.TOP:
                 _cardManager.PullAppearCard();
                 _isUptoAnotherCardCheck = true;
-                isUptoAnotherCardTransform = basePos._transform;
+                _uptoAnotherCardTransform = basePos._transform;
                 break;
             case CARD_POSITION.BOTTOM:
                 // Same rule as the drag path: only an empty-column move of a card below 13 earns
@@ -2536,7 +2536,7 @@ public class CCard : CObject {
                     _stageManager.SetAddGameCoin(CardManager._ROTATEOREMPTY, false);
 
                     _isUptoAnotherCardCheck = true;
-                    isUptoAnotherCardTransform = _cardManager._cardBasePoses[FastEnumConvert.ToInt32<CARD_LINE>(_cardLine)];
+                    _uptoAnotherCardTransform = _cardManager._cardBasePoses[FastEnumConvert.ToInt32<CARD_LINE>(_cardLine)];
                 }
                 break;
         }
@@ -3623,9 +3623,9 @@ public class CCard : CObject {
             _isMoveResultCheck = false;
             _rotBack2FrontCheck = false;
             _isUptoAnotherCardCheck = false;
-            isMoveResultTransform = null;
+            _moveResultTransform = null;
             _rotBack2FrontTransform = null;
-            isUptoAnotherCardTransform = null;
+            _uptoAnotherCardTransform = null;
         }
         if(null != _getComboProc) {
             StopCoroutine(_getComboProc);
