@@ -426,7 +426,7 @@ public class CCard : CObject {
     #endregion
 
     #region Coroutine Private
-    private IEnumerator _movdBackProc;
+    private IEnumerator _moveBackProc;
 
     private Transform _pressTr;
 
@@ -2140,9 +2140,9 @@ public class CCard : CObject {
                     }
                     // MoveBackProc releases the shadow and the press itself once it lands.
                     // shadowCheck is cleared so NullTempCard does not release them early.
-                    if(null == _movdBackProc) {
-                        _movdBackProc = MoveBackProc();
-                        StartCoroutine(_movdBackProc);
+                    if(null == _moveBackProc) {
+                        _moveBackProc = MoveBackProc();
+                        StartCoroutine(_moveBackProc);
                         shadowCheck = false;
                     }
                     break;
@@ -2688,7 +2688,7 @@ public class CCard : CObject {
         Release(isDrag);
         //돌려놓는 곳에서 다시 원위치
         SetDepth(_preDepth);
-        _movdBackProc = null;
+        _moveBackProc = null;
         // This is the end of a failed move. The manager accepts input again.
         _cardManager.SetCardProcessing(false);
     }
@@ -3745,9 +3745,9 @@ public class CCard : CObject {
         }
         _currentParentCard = null;
 
-        if(null != _movdBackProc) {
-            StopCoroutine(_movdBackProc);
-            _movdBackProc = null;
+        if(null != _moveBackProc) {
+            StopCoroutine(_moveBackProc);
+            _moveBackProc = null;
         }
         if(null != _direct) {
             _direct.Stop();
