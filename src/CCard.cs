@@ -815,7 +815,7 @@ public class CCard : CObject {
 
         // A new card starts at depth 1 with _preDepth 1. The earlier SetDepth(_DEFAULTDEPTH) call
         // uses the status the card had before it went back to the pool.
-        _preDepth = _depth = 1;
+        _preDepth = _depth = _DEFAULTDEPTH;
         SetDepth(_depth);
         ObjectOn();
 
@@ -3760,8 +3760,8 @@ public class CCard : CObject {
         _isActiveCard = false;
         _isOnDrag = false;
         _isOnPress = false;
-        _depth = 1;
-        _preDepth = 1;
+        _depth = _DEFAULTDEPTH;
+        _preDepth = _DEFAULTDEPTH;
 
         _isComboCard = false;
         _collider.isTrigger = false;
