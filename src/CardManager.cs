@@ -4428,7 +4428,7 @@ public class CardManager : UnitySingleton<CardManager> {
 
                 // A king already on the base has nowhere better to go, so only a king resting on
                 // another card is hinted to an empty column.
-                if (_tempHintBase._cardNum == 13) {
+                if (_tempHintBase._cardNum == _oneKindCardCount) {
                     if (null == _tempHintBase._parentCard)
                         continue;
 
