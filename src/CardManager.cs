@@ -2378,8 +2378,7 @@ public class CardManager : UnitySingleton<CardManager> {
             if (info._parent >= 0) {
                 for (int j = 0; j < _cardBaseList.Count; j++) {
                     if (info._parent == _cardBaseList[j]._index) {
-                        CCard tempCard = _cardBaseList[j];
-                        retryCard.SetStartGameParent(tempCard);
+                        retryCard.SetStartGameParent(_cardBaseList[j]);
                         break;
                     }
                 }
@@ -3545,9 +3544,7 @@ public class CardManager : UnitySingleton<CardManager> {
                 float range2 = 0f;
                 float randomStart = 0f;
 
-                CardPos cp = _appManager.UserOption.card_pos;
-
-                switch (cp) {
+                switch (_appManager.UserOption.card_pos) {
                     case CardPos.Left:
                         isDirKind = true;
                         for (int i = _resultCardList.Length - 1; i >= 0; i--) {
@@ -3971,8 +3968,7 @@ public class CardManager : UnitySingleton<CardManager> {
         }
 
         for (int i = 0; i < _lineCardList.Length; i++) {
-            int lineCount = _lineCardList[i].Count;
-            if (lineCount.Equals(0)) {
+            if (_lineCardList[i].Count.Equals(0)) {
                 continue;
             }
 
@@ -3991,9 +3987,7 @@ public class CardManager : UnitySingleton<CardManager> {
         if (appearCardCount > 1) {
             for (int i = 0; i < _lineCardList.Length; i++) {
 
-                int lineCount = _lineCardList[i].Count;
-
-                if (lineCount.Equals(0)) {
+                if (_lineCardList[i].Count.Equals(0)) {
                     continue;
                 }
 
@@ -5582,8 +5576,7 @@ public class CardManager : UnitySingleton<CardManager> {
         }
 
         if (kind == MATCH_POPUP_KIND.CLEAR) {
-            SoundClip clip = SoundClip.NEW_RESTAURANT;
-            _soundManager.PlayETCBgmFadeSwitch(_soundManager.GetSoundData(clip.ToString()).clip, true, 1f);
+            _soundManager.PlayETCBgmFadeSwitch(_soundManager.GetSoundData(SoundClip.NEW_RESTAURANT.ToString()).clip, true, 1f);
             fs = 0f;
 
             for (int i = 0; i < _clearMatchCardList.Count; i++) {
