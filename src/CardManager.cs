@@ -3348,7 +3348,7 @@ public class CardManager : UnitySingleton<CardManager> {
     private IEnumerator CardDirectProc(CARD_DIRECT direct) {
         UnitySingleton<GameWin>.Instance.StartGameWin();
         float fs = 0f;
-        float _fs = 0f;
+        float interval = 0f;
 
         while (fs < 0.3f) {
             fs += Time.deltaTime;
@@ -3376,13 +3376,13 @@ public class CardManager : UnitySingleton<CardManager> {
                     CardDirect._depth_2[j] = 400 + j * 200;
                 }
 
-                _fs = 0.037f;
+                interval = 0.037f;
                 for (int i = 12; i >= 0; i--) {
                     for (int j = _resultCardList.Length - 1; j >= 0; j--) {
                         _resultCardList[j][i].PlayDirection(direct);
                         fs = 0f;
                         yield return null;
-                        while (fs < _fs) {
+                        while (fs < interval) {
                             fs += Time.deltaTime;
                             yield return null;
                         }
@@ -3468,8 +3468,8 @@ public class CardManager : UnitySingleton<CardManager> {
                     }
 
                     fs = 0f;
-                    _fs = 0.03f;
-                    while (fs < _fs) {
+                    interval = 0.03f;
+                    while (fs < interval) {
                         fs += Time.deltaTime;
                         yield return null;
                     }
@@ -3491,7 +3491,7 @@ public class CardManager : UnitySingleton<CardManager> {
 
                     yield return null;
                     fs = 0f;
-                    _fs = 0.05f;
+                    interval = 0.05f;
                 }
 
                 break;
@@ -3500,13 +3500,13 @@ public class CardManager : UnitySingleton<CardManager> {
                 // toward completion.
                 _directWholeCompleteIndex = _wholeCardList.Count / 2;
 
-                _fs = 0.2f;
+                interval = 0.2f;
                 for (int i = 12; i >= 0; i--) {
                     _resultCardList[0][i].PlayDirection(direct, _resultCardList[0][i]._cardSprObject.transform, _resultCardList[2][i]._cardSprObject.transform);
                     _resultCardList[1][i].PlayDirection(direct, _resultCardList[1][i]._cardSprObject.transform, _resultCardList[3][i]._cardSprObject.transform);
                     fs = 0f;
 
-                    while (fs < _fs) {
+                    while (fs < interval) {
                         fs += Time.deltaTime;
                         yield return null;
                     }
@@ -3516,7 +3516,7 @@ public class CardManager : UnitySingleton<CardManager> {
                 _ingameUiController.CheckCornerPos();
                 _directWholeCompleteIndex = _wholeCardList.Count;
 
-                _fs = 1f;
+                interval = 1f;
                 Vector3 pos = Vector3.zero;
                 float range = 0f;
                 bool isRight = true;
@@ -3539,7 +3539,7 @@ public class CardManager : UnitySingleton<CardManager> {
                 _ingameUiController.CheckCornerPos();
                 _directWholeCompleteIndex = _wholeCardList.Count;
 
-                _fs = 0.1f;
+                interval = 0.1f;
                 Vector3 dirPos = Vector3.zero;
                 float range2 = 0f;
                 float randomStart = 0f;
@@ -3551,9 +3551,9 @@ public class CardManager : UnitySingleton<CardManager> {
                             dirPos = IngameUIController._cardPanelCenter;
                             range2 = 600f;
                             maxScale = 1.2f;
-                            randomStart = _fs * 11f;
+                            randomStart = interval * 11f;
                             for (int j = 12; j >= 0; j--) {
-                                _resultCardList[i][j].PlayDirection(direct, dirPos, range2, isDirKind, maxScale, _resultCardList.Length - 1 - i, randomStart, _fs, 12 - j);
+                                _resultCardList[i][j].PlayDirection(direct, dirPos, range2, isDirKind, maxScale, _resultCardList.Length - 1 - i, randomStart, interval, 12 - j);
                             }
                         }
                         break;
@@ -3564,9 +3564,9 @@ public class CardManager : UnitySingleton<CardManager> {
                             dirPos = IngameUIController._cardPanelCenter;
                             range2 = 600f;
                             maxScale = 1.2f;
-                            randomStart = _fs * 11f;
+                            randomStart = interval * 11f;
                             for (int j = 12; j >= 0; j--) {
-                                _resultCardList[i][j].PlayDirection(direct, dirPos, range2, isDirKind, maxScale, i, randomStart, _fs, 12 - j);
+                                _resultCardList[i][j].PlayDirection(direct, dirPos, range2, isDirKind, maxScale, i, randomStart, interval, 12 - j);
                                 yield return null;
                             }
                         }
@@ -3574,7 +3574,7 @@ public class CardManager : UnitySingleton<CardManager> {
                 }
                 break;
             case CARD_DIRECT.SHOT:
-                _fs = 0.15f;
+                interval = 0.15f;
                 for (int j = 12; j >= 0; j--) {
                     for (int i = _resultCardList.Length - 1; i >= 0; i--) {
                         _resultCardList[i][j].PlayDirection(direct);
@@ -3582,7 +3582,7 @@ public class CardManager : UnitySingleton<CardManager> {
 
                     fs = 0f;
 
-                    while (fs < _fs) {
+                    while (fs < interval) {
                         fs += Time.deltaTime;
                         yield return null;
                     }
