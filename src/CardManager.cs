@@ -3518,18 +3518,18 @@ public class CardManager : UnitySingleton<CardManager> {
 
                 interval = 1f;
                 Vector3 pos = Vector3.zero;
-                float range = 0f;
+                float fireworksSpinSpeed = 0f;
                 bool isRight = true;
-                float maxScale = 0f;
+                float spinTime = 0f;
                 float timer = 0f;
                 for (int i = _resultCardList.Length - 1; i >= 0; i--) {
                     timer = 0.7f * (_resultCardList.Length - i - 1);
                     pos = IngameUIController._cardPanelCenter;
-                    range = 140f;
+                    fireworksSpinSpeed = 140f;
                     isRight = !isRight;
-                    maxScale = 2f;
+                    spinTime = 2f;
                     for (int j = 12; j >= 0; j--) {
-                        _resultCardList[i][j].PlayDirection(direct, pos, j, range, isRight, maxScale, timer);
+                        _resultCardList[i][j].PlayDirection(direct, pos, j, fireworksSpinSpeed, isRight, spinTime, timer);
                     }
                 }
                 break;
@@ -3541,7 +3541,7 @@ public class CardManager : UnitySingleton<CardManager> {
 
                 interval = 0.1f;
                 Vector3 dirPos = Vector3.zero;
-                float range2 = 0f;
+                float trainSpinSpeed = 0f;
                 float randomStart = 0f;
 
                 switch (_appManager.UserOption.card_pos) {
@@ -3549,11 +3549,11 @@ public class CardManager : UnitySingleton<CardManager> {
                         isDirKind = true;
                         for (int i = _resultCardList.Length - 1; i >= 0; i--) {
                             dirPos = IngameUIController._cardPanelCenter;
-                            range2 = 600f;
-                            maxScale = 1.2f;
+                            trainSpinSpeed = 600f;
+                            spinTime = 1.2f;
                             randomStart = interval * 11f;
                             for (int j = 12; j >= 0; j--) {
-                                _resultCardList[i][j].PlayDirection(direct, dirPos, range2, isDirKind, maxScale, _resultCardList.Length - 1 - i, randomStart, interval, 12 - j);
+                                _resultCardList[i][j].PlayDirection(direct, dirPos, trainSpinSpeed, isDirKind, spinTime, _resultCardList.Length - 1 - i, randomStart, interval, 12 - j);
                             }
                         }
                         break;
@@ -3562,11 +3562,11 @@ public class CardManager : UnitySingleton<CardManager> {
 
                         for (int i = 0; i < _resultCardList.Length; i++) {
                             dirPos = IngameUIController._cardPanelCenter;
-                            range2 = 600f;
-                            maxScale = 1.2f;
+                            trainSpinSpeed = 600f;
+                            spinTime = 1.2f;
                             randomStart = interval * 11f;
                             for (int j = 12; j >= 0; j--) {
-                                _resultCardList[i][j].PlayDirection(direct, dirPos, range2, isDirKind, maxScale, i, randomStart, interval, 12 - j);
+                                _resultCardList[i][j].PlayDirection(direct, dirPos, trainSpinSpeed, isDirKind, spinTime, i, randomStart, interval, 12 - j);
                                 yield return null;
                             }
                         }
