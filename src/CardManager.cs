@@ -5601,7 +5601,7 @@ public class CardManager : UnitySingleton<CardManager> {
         resultPopup.OpenResult(kind, _continueIndex == 0);
         _continueIndex++;
 
-        resultPopup.onPopupMessage = (shopPopupBase) => {
+        resultPopup.onPopupMessage = (popupBase) => {
             _isMatchGameStart = false;
             UIPopupBase.Pop(resultPopup);
 
