@@ -90,8 +90,7 @@ public class CMatchCard : CObject
 	public override CObject InitEventCard(Transform parent, Vector3 localPos, int id, int x, int y, int index, int cardIndex)
 	{
 		_isHintCard = false;
-		UIAtlas atlas = ResourceHelper.LoadResource<UIAtlas>(string.Format("Cards/{0}", cardIndex));
-		_back.atlas = atlas;
+		_back.atlas = ResourceHelper.LoadResource<UIAtlas>(string.Format("Cards/{0}", cardIndex));
 		_id = id;
 		_back.spriteName = string.Format("{0}_back", cardIndex);
 		_menu.spriteName = _cardManager.GetMatchMenuSprName(_id);
