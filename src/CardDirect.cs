@@ -217,11 +217,11 @@ public class CardDirect : MonoBehaviour
     {
         // index × 27.692308 degrees sets the card's slot on the circle; index 2 sits at about
         // 55.4°.
-        _qut = Quaternion.Euler(0, 0, 27.692308f * index);
+        _slotRotation = Quaternion.Euler(0, 0, 27.692308f * index);
         // A point 0.05 along +x from point, rotated about point, so the card fans out at radius
         // 0.05 and faces away from point.
         _endPos_1 = point+new Vector3(0.05f, 0, 0);
-        _endPos_1 = _qut * (_endPos_1 - point);
+        _endPos_1 = _slotRotation * (_endPos_1 - point);
         _endPos_1 = point + _endPos_1;
         _descUp = (_endPos_1 - point).normalized;
         float fs = 0;
@@ -271,7 +271,7 @@ public class CardDirect : MonoBehaviour
 
     private Vector3 _descUp;
     private Vector3 _currentUp;
-    private Quaternion _qut;
+    private Quaternion _slotRotation;
 
     private void Play_JumpDisappear()
     {
