@@ -381,8 +381,7 @@ public class CookGuest : GuestBase
         }
 
         ui_coin_count.SetActive(true);
-        Transform trans_count = ui_coin_count.transform;
-        trans_count.localPosition = new Vector3(0f, 95f);
+        ui_coin_count.transform.localPosition = new Vector3(0f, 95f);
 
         UILabel ui_count = ui_coin_count.GetComponentInChildren<UILabel>();
         ui_count.text = string.Format("+ {0:N0}", add_coin);
@@ -693,8 +692,7 @@ public class CookGuest : GuestBase
         {
             fs += Time.deltaTime;
 
-            float alpha = Mathf.Lerp(0f, 1f, fs);
-            SetAlpha(alpha);
+            SetAlpha(Mathf.Lerp(0f, 1f, fs));
             yield return null;
         }
         SetAlpha(1f);
@@ -814,8 +812,7 @@ public class CookGuest : GuestBase
         {
             fs += Time.deltaTime;
 
-            float alpha = Mathf.Lerp(1f, 0f, fs);
-            SetAlpha(alpha);
+            SetAlpha(Mathf.Lerp(1f, 0f, fs));
             yield return null;
         }
         SetAlpha(0f);
