@@ -206,7 +206,7 @@ public class CookGuest : GuestBase
             var cookGuestData = UnitySingleton<DataManager>.Instance.GetCookGuestByID(_id);
 
             GameObject prefab = ResourceHelper.LoadAssetPrefab(string.Format("Prefab/Guest/{0}", cookGuestData.res));
-            GameObject newObj = Instantiate(prefab, Vector3.zero, Quaternion.identity, transformPool) as GameObject;
+            GameObject newObj = Instantiate(prefab, Vector3.zero, Quaternion.identity, transformPool);
             newObj.name = prefab.name;
 
             obj = newObj;
