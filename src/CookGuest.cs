@@ -499,14 +499,14 @@ public class CookGuest : GuestBase
 
         // Widget depths are shifted by the change in order depth, not set outright; the +100 adds
         // to the first call only because talk_depth starts at 0, so going from 0 to 3 adds 400.
-        var temp = (depth - talk_depth) * 100 + 100;
+        var depthShift = (depth - talk_depth) * 100 + 100;
 
         talk_depth = depth;
 
         UIWidget[] widgets = ui_talk_balloon.GetComponentsInChildren<UIWidget>(true);
         for (int i = 0; i < widgets.Length; ++i)
         {
-            widgets[i].depth = widgets[i].depth + temp;
+            widgets[i].depth = widgets[i].depth + depthShift;
         }
     }
 
