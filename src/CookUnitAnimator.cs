@@ -41,8 +41,7 @@ public class CookUnitAnimator : MonoBehaviour
 
 			for (int ii = 0; ii < spriteList.Length; ++ii)
 			{
-				UI2DSprite sprite = spriteList[ii];
-				sprite.depth += addOrder;
+				spriteList[ii].depth += addOrder;
 			}
 		}
 	}
