@@ -184,7 +184,7 @@ public class GameWin : UnitySingleton<GameWin>
                 _gameWin_OzObj.SetActive(true);
                 _gameWin_OzAnimator.SetInteger(_paramId, 1);
 
-                _ozProc = OzOnPorc();
+                _ozProc = OzOnProc();
                 StartCoroutine(_ozProc);
                 break;
             default:
@@ -229,7 +229,7 @@ public class GameWin : UnitySingleton<GameWin>
     /// assume exactly four characters: fewer throws when a slot is read, and any extra characters
     /// never show.
     /// </summary>
-    IEnumerator OzOnPorc()
+    IEnumerator OzOnProc()
     {
         if (_ozStartPos == null)
         {
