@@ -96,9 +96,9 @@ public class GameWin : UnitySingleton<GameWin>
 
         _paramId = Animator.StringToHash("ResultFlow");
 
-        string calcName = "GameWinCurtain_Row0";
+        string rowName = "GameWinCurtain_Row0";
         string curtainName = "Curtain0";
-        string strCal = string.Empty;
+        string strRow = string.Empty;
         string strCur = string.Empty;
 
         Transform backTrans = _gameWinObj.transform.Find("Root");
@@ -106,7 +106,7 @@ public class GameWin : UnitySingleton<GameWin>
         // 커튼단계별 스프라이트 준비
         for (int i = 0; i < 9; i++)
         {
-            strCal = string.Format("{0}{1}", calcName, i);
+            strRow = string.Format("{0}{1}", rowName, i);
             for (int j = 0; j < 9; j++)
             {
                 strCur = string.Format("{0}{1}", curtainName, j);
@@ -117,16 +117,16 @@ public class GameWin : UnitySingleton<GameWin>
                 if (i % 2 == 0)
                 {
                     if (j % 2 == 0)
-                        _color3SprList.Add(backTrans.Find(string.Format("{0}/{1}", strCal, strCur)).GetComponent<UI2DSprite>());
+                        _color3SprList.Add(backTrans.Find(string.Format("{0}/{1}", strRow, strCur)).GetComponent<UI2DSprite>());
                     else
-                        _color1SprList.Add(backTrans.Find(string.Format("{0}/{1}", strCal, strCur)).GetComponent<UI2DSprite>());
+                        _color1SprList.Add(backTrans.Find(string.Format("{0}/{1}", strRow, strCur)).GetComponent<UI2DSprite>());
                 }
                 else
                 {
                     if (j % 2 == 0)
-                        _color2SprList.Add(backTrans.Find(string.Format("{0}/{1}", strCal, strCur)).GetComponent<UI2DSprite>());
+                        _color2SprList.Add(backTrans.Find(string.Format("{0}/{1}", strRow, strCur)).GetComponent<UI2DSprite>());
                     else
-                        _color1SprList.Add(backTrans.Find(string.Format("{0}/{1}", strCal, strCur)).GetComponent<UI2DSprite>());
+                        _color1SprList.Add(backTrans.Find(string.Format("{0}/{1}", strRow, strCur)).GetComponent<UI2DSprite>());
                 }
             }
         }
