@@ -19,7 +19,7 @@ public class FireBaseAnalyticsManager : UnitySingleton<FireBaseAnalyticsManager>
 	/// Runs only once. Collection is switched on after the dependencies are available, which may
 	/// happen after this method returns.
 	/// </summary>
-	public void FirebaseAnalyticeInit()
+	public void FirebaseAnalyticsInit()
 	{
 		if (_isInit)
 		{

@@ -91,7 +91,7 @@ public class IntroScene : StateMachineBase
         UnitySingleton<FirebaseDatabaseManager>.Instance.FirebaseDataInit();
         UnitySingleton<FirebaseDatabaseManager>.Instance.GetConfigData();
 
-        UnitySingleton<FireBaseAnalyticsManager>.Instance.FirebaseAnalyticeInit();
+        UnitySingleton<FireBaseAnalyticsManager>.Instance.FirebaseAnalyticsInit();
         UnitySingleton<FacebookManager>.Instance.FacebookManagerInit();
 
         UnitySingleton<LocalNotiManager>.Instance.LocalNotiInit();
