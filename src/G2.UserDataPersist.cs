@@ -608,7 +608,7 @@ public class UserLuckyCardData
     [JsonProperty("LC5")] public int itemCount;
     [JsonProperty("LC6")] public int daySpinCount;
 
-    public void InitLucyCard()
+    public void InitLuckyCard()
     {
     }
 
