@@ -364,39 +364,39 @@ public class FirebaseDatabaseManager : UnitySingleton<FirebaseDatabaseManager>
                 // Versions are packed into one integer. A single-digit last part is padded with 0:
                 // "1.2.6" gives 1206. A two-digit last part is joined as is: "1.2.10" gives 1210.
                 // This assumes exactly three parts.
-                string[] saVer = "1.2.6".Split('.');
+                string[] myVersionParts = "1.2.6".Split('.');
 
-                string[] verStr = task.Result.Child(string.Format("{0}/{1}", _os, _version)).Value.ToString().Split('.');
+                string[] serverVersionParts = task.Result.Child(string.Format("{0}/{1}", _os, _version)).Value.ToString().Split('.');
 
                 string strServerVersion = string.Empty;
                 string strMyVersion = string.Empty;
-                if (saVer[saVer.Length - 1].Length == 1)
+                if (myVersionParts[myVersionParts.Length - 1].Length == 1)
                 {
-                    strMyVersion = string.Format("{0}{1}0{2}", saVer[0], saVer[1], saVer[2]);
+                    strMyVersion = string.Format("{0}{1}0{2}", myVersionParts[0], myVersionParts[1], myVersionParts[2]);
                 }
                 else
                 {
-                    for (int i = 0; i < saVer.Length; i++)
+                    for (int i = 0; i < myVersionParts.Length; i++)
                     {
-                        strMyVersion = string.Format("{0}{1}", strMyVersion, saVer[i]);
+                        strMyVersion = string.Format("{0}{1}", strMyVersion, myVersionParts[i]);
                     }
                 }
 
-                if (verStr[verStr.Length - 1].Length == 1)
+                if (serverVersionParts[serverVersionParts.Length - 1].Length == 1)
                 {
-                    strServerVersion = string.Format("{0}{1}0{2}", verStr[0], verStr[1], verStr[2]);
+                    strServerVersion = string.Format("{0}{1}0{2}", serverVersionParts[0], serverVersionParts[1], serverVersionParts[2]);
                 }
                 else
                 {
-                    for (int i = 0; i < verStr.Length; i++)
+                    for (int i = 0; i < serverVersionParts.Length; i++)
                     {
-                        strServerVersion = string.Format("{0}{1}", strServerVersion, verStr[i]);
+                        strServerVersion = string.Format("{0}{1}", strServerVersion, serverVersionParts[i]);
                     }
 
                 }
 
-                int nMine = int.Parse(strMyVersion);
-                int oMine = int.Parse(strServerVersion);
+                int myVersion = int.Parse(strMyVersion);
+                int serverVersion = int.Parse(strServerVersion);
 
                 // Fields are read one after another. A missing key or unparsable value throws into
                 // the empty catch. Fields read before it keep the server values, and all later
