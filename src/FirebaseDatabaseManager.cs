@@ -467,54 +467,54 @@ public class FirebaseDatabaseManager : UnitySingleton<FirebaseDatabaseManager>
                 _fbShareUrl = task.Result.Child(string.Format("{0}/{1}", _common, _strFbShareUrl)).Value.ToString();
 
 
-                string strValue0 = task.Result.Child(string.Format("{0}/{1}", _common, _strMenuPrice)).GetRawJsonValue();
-                _menuPrice = Newtonsoft.Json.JsonConvert.DeserializeObject<List<int>>(strValue0);
+                string rawJson = task.Result.Child(string.Format("{0}/{1}", _common, _strMenuPrice)).GetRawJsonValue();
+                _menuPrice = Newtonsoft.Json.JsonConvert.DeserializeObject<List<int>>(rawJson);
 
-                strValue0 = task.Result.Child(string.Format("{0}/{1}", _common, _strCardDeck)).GetRawJsonValue();
-                _cardDeckPrice = Newtonsoft.Json.JsonConvert.DeserializeObject<List<int>>(strValue0);
+                rawJson = task.Result.Child(string.Format("{0}/{1}", _common, _strCardDeck)).GetRawJsonValue();
+                _cardDeckPrice = Newtonsoft.Json.JsonConvert.DeserializeObject<List<int>>(rawJson);
 
-                strValue0 = task.Result.Child(string.Format("{0}/{1}", _common, _strCardDeckCoinBonus)).GetRawJsonValue();
-                _cardDeckCoinBonus = Newtonsoft.Json.JsonConvert.DeserializeObject<List<int>>(strValue0);
+                rawJson = task.Result.Child(string.Format("{0}/{1}", _common, _strCardDeckCoinBonus)).GetRawJsonValue();
+                _cardDeckCoinBonus = Newtonsoft.Json.JsonConvert.DeserializeObject<List<int>>(rawJson);
 
-                strValue0 = task.Result.Child(string.Format("{0}/{1}", _common, _strRestaurantConfig)).GetRawJsonValue();
-                _restaurantConfig = Newtonsoft.Json.JsonConvert.DeserializeObject<List<RESTAURANT_CONFIG>>(strValue0);
+                rawJson = task.Result.Child(string.Format("{0}/{1}", _common, _strRestaurantConfig)).GetRawJsonValue();
+                _restaurantConfig = Newtonsoft.Json.JsonConvert.DeserializeObject<List<RESTAURANT_CONFIG>>(rawJson);
 
                 // The mail list is read only when the server enables it. Otherwise _mailBoxes
                 // stays as it was, which is null if no earlier load set it.
                 _mailBoxesCheck = Convert.ToBoolean(task.Result.Child(string.Format("{0}/{1}", _common, _strMailBoxCheck)).Value.ToString());
                 if (_mailBoxesCheck == true)
                 {
-                    strValue0 = task.Result.Child(string.Format("{0}", _mailBox)).GetRawJsonValue();
-                    _mailBoxes = Newtonsoft.Json.JsonConvert.DeserializeObject<List<MailBox>>(strValue0);
+                    rawJson = task.Result.Child(string.Format("{0}", _mailBox)).GetRawJsonValue();
+                    _mailBoxes = Newtonsoft.Json.JsonConvert.DeserializeObject<List<MailBox>>(rawJson);
                 }
 
-                strValue0 = task.Result.Child(string.Format("{0}/{1}", _common, _strRibbon)).GetRawJsonValue();
-                _ribbonData = Newtonsoft.Json.JsonConvert.DeserializeObject<List<CRibbonData[]>>(strValue0);
+                rawJson = task.Result.Child(string.Format("{0}/{1}", _common, _strRibbon)).GetRawJsonValue();
+                _ribbonData = Newtonsoft.Json.JsonConvert.DeserializeObject<List<CRibbonData[]>>(rawJson);
 
 
                 // Server lists replace the paired time bonus lists as a whole, so the server has
                 // to keep their counts equal.
-                strValue0 = task.Result.Child(string.Format("{0}/{1}", _common, _strTimeBonusMin)).GetRawJsonValue();
-                _timeBonusMin = Newtonsoft.Json.JsonConvert.DeserializeObject<List<int>>(strValue0);
-                strValue0 = task.Result.Child(string.Format("{0}/{1}", _common, _strTimeBonusPercent)).GetRawJsonValue();
-                _timeBonusPercent = Newtonsoft.Json.JsonConvert.DeserializeObject<List<float>>(strValue0);
+                rawJson = task.Result.Child(string.Format("{0}/{1}", _common, _strTimeBonusMin)).GetRawJsonValue();
+                _timeBonusMin = Newtonsoft.Json.JsonConvert.DeserializeObject<List<int>>(rawJson);
+                rawJson = task.Result.Child(string.Format("{0}/{1}", _common, _strTimeBonusPercent)).GetRawJsonValue();
+                _timeBonusPercent = Newtonsoft.Json.JsonConvert.DeserializeObject<List<float>>(rawJson);
 
 
                 _fullBannerDelay = System.Convert.ToSingle(task.Result.Child(string.Format("{0}/{1}", _common, _strFullbannerDelay)).Value.ToString());
 
 
-                strValue0 = task.Result.Child(string.Format("{0}/{1}", _common, _strDailyMission)).GetRawJsonValue();
-                _dailyMission = Newtonsoft.Json.JsonConvert.DeserializeObject<List<string>>(strValue0);
+                rawJson = task.Result.Child(string.Format("{0}/{1}", _common, _strDailyMission)).GetRawJsonValue();
+                _dailyMission = Newtonsoft.Json.JsonConvert.DeserializeObject<List<string>>(rawJson);
                 
 
 
                 // A server list shorter than 7 is fine. CheckLuckyCardEnable treats the missing
                 // days as off.
-                strValue0 = task.Result.Child(string.Format("{0}/{1}", _common, _strLuckyCardEnable)).GetRawJsonValue();
-                _luckyCardDay = Newtonsoft.Json.JsonConvert.DeserializeObject<List<bool>>(strValue0);
+                rawJson = task.Result.Child(string.Format("{0}/{1}", _common, _strLuckyCardEnable)).GetRawJsonValue();
+                _luckyCardDay = Newtonsoft.Json.JsonConvert.DeserializeObject<List<bool>>(rawJson);
 
-                strValue0 = task.Result.Child(string.Format("{0}/{1}", _common, _strLuckySetting)).GetRawJsonValue();
-                _luckySetting = Newtonsoft.Json.JsonConvert.DeserializeObject<DBLuckySetting>(strValue0);
+                rawJson = task.Result.Child(string.Format("{0}/{1}", _common, _strLuckySetting)).GetRawJsonValue();
+                _luckySetting = Newtonsoft.Json.JsonConvert.DeserializeObject<DBLuckySetting>(rawJson);
 
                 AppVersion = task.Result.Child(string.Format("{0}/{1}", _os, _strAppVersion)).Value.ToString();
             }
