@@ -223,8 +223,7 @@ public class FirebaseDatabaseManager : UnitySingleton<FirebaseDatabaseManager>
             return;
         }
 
-        NetworkReachability networkState = Application.internetReachability;
-        if (networkState == NetworkReachability.NotReachable)
+        if (Application.internetReachability == NetworkReachability.NotReachable)
         {
             return;
         }
@@ -266,8 +265,7 @@ public class FirebaseDatabaseManager : UnitySingleton<FirebaseDatabaseManager>
     public void GetConfigData()
     {
         _getConfigData = false;
-        NetworkReachability networkState = Application.internetReachability;
-        if (networkState == NetworkReachability.NotReachable)
+        if (Application.internetReachability == NetworkReachability.NotReachable)
         {
             _getConfigData = true;
 
