@@ -122,8 +122,7 @@ public class FirebaseMessageManager : UnitySingleton<FirebaseMessageManager>
                         _isProcEnd = false;
                         break;
                     case UIPopupMsg.Custom:
-                        int param = popupBase.popupParam.param;
-                        switch (param)
+                        switch (popupBase.popupParam.param)
                         {
                             case 1:
 
