@@ -105,9 +105,7 @@ public class LocalNotiManager : UnitySingleton<LocalNotiManager>
     /// </summary>
     public List<LocalNotificationTemplate> LoadPendingNoti_AOS(bool includeAll)
     {
-        List<LocalNotificationTemplate> pendingNotList = AndroidNotificationManager.Instance.LoadPendingNotifications(includeAll);
-
-        return pendingNotList;
+        return AndroidNotificationManager.Instance.LoadPendingNotifications(includeAll);
     }
 
     public List<ISN_LocalNotification> LoadPendingNoti_IOS(bool includeAll)
