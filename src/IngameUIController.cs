@@ -224,8 +224,7 @@ public class IngameUIController : MonoBehaviour
                     //여는 상자
 					if(effect && (i == index - 1))
 					{
-						CObject objectPool = UnitySingleton<ObjectPool>.Instance.GetObject(POOL_NAME.BOXOPEN);
-						objectPool.SetPosition(_themehalloweenGift[i].transform);
+						UnitySingleton<ObjectPool>.Instance.GetObject(POOL_NAME.BOXOPEN).SetPosition(_themehalloweenGift[i].transform);
 					}
 
                     _themehalloweenGift[i].spriteName = string.Format(_giftOpenName, i + 1);
@@ -261,8 +260,7 @@ public class IngameUIController : MonoBehaviour
                     //여는 상자
 					if(effect && (i == index - 1))
 					{
-						CObject objectPool = UnitySingleton<ObjectPool>.Instance.GetObject(POOL_NAME.BOXOPEN);
-						objectPool.SetPosition(_themechristmasGift[i].transform);
+						UnitySingleton<ObjectPool>.Instance.GetObject(POOL_NAME.BOXOPEN).SetPosition(_themechristmasGift[i].transform);
 					}
                     // The Christmas gauge shares the Halloween "h_gift_{0}" sprite name patterns.
                     _themechristmasGift[i].spriteName = string.Format(_giftOpenName, i + 1);
