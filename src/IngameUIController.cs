@@ -379,7 +379,7 @@ public class IngameUIController : MonoBehaviour
 	/// The visibility flags are sampled once at the start, so a button that becomes eligible
 	/// mid-fade is not faded in this pass. With speed 2 the fade takes about 0.5 s.
 	/// </summary>
-	private IEnumerator MenuAlphaProc(bool value, float spd)
+	private IEnumerator MenuAlphaProc(bool value, float speed)
 	{
 		bool isLucky = _appManager.UserLuckyCard.IsLuckySpinFree() || _appManager.UserLuckyCard.IsLuckyCardApplying();
 		bool isSuperSale = !_appManager.UserEvent.IsEventPackageExpire();
@@ -388,7 +388,6 @@ public class IngameUIController : MonoBehaviour
 		int themeId = UnitySingleton<AppManager>.Instance.ThemeID;
 
 		float fs = 0;
-		float speed = spd;
 
 		float start = 1f;
 		float end = 0f;
