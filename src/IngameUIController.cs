@@ -424,8 +424,8 @@ public class IngameUIController : MonoBehaviour
 			// theme gauge instead of the event-entry button.
 			switch(themeId)
 			{
-				case 1000:
-				case 2000:
+				case (int)THEME_ID.HALLOWEEN:
+				case (int)THEME_ID.CHRISTMAS:
 					_returnToHomeWidget.alpha = Mathf.Lerp(start, end, fs);
 					_themeChristmasWidget.alpha = Mathf.Lerp(start, end, fs);
 					break;
@@ -456,8 +456,8 @@ public class IngameUIController : MonoBehaviour
 			// _themeChristmasWidget, so the Christmas gauge can be left at its last lerped alpha.
 			switch(themeId)
 			{
-				case 1000:
-				case 2000:
+				case (int)THEME_ID.HALLOWEEN:
+				case (int)THEME_ID.CHRISTMAS:
 					_returnToHomeWidget.alpha = end;
 					_themeHalloweenWidget.alpha = end;
 					break;
@@ -528,8 +528,8 @@ public class IngameUIController : MonoBehaviour
 		{
 			switch(UnitySingleton<AppManager>.Instance.ThemeID)
 			{
-				case 1000:
-				case 2000:
+				case (int)THEME_ID.HALLOWEEN:
+				case (int)THEME_ID.CHRISTMAS:
 					_returnToHome.SetActive(true);
 					_themeChristmasObj.SetActive(true);
 					RefreshChristmasGauge();
@@ -575,8 +575,8 @@ public class IngameUIController : MonoBehaviour
 		{
 			switch(UnitySingleton<AppManager>.Instance.ThemeID)
 			{
-				case 1000:
-				case 2000:
+				case (int)THEME_ID.HALLOWEEN:
+				case (int)THEME_ID.CHRISTMAS:
 					_returnToHome.SetActive(false);
 					_themeChristmasObj.SetActive(false);
 					break;
@@ -681,8 +681,8 @@ public class IngameUIController : MonoBehaviour
 		// The event-entry button is hidden while already inside an event theme.
 		switch(UnitySingleton<AppManager>.Instance.ThemeID)
 		{
-			case 1000:
-			case 2000:
+			case (int)THEME_ID.HALLOWEEN:
+			case (int)THEME_ID.CHRISTMAS:
 				return false;
 
 			default:
@@ -970,7 +970,7 @@ public class IngameUIController : MonoBehaviour
 		UnitySingleton<AppManager>.Instance._stageManager.SetCanStart(false);
 
 		// Theme 0 is the home theme.
-		UICookingTower.Instance.TowerThemeChange(0, UnitySingleton<AppManager>.Instance._stageManager.CallbackThemeChange);
+		UICookingTower.Instance.TowerThemeChange((int)THEME_ID.NORMAL, UnitySingleton<AppManager>.Instance._stageManager.CallbackThemeChange);
 	}
 
     private void OnApplicationFocus(bool hasFocus)
@@ -1040,7 +1040,7 @@ public class IngameUIController : MonoBehaviour
     public void SetPumpkinGauge()
     {
         // Theme 0 is the home theme, which has no reward gauge, so there is no fill animation.
-        if (UnitySingleton<AppManager>.Instance.ThemeID == 0)
+        if (UnitySingleton<AppManager>.Instance.ThemeID == (int)THEME_ID.NORMAL)
         {
             return;
         }
@@ -1133,7 +1133,7 @@ public class IngameUIController : MonoBehaviour
 
             // Theme 1000 gets the Halloween reward popup, and every other theme gets the Christmas
             // one.
-            if(cur_theme_id == 1000)
+            if(cur_theme_id == (int)THEME_ID.HALLOWEEN)
             {
                 popup = (UIPopupRewardItem)UIPopupRewardItem.Push("ui_popup_reward_halloween", true);
             }
