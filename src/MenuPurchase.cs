@@ -505,7 +505,7 @@ public class MenuPurchase : UnitySingleton<MenuPurchase>
 		_resMenuBtnLabel.text = UnitySingleton<DataManager>.Instance.GetGameText("ok");
 		// The button label reads "reward" only in theme 0, and only when the store has reward
 		// rows. This matches the payout conditions in ClearRestaurantRewardPopup.
-		if (clearCookStore != null && cookingTower.ThemeID == 0)
+		if (clearCookStore != null && cookingTower.ThemeID == (int)THEME_ID.NORMAL)
 		{
 			List<ExportCookReward> reward_list = UnitySingleton<DataManager>.Instance.GetCookRewardByGroup(ExportCookReward.Category.Store, clearCookStore.sid);
 			if (reward_list != null && reward_list.Count > 0)
@@ -722,7 +722,7 @@ public class MenuPurchase : UnitySingleton<MenuPurchase>
     {
         UICookingTower cookingTower = UICookingTower.Instance;
         UICookMenu clearMenu = cookingTower.CurrentClearCookeMenu;
-        if (clearMenu != null && !clearMenu.IsReward && cookingTower.ThemeID == 0)
+        if (clearMenu != null && !clearMenu.IsReward && cookingTower.ThemeID == (int)THEME_ID.NORMAL)
         {
             CRecieveItem receive_item = null;
             List<ExportCookReward> reward_list = clearMenu.clearRewardItem;
@@ -825,7 +825,7 @@ public class MenuPurchase : UnitySingleton<MenuPurchase>
         CRecieveItem receive_item = null;
         UICookingTower cookingTower = UICookingTower.Instance;
         UICookStore clearStore = cookingTower.LastClearCookeStore;
-        if (clearStore != null && cookingTower.ThemeID == 0)
+        if (clearStore != null && cookingTower.ThemeID == (int)THEME_ID.NORMAL)
         {
             List<ExportCookReward> reward_list = UnitySingleton<DataManager>.Instance.GetCookRewardByGroup(ExportCookReward.Category.Store, clearStore.cookStoreData.sid);
             if (reward_list != null && reward_list.Count > 0)
@@ -965,12 +965,12 @@ public class MenuPurchase : UnitySingleton<MenuPurchase>
         {
             // When no next restaurant exists, the closing text is chosen by theme ID: 1000 and
             // 2000 have their own texts, and every other theme gets the generic "empty" message.
-            if (cookingTower.ThemeID == 1000) 
+            if (cookingTower.ThemeID == (int)THEME_ID.HALLOWEEN) 
             {
                 tower_open_title = UnitySingleton<DataManager>.Instance.GetGameText("halloweencomplete");
                 tower_open_text = UnitySingleton<DataManager>.Instance.GetGameText("halloweennext");
             }
-            else if (cookingTower.ThemeID == 2000) 
+            else if (cookingTower.ThemeID == (int)THEME_ID.CHRISTMAS) 
             {
                 tower_open_title = UnitySingleton<DataManager>.Instance.GetGameText("christmas_clear");
                 tower_open_text = UnitySingleton<DataManager>.Instance.GetGameText("christmas_clear_msg");
