@@ -1326,7 +1326,7 @@ public class DataManager : UnitySingleton<DataManager>
 		// palettes, and any other theme gets white.
 		switch(UnitySingleton<AppManager>.Instance.ThemeID)
 		{
-			case 0:
+			case (int)THEME_ID.NORMAL:
 				int id = FastEnumConvert.ToInt32<TABLE_KIND>(kind);
 				// A table kind with no property row falls back to white instead of throwing.
 				if (!exportTablePropertyDic.ContainsKey(id))
@@ -1357,7 +1357,7 @@ public class DataManager : UnitySingleton<DataManager>
 						return Color.white;
 				}
 			
-			case 1000:
+			case (int)THEME_ID.HALLOWEEN:
 				switch (color)
 				{
 					case TABLE_COLOR.TABLE:
@@ -1382,7 +1382,7 @@ public class DataManager : UnitySingleton<DataManager>
 						return Color.white;
 				}
 			
-			case 2000:
+			case (int)THEME_ID.CHRISTMAS:
 				switch (color)
 				{
 					case TABLE_COLOR.TABLE:
@@ -1416,7 +1416,7 @@ public class DataManager : UnitySingleton<DataManager>
     {
 		switch(UnitySingleton<AppManager>.Instance.ThemeID)
 		{
-			case 0:
+			case (int)THEME_ID.NORMAL:
 				int id = FastEnumConvert.ToInt32<TABLE_KIND>(kind);
 				if (!exportTablePropertyDic.ContainsKey(id))
 				{
@@ -1452,7 +1452,7 @@ public class DataManager : UnitySingleton<DataManager>
 				}
 				break;
 				
-			case 1000:
+			case (int)THEME_ID.HALLOWEEN:
 				switch (index)
 				{
 					case 1:
@@ -1466,7 +1466,7 @@ public class DataManager : UnitySingleton<DataManager>
 				}
 				break;
 				
-			case 2000:
+			case (int)THEME_ID.CHRISTMAS:
 				switch (index)
 				{
 					case 1:
