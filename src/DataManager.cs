@@ -1500,11 +1500,11 @@ public class DataManager : UnitySingleton<DataManager>
             id = i + 1;
             if (this.exporTableDic.ContainsKey(id))
             {
-                ExportTable exporTableDic = this.exporTableDic[id];
+                ExportTable exportTableData = this.exporTableDic[id];
 
-                exporTableDic.cost = priceList[i];
+                exportTableData.cost = priceList[i];
 
-                this.exporTableDic[id] = exporTableDic;
+                this.exporTableDic[id] = exportTableData;
             }
         }
     }
@@ -1518,11 +1518,11 @@ public class DataManager : UnitySingleton<DataManager>
             id = i + 1;
             if (this.exporTableDic.ContainsKey(id))
             {
-                ExportTable exporTableDic = this.exporTableDic[id];
+                ExportTable exportTableData = this.exporTableDic[id];
 
-                exporTableDic.effect = coinBonusList[i];
+                exportTableData.effect = coinBonusList[i];
 
-                this.exporTableDic[id] = exporTableDic;
+                this.exporTableDic[id] = exportTableData;
             }
         }
     }
