@@ -33,7 +33,7 @@ public class ExportCookStore
     {
         get
         {
-            if (theme != 0 && theme != UnitySingleton<AppManager>.Instance.ThemeID)
+            if (theme != (int)THEME_ID.NORMAL && theme != UnitySingleton<AppManager>.Instance.ThemeID)
                 return false;
             if (unlockTarget == null)
                 return true;
