@@ -154,16 +154,16 @@ public class IntroScene : StateMachineBase
             yield return null;
         }
 
-        FirebaseDatabaseManager fbManager = UnitySingleton<FirebaseDatabaseManager>.Instance;
+        FirebaseDatabaseManager firebaseDbManager = UnitySingleton<FirebaseDatabaseManager>.Instance;
 
 
 
         // Cleared so a late reply after the timeout doesn't set the flag.
-        fbManager.onCompleteConfigData = null;
+        firebaseDbManager.onCompleteConfigData = null;
 
         // The update prompt is shown only if the config was actually fetched; "1.2.6" is compared
         // with the server's AppVersion.
-        if (fbManager._successGetFirebaseData && AppManager.IsAppUpdateCheck("1.2.6", fbManager.AppVersion))
+        if (firebaseDbManager._successGetFirebaseData && AppManager.IsAppUpdateCheck("1.2.6", firebaseDbManager.AppVersion))
         {
             is_app_update = true;
         }
