@@ -171,7 +171,7 @@ public class MenuPurchase : UnitySingleton<MenuPurchase>
 
         string store_name = null;
         int store_time = 0;
-        int store_recoin = 0;
+        int store_restar = 0;
 
         UICookingTower cookingTower = UICookingTower.Instance;
         ExportCookStore currentCookStore = null;
@@ -184,7 +184,7 @@ public class MenuPurchase : UnitySingleton<MenuPurchase>
 
                 store_name = currentCookStore.Name;
                 store_time = currentCookStore.retime;
-                store_recoin = currentCookStore.restar;
+                store_restar = currentCookStore.restar;
 
             }
         }
