@@ -218,14 +218,11 @@ public class StageManager : StateMachineBase
 		{
 			_appManager.UserDailyMission.UpdateDailyMission(coin, star, comboRuningCount, time, 1, 1);
 
-			int tmp = star;
-			_appManager.UserDailyMission.UpdateDailyMission4(0, tmp, 0, 0);
+			_appManager.UserDailyMission.UpdateDailyMission4(0, star, 0, 0);
 		}
 		else
 		{
-			int tmp = coin;
-			int tmp2 = comboRuningCount;
-			_appManager.UserDailyMission.UpdateDailyMission(tmp, 0, tmp2, 0f, 0, 0);
+			_appManager.UserDailyMission.UpdateDailyMission(coin, 0, comboRuningCount, 0f, 0, 0);
 		}
 
 		// User data is saved before the keys are deleted, so a crash between the two steps can
