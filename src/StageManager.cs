@@ -194,10 +194,10 @@ public class StageManager : StateMachineBase
 		{
 			// "_M" holds mission ids joined by commas; each id adds one to its mission count.
 			// Convert.ToInt32 throws on an entry that is not a number.
-			string[] tmp = EncryptedPlayerPrefs.GetString("_M").Split(',');
-			for (int i = 0; i < tmp.Length; i++)
+			string[] missionIds = EncryptedPlayerPrefs.GetString("_M").Split(',');
+			for (int i = 0; i < missionIds.Length; i++)
 			{
-				int id = Convert.ToInt32(tmp[i]);
+				int id = Convert.ToInt32(missionIds[i]);
 				_appManager.UserMission.UpdateCount(id, (int)1);
 			}
 		}
