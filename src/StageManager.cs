@@ -198,7 +198,7 @@ public class StageManager : StateMachineBase
 			for (int i = 0; i < missionIds.Length; i++)
 			{
 				int id = Convert.ToInt32(missionIds[i]);
-				_appManager.UserMission.UpdateCount(id, (int)1);
+				_appManager.UserMission.UpdateCount(id, 1);
 			}
 		}
 
@@ -568,7 +568,7 @@ public class StageManager : StateMachineBase
 	{
 		if (_appManager.UserMission._appRunningDayTime.Equals(0))
 		{
-			_appManager.UserMission.UpdateCount((int)MISSION_ID.CHECK_ATTEND, (int)1);
+			_appManager.UserMission.UpdateCount((int)MISSION_ID.CHECK_ATTEND, 1);
 
 			// AddDays(1) and then dropping the time of day gives the start of tomorrow.
 			DateTime tomorrow = new DateTime(_appManager.Now.Ticks).AddDays(1);
@@ -590,7 +590,7 @@ public class StageManager : StateMachineBase
 
 			if (missionDate.Year.Equals(_appManager.Now.Year) == true && missionDate.Month.Equals(_appManager.Now.Month) == true && missionDate.Day.Equals(_appManager.Now.Day) == true)
 			{
-				_appManager.UserMission.UpdateCount((int)MISSION_ID.CHECK_ATTEND, (int)1);
+				_appManager.UserMission.UpdateCount((int)MISSION_ID.CHECK_ATTEND, 1);
 
 				DateTime tomorrow = new DateTime(_appManager.Now.Ticks).AddDays(1);
 				tomorrow = new DateTime(tomorrow.Year, tomorrow.Month, tomorrow.Day);
@@ -601,7 +601,7 @@ public class StageManager : StateMachineBase
 			else
 			{
 				_appManager.UserMission.InitCount((int)MISSION_ID.CHECK_ATTEND);
-				_appManager.UserMission.UpdateCount((int)MISSION_ID.CHECK_ATTEND, (int)1);
+				_appManager.UserMission.UpdateCount((int)MISSION_ID.CHECK_ATTEND, 1);
 
 				DateTime tomorrow = new DateTime(_appManager.Now.Ticks).AddDays(1);
 				tomorrow = new DateTime(tomorrow.Year, tomorrow.Month, tomorrow.Day);
