@@ -351,8 +351,7 @@ public class UICookStoreTime : MonoBehaviour
 
             if (starCount > 0)
             {
-                var temp = UnitySingleton<ObjectPool>.Instance.GetObject(POOL_NAME.COMBOSTARGROUP);
-                temp.SetPosition(trans, ui_wold_point);
+                UnitySingleton<ObjectPool>.Instance.GetObject(POOL_NAME.COMBOSTARGROUP).SetPosition(trans, ui_wold_point);
                 
                 starCount--;
             }
