@@ -150,11 +150,9 @@ public class SocialManager : UnitySingleton<SocialManager>
             return;
         }
 
-        var leaderboardID = leaderBoardId;
-
         if (IsLogin)
         {
-            Social.ReportScore(score, leaderboardID, (success) =>
+            Social.ReportScore(score, leaderBoardId, (success) =>
             {
             });
         }
