@@ -563,7 +563,7 @@ public class UICookStore : MonoBehaviour
             }
             // Depths start at GuestStartDepth (2), keeping guests above the clerk's depth of 1;
             // OnGuestStateEvent renumbers them the same way after a removal.
-            cookGuestTemp.OrderDepth = cookGuestList.Count + 2;
+            cookGuestTemp.OrderDepth = cookGuestList.Count + GuestStartDepth;
             cookGuestTemp.SetGuestState(CookGuest.GuestState.Delay);
             cookGuestTemp.onGuestStateEvent = OnGuestStateEvent;
             // New guests follow the store's current render flag so a hidden store does not spawn a
