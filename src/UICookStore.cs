@@ -448,7 +448,7 @@ public class UICookStore : MonoBehaviour
         if (guestList == null || guestList.Count == 0)
         {
             // 30% 희귀 손님
-            bool isSpecial = UnityEngine.Random.Range(0, 100) < 30;
+            bool isSpecial = UnityEngine.Random.Range(0, 100) < UICookingTower.SpecialGuestRandomPercent;
 
             // 스페셜
             if (isSpecial)
@@ -906,7 +906,7 @@ public class CookStoreGuestHelper
                 long tick_now = System.DateTime.UtcNow.Ticks;
 
                 // 일정 시간이 경과하기 전에는 재방문 금지
-                if (new TimeSpan(tick_now - guestLifeData.exit_time).TotalSeconds < 120)
+                if (new TimeSpan(tick_now - guestLifeData.exit_time).TotalSeconds < UICookingTower.SpecialGuestReActiveTime)
                 {
                     return false;
                 }
@@ -915,7 +915,7 @@ public class CookStoreGuestHelper
             // 특별, 이벤트 손님은 2명까지 등장
             int count = activeGuestList.FindAll(a => { return a.kind == ExportCookGuest.GuestKind.Special || a.kind == ExportCookGuest.GuestKind.Event; }).Count;
 
-            if (count >= 2)
+            if (count >= UICookingTower.SpecialGuestActiveCountMax)
             {
                 return false;
             }
