@@ -391,7 +391,7 @@ public sealed class SoundManager : UnitySingleton<SoundManager> {
     private IEnumerator _playEventBgm = null;
 
     public void MainBgmStart() {
-        if(AppManager.Instance.ThemeID == 0) {
+        if(AppManager.Instance.ThemeID == (int)THEME_ID.NORMAL) {
             if(AppManager.Instance.UserOption.bgmList.Count == 0) {
                 if(_playMainBgm != null)  {            
                     StopCoroutine(_playMainBgm);
@@ -462,7 +462,7 @@ public sealed class SoundManager : UnitySingleton<SoundManager> {
 
     private IEnumerator PlayEventBgm() {
         int start_id = 0, end_id = 0;
-        if(AppManager.Instance.ThemeID == 1000) {
+        if(AppManager.Instance.ThemeID == (int)THEME_ID.HALLOWEEN) {
             start_id = (int)SoundClip.BGM_EVENT1;
             end_id = (int)SoundClip.BGM_EVENT2;
         }
