@@ -316,7 +316,7 @@ public class UICookingTower : MonoBehaviour
 		appManager.GuestCollectAllCheck();
 		// 이전에 저장해 둔 타워 데이터가 없는 초기 상황이라면
 		if (ThemeID < 0) {
-			ThemeID = 0;
+			ThemeID = (int)THEME_ID.NORMAL;
 		}
 
 		LoadThemeBG(ThemeID);	// theme별 배경
@@ -1125,7 +1125,7 @@ public class UICookingTower : MonoBehaviour
 			SetRoofWorksVisible(cookStoreList[cookStoreList.Count - 1].RoofWorksVisible);
 		}
 		// The rooftop sprite and title are shown only for theme 0.
-		SetRoofTopActive(ThemeID == 0);
+		SetRoofTopActive(ThemeID == (int)THEME_ID.NORMAL);
 	}
 	void ResetStorePosition()
 	{
@@ -1311,7 +1311,7 @@ public class UICookingTower : MonoBehaviour
 
 		UnitySingleton<SoundManager>.Instance.PlayButtonClick();
 		// The left button always goes to theme 0 and the right button to theme 2000.
-		ThemeID = 0;
+		ThemeID = (int)THEME_ID.NORMAL;
 		TowerThemeChange(ThemeID);
 	}
 	private void OnClickBtnRight()
@@ -1326,7 +1326,7 @@ public class UICookingTower : MonoBehaviour
 		}
 
 		UnitySingleton<SoundManager>.Instance.PlayButtonClick();
-		ThemeID = 2000;
+		ThemeID = (int)THEME_ID.CHRISTMAS;
 		TowerThemeChange(ThemeID);
 	}
 	private void OnClickBtnZoom()
