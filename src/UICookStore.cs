@@ -438,7 +438,7 @@ public class UICookStore : MonoBehaviour
         // 테마별 손님
         int theme_id = cookStoreData.theme;
 
-        if(theme_id != 0)
+        if(theme_id != (int)THEME_ID.NORMAL)
         {
             guestList = dataManager.GetCookGuestThemeList(theme_id);
         }
@@ -901,7 +901,7 @@ public class CookStoreGuestHelper
             }
 
             // 테마 스토어 제한 패스
-            if(theme_id == 0)
+            if(theme_id == (int)THEME_ID.NORMAL)
             {
                 long tick_now = System.DateTime.UtcNow.Ticks;
 
