@@ -52,8 +52,8 @@ public class UIPopupGdpr : UIPopupBase
     /// </summary>
     public void OnClickConfirm()
     {
-        (UnitySingleton<AppManager>.Instance as AppManager).SetConfirmPolicy();
-        (UnitySingleton<AppManager>.Instance as AppManager).UserInfoSave();
+        UnitySingleton<AppManager>.Instance.SetConfirmPolicy();
+        UnitySingleton<AppManager>.Instance.UserInfoSave();
 
         this.OnPopupCustom();
     }
