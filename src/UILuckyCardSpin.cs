@@ -25,7 +25,7 @@ public class UILuckyCardSpin : UILuckySpin
       ui_back = transCache.Find("ui_card/ui_back").GetComponent<UITexture>();
       ui_name = transCache.Find("ui_name").GetComponent<UILabel>();
 
-      _ani = transCache.GetComponent<Animation>() as Animation;
+      _ani = transCache.GetComponent<Animation>();
     }
 
     public void SetData(ExportCardDeck data)
