@@ -75,7 +75,7 @@ public class UIGuestCapture : MonoBehaviour {
         GameObject prefab = ResourceHelper.LoadAssetPrefab(string.Format("Prefab/Guest/{0}", cookGuestData.res));
         if (prefab != null)
         {
-            GameObject guestObject = Instantiate(prefab, Vector3.zero, Quaternion.identity, transGuest) as GameObject;
+            GameObject guestObject = Instantiate(prefab, Vector3.zero, Quaternion.identity, transGuest);
             guestObject.name = prefab.name;
 
             GuestBase guest = guestObject.GetComponent<GuestBase>();
