@@ -206,8 +206,7 @@ public class UILuckySpin : MonoBehaviour
     // 스핀 시작
     while (fs < duration)
     {
-      float deltaTime = Time.deltaTime;
-      fs += deltaTime;
+      fs += Time.deltaTime;
 
       ui_scroll.MoveRelative(movement);
 
@@ -216,10 +215,9 @@ public class UILuckySpin : MonoBehaviour
       yield return null;
     }
 
-    float cur_delta_time = Time.deltaTime;
     // Slowdown is frame-based: its length is measured from the current frame time, e.g. 3.5 s at
     // 0.02 s per frame gives 175 frames with a linear speed change each frame.
-    stopFrameCount = Mathf.RoundToInt(stopTime / cur_delta_time);
+    stopFrameCount = Mathf.RoundToInt(stopTime / Time.deltaTime);
     speedAdd = (speedEnd - speedStart) / stopFrameCount;
     finalDistance = speedStart * stopFrameCount + 0.5f * speedAdd * stopFrameCount * stopFrameCount;
     // Total distance covered while slowing, used to predict where the scroll comes to rest.
@@ -255,8 +253,7 @@ public class UILuckySpin : MonoBehaviour
 
     while (cur_frame <= stopFrameCount)
     {
-      var deltaTime = Time.deltaTime;
-      fs += deltaTime;
+      fs += Time.deltaTime;
 
       float cur_speed = speedStart + speedAdd * cur_frame;
       currentDistance += cur_speed;
