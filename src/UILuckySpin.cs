@@ -95,8 +95,8 @@ public class UILuckySpin : MonoBehaviour
 
   private void OnInitializeItem(GameObject go, int wrapIndex, int realIndex)
   {
-    var cardItem = go.GetComponent<UILuckySpinItem>();
-    if (cardItem != null)
+    var spinItem = go.GetComponent<UILuckySpinItem>();
+    if (spinItem != null)
     {
       // realIndex can be negative when scrolling left; e.g. -1 with 6 items gives -1, corrected to
       // 5.
@@ -106,8 +106,8 @@ public class UILuckySpin : MonoBehaviour
         spinIndex = ItemCount + spinIndex;
       }
 
-      cardItem.index = spinIndex;
-      UpdateItem(cardItem);
+      spinItem.index = spinIndex;
+      UpdateItem(spinItem);
     }
   }
 
