@@ -81,17 +81,17 @@ public class UILuckyValueSpin : UILuckySpin
 
 
         AppManager appMg = UnitySingleton<AppManager>.Instance;
-        ExportLuckyBonus leastBonus = null;
+        ExportLuckyBonus lastBonus = null;
         if (appMg.UserLuckyCard.itemCount > 0)
         {
-            leastBonus = UnitySingleton<DataManager>.Instance.GetLuckyBonusByCount(appMg.UserLuckyCard.itemCount);
+            lastBonus = UnitySingleton<DataManager>.Instance.GetLuckyBonusByCount(appMg.UserLuckyCard.itemCount);
         }
 
         // Remove returns false when the held card count matches no listed entry, so the list then
         // keeps its shuffled order.
-        if (null != leastBonus && luckyBonusList.Remove(leastBonus))
+        if (null != lastBonus && luckyBonusList.Remove(lastBonus))
         {
-            luckyBonusList.Insert(0, leastBonus);
+            luckyBonusList.Insert(0, lastBonus);
         }
 
     }
