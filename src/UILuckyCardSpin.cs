@@ -153,12 +153,10 @@ public class UILuckyCardSpin : UILuckySpin
     int rnd = UnityEngine.Random.Range(0, cont_card_own_deck.Count);
     int random_card_id = cont_card_own_deck[rnd];
 
-    int result_index = cardDesckList.FindIndex((a) =>
+    return cardDesckList.FindIndex((a) =>
     {
       return a.sid == random_card_id;
     });
-
-    return result_index;
   }
 
   private int GetUserNotOwnCardRandomIndex()
@@ -191,24 +189,20 @@ public class UILuckyCardSpin : UILuckySpin
         // 별 구매 리스트 중 가장 낮은 가격 반환
         var sid_value = cont_card_no_own_deck_star[0].sid;
 
-        var index = cardDesckList.FindIndex((a) =>
+        return cardDesckList.FindIndex((a) =>
         {
           return a.sid == sid_value;
         });
-
-        return index;
       }
     }
 
     int rnd = UnityEngine.Random.Range(0, cont_card_no_own_deck.Count);
     int random_card_id = cont_card_no_own_deck[rnd].sid;
 
-    int result_index = cardDesckList.FindIndex((a) =>
+    return cardDesckList.FindIndex((a) =>
     {
       return a.sid == random_card_id;
     });
-
-    return result_index;
   }
 
   protected override void UpdateItem(UILuckySpinItem item)
