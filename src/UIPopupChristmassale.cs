@@ -122,8 +122,7 @@ public class UIPopupChristmassale : UIPopupBase
 		// Leftover time past one second is kept, so updates stay on a one-second cadence.
 		float time = 0f;
 		AppManager appManager = UnitySingleton<AppManager>.Instance;
-		DateTime limitedTime = exportCookTheme.edate;
-		long limitedTick = limitedTime.Ticks;
+		long limitedTick = exportCookTheme.edate.Ticks;
 		TimeSpan span = new TimeSpan(limitedTick - appManager.Now.Ticks);
 		// Under a day the days count is truncated: 3 days 5 hours shows "D-3", and 5h7m9s shows
 		// "05:07:09".
@@ -223,8 +222,7 @@ public class UIPopupChristmassale : UIPopupBase
 			_aliceCardPos = _transform.Find("Item2/Card");
 			StartCoroutine(CallFlyingStarProc(isOz ? _ozPos : _alicePos, preCount, 10));
 			FlyingWelcomeCard flyingWelcomeCard = UnityEngine.Object.Instantiate(ResourceHelper.LoadResource<GameObject>("Prefab/ObjectPool/FlyingWelcome")).GetComponent<FlyingWelcomeCard>();
-			Vector3 deckShopPos = UnitySingleton<BotUI>.Instance._deckShopPos;
-			flyingWelcomeCard.Init(isOz ? _ozCardPos : _aliceCardPos, deckShopPos, delegate
+			flyingWelcomeCard.Init(isOz ? _ozCardPos : _aliceCardPos, UnitySingleton<BotUI>.Instance._deckShopPos, delegate
 			{
 				UnityEngine.Object.Destroy(flyingWelcomeCard.gameObject);
 				flyingWelcomeCard = null;
