@@ -78,15 +78,15 @@ public class UIPopupChristmassale : UIPopupBase
 		_finalPriceOz = _priceBtnOz.transform.Find("FinalPrice").GetComponent<UILabel>();
 		_finalPriceAlice = _priceBtnAlice.transform.Find("FinalPrice").GetComponent<UILabel>();
 		_closeBtn = _transform.Find("ui_bg/Close").gameObject;
-		UIButtonEvent uIButtonEvent = UIButtonEvent.Get(_priceBtnOz);
-		uIButtonEvent.AddClickEvent(OnClickOzBuy);
-		uIButtonEvent.AddClickEvent(uIButtonEvent.PlaySoundClick);
-		uIButtonEvent = UIButtonEvent.Get(_priceBtnAlice);
-		uIButtonEvent.AddClickEvent(OnClickAliceBuy);
-		uIButtonEvent.AddClickEvent(uIButtonEvent.PlaySoundClick);
-		uIButtonEvent = UIButtonEvent.Get(_closeBtn);
-		uIButtonEvent.AddClickEvent(OnClickClose);
-		uIButtonEvent.AddClickEvent(uIButtonEvent.PlaySoundClick);
+		UIButtonEvent buttonEvent = UIButtonEvent.Get(_priceBtnOz);
+		buttonEvent.AddClickEvent(OnClickOzBuy);
+		buttonEvent.AddClickEvent(buttonEvent.PlaySoundClick);
+		buttonEvent = UIButtonEvent.Get(_priceBtnAlice);
+		buttonEvent.AddClickEvent(OnClickAliceBuy);
+		buttonEvent.AddClickEvent(buttonEvent.PlaySoundClick);
+		buttonEvent = UIButtonEvent.Get(_closeBtn);
+		buttonEvent.AddClickEvent(OnClickClose);
+		buttonEvent.AddClickEvent(buttonEvent.PlaySoundClick);
 		// The Oz check runs first and only one package is hidden. The Alice item then takes the
 		// single-item slot and the background shrinks to 540x540.
 		if (UnitySingleton<AppManager>.Instance.IsOwnCard(FastEnumConvert.ToInt32(CARD_DECK_KIND.OZ)))
@@ -176,15 +176,15 @@ public class UIPopupChristmassale : UIPopupBase
 		// Without an initialized store, the price labels keep their prefab text.
 		if (UnitySingleton<InappManager>.Instance.IsInitialized())
 		{
-			PRODUCT_INFO pRODUCT_INFO = UnitySingleton<InappManager>.Instance.LogMetaData(PURCHASE_KIND.CHRISTMAS_OZ);
-			if (pRODUCT_INFO != null)
+			PRODUCT_INFO productInfo = UnitySingleton<InappManager>.Instance.LogMetaData(PURCHASE_KIND.CHRISTMAS_OZ);
+			if (productInfo != null)
 			{
-				_finalPriceOz.text = pRODUCT_INFO._priceString;
+				_finalPriceOz.text = productInfo._priceString;
 			}
-			pRODUCT_INFO = UnitySingleton<InappManager>.Instance.LogMetaData(PURCHASE_KIND.CHRISTMAS_ALICE);
-			if (pRODUCT_INFO != null)
+			productInfo = UnitySingleton<InappManager>.Instance.LogMetaData(PURCHASE_KIND.CHRISTMAS_ALICE);
+			if (productInfo != null)
 			{
-				_finalPriceAlice.text = pRODUCT_INFO._priceString;
+				_finalPriceAlice.text = productInfo._priceString;
 			}
 		}
 	}
