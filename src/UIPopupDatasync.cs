@@ -426,8 +426,7 @@ public class UIPopupDatasync : UIPopupBase
 			// 수신 실패
 			else
 			{
-				int error_code = result.code;
-				ShowPopupFailConnect(error_code, delegate {
+				ShowPopupFailConnect(result.code, delegate {
 					OnPopupCancel();
 				});
 			}
@@ -461,8 +460,7 @@ public class UIPopupDatasync : UIPopupBase
 			}
 			// 업로드 실패
 			else {
-				int error_code = result.code;
-				ShowPopupFailConnect(error_code, null);
+				ShowPopupFailConnect(result.code, null);
 			}
 		});
 	}
