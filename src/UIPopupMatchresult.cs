@@ -249,8 +249,7 @@ public class UIPopupMatchresult : UIPopupBase
                 UnitySingleton<CardManager>.Instance._matchGameStoreData.SetRibbonLevel(UnitySingleton<CardManager>.Instance._matchGameStoreData.GetRibbonLevel() + 1);
                 UnitySingleton<AppManager>.Instance.UserInfoSave();
 
-                int bonus = UICookingTower.Instance.TowerRibbonBonus;
-                _clearCoin1.text = string.Format("+ {0:#,##0}", bonus);
+                _clearCoin1.text = string.Format("+ {0:#,##0}", UICookingTower.Instance.TowerRibbonBonus);
                 RibbonRot ribbonRot = UnitySingleton<ObjectPool>.Instance.GetObject<RibbonRot>(POOL_NAME.RIBBONROT);
                 // CheckRibbonSpr ran before the increment, so the new ribbon still shows as off
                 // until OnCompleteRibbonAni updates the sprites.
@@ -355,9 +354,7 @@ public class UIPopupMatchresult : UIPopupBase
                         UnityEngine.Transform trans = transform;
                         trans.localScale = new UnityEngine.Vector3(0.9f, 0.9f);
 
-                        float time = 0.3f;
-
-                        TweenScale ts = TweenScale.Begin(gameObject, time, new UnityEngine.Vector3(1f, 1f));
+                        TweenScale ts = TweenScale.Begin(gameObject, 0.3f, new UnityEngine.Vector3(1f, 1f));
                         // Runs on real time, so a paused or slowed time scale does not hold the
                         // popup back.
                         ts.ignoreTimeScale = true;
