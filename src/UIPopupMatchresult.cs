@@ -381,8 +381,8 @@ public class UIPopupMatchresult : UIPopupBase
     /// </summary>
     private System.Collections.IEnumerator RotateMiniCards()
     {
-        float ms = 0.05f;
-        float bs = 0.5f;
+        float flipInterval = 0.05f;
+        float passPause = 0.5f;
 
         bool isToggle = true;
         float tick = 0f;
@@ -395,7 +395,7 @@ public class UIPopupMatchresult : UIPopupBase
             {
                 _rotateCards[i].Rotate(nextToggle);
                 tick = 0f;
-                while (tick < ms)
+                while (tick < flipInterval)
                 {
                     tick += UnityEngine.Time.deltaTime;
                     yield return null;
@@ -405,7 +405,7 @@ public class UIPopupMatchresult : UIPopupBase
             // XOR with true flips the direction on every pass.
             nextToggle ^= isToggle;
             tick = 0f;
-            while (tick < bs)
+            while (tick < passPause)
             {
                 tick += UnityEngine.Time.deltaTime;
                 yield return null;
