@@ -1030,8 +1030,7 @@ public class UIPopupMission : UIPopupBase
             }
             else if (popupBase.popupParam.msg == UIPopupMsg.Custom)
             {
-                int kind = popupBase.popupParam.param;
-                switch (kind)
+                switch (popupBase.popupParam.param)
                 {
                     case 1:
                         // Each item is added only when its amount is positive, so a zero count
@@ -1133,8 +1132,7 @@ public class UIPopupMission : UIPopupBase
             yield return null;
         }
 
-        int end = start + reward;
-        TopUI.Instance.RefreshStarLerp(start, end);
+        TopUI.Instance.RefreshStarLerp(start, start + reward);
 
         BotUI.Instance.CheckCardNoti();
         BotUI.Instance.CheckMissionNoti();
