@@ -501,8 +501,7 @@ public class UIPopupDailyReward : UIPopupBase
 			UnitySingleton<SoundManager>.Instance.PlayEFT(SoundClip.CARD_OVER);
 			// Waits for each remaining card's flip before starting the next one.
 			yield return StartCoroutine(RotAnotherProc(_rotIndex[idx]));
-			int num = idx + 1;
-			idx = num;
+			idx++;
 		}
 		fs = 0f;
 		while (fs < 1f)
@@ -513,8 +512,7 @@ public class UIPopupDailyReward : UIPopupBase
 			{
 				_cards[_rotIndex[idx2]].localScale = Vector3.Lerp(_scale[0], _scale[1], fs);
 				yield return null;
-				int num = idx2 + 1;
-				idx2 = num;
+				idx2++;
 			}
 		}
 		for (int k = 0; k < _rotIndex.Count; k++)
@@ -560,8 +558,7 @@ public class UIPopupDailyReward : UIPopupBase
 				fs += Time.smoothDeltaTime * 5f;
 				_cards[_rotIndex[idx]].localScale = Vector3.Lerp(_scale[1], _scale[0], fs);
 				yield return null;
-				int num = idx + 1;
-				idx = num;
+				idx++;
 			}
 		}
 		for (int j = 0; j < _rotIndex.Count; j++)
@@ -629,8 +626,7 @@ public class UIPopupDailyReward : UIPopupBase
 				}
 				yield return null;
 			}
-			int num2 = idx2 + 1;
-			idx2 = num2;
+			idx2++;
 		}
 		for (int num3 = 0; num3 < 3; num3++)
 		{
