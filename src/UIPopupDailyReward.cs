@@ -155,7 +155,7 @@ public class UIPopupDailyReward : UIPopupBase
 	private void LoadPresentData()
 	{
 		// Multiplier on every reward count. At 1 the table counts are used as they are.
-		int num = 1;
+		int multiplier = 1;
 		if (UnitySingleton<DataManager>.Instance.DailyRewardCount > 0)
 		{
 			_presentInfo = new DailyPresentInfo[UnitySingleton<DataManager>.Instance.DailyRewardCount];
@@ -166,7 +166,7 @@ public class UIPopupDailyReward : UIPopupBase
 			{
 				ExportDailyReward dailyRewardData = UnitySingleton<DataManager>.Instance.GetDailyRewardData(i);
 				kind = (DAILY_KIND)dailyRewardData.id;
-				count = dailyRewardData.count * num;
+				count = dailyRewardData.count * multiplier;
 				rate = dailyRewardData.rate;
 				_presentInfo[i] = new DailyPresentInfo(kind, count, rate);
 			}
@@ -175,13 +175,13 @@ public class UIPopupDailyReward : UIPopupBase
 		{
 			// Fallback table used when the data manager has no rows. The rates total 920.
 			_presentInfo = new DailyPresentInfo[8];
-			_presentInfo[0] = new DailyPresentInfo(DAILY_KIND.JACKPOT, 5 * num, 20);
-			_presentInfo[1] = new DailyPresentInfo(DAILY_KIND.HINT1, 2 * num, 150);
-			_presentInfo[2] = new DailyPresentInfo(DAILY_KIND.HINT2, 5 * num, 100);
-			_presentInfo[3] = new DailyPresentInfo(DAILY_KIND.UNDO1, 2 * num, 200);
-			_presentInfo[4] = new DailyPresentInfo(DAILY_KIND.UNDO2, 5 * num, 150);
-			_presentInfo[5] = new DailyPresentInfo(DAILY_KIND.SHUFFLE1, 2 * num, 100);
-			_presentInfo[6] = new DailyPresentInfo(DAILY_KIND.SHUFFLE2, 5 * num, 50);
+			_presentInfo[0] = new DailyPresentInfo(DAILY_KIND.JACKPOT, 5 * multiplier, 20);
+			_presentInfo[1] = new DailyPresentInfo(DAILY_KIND.HINT1, 2 * multiplier, 150);
+			_presentInfo[2] = new DailyPresentInfo(DAILY_KIND.HINT2, 5 * multiplier, 100);
+			_presentInfo[3] = new DailyPresentInfo(DAILY_KIND.UNDO1, 2 * multiplier, 200);
+			_presentInfo[4] = new DailyPresentInfo(DAILY_KIND.UNDO2, 5 * multiplier, 150);
+			_presentInfo[5] = new DailyPresentInfo(DAILY_KIND.SHUFFLE1, 2 * multiplier, 100);
+			_presentInfo[6] = new DailyPresentInfo(DAILY_KIND.SHUFFLE2, 5 * multiplier, 50);
 			_presentInfo[7] = new DailyPresentInfo(DAILY_KIND.COIN, 0, 150);
 		}
 	}
@@ -312,18 +312,18 @@ public class UIPopupDailyReward : UIPopupBase
 	private DailyPresentInfo GetSelectItemIndex(bool isFirstItem = false)
 	{
 		DailyPresentInfo result = new DailyPresentInfo();
-		int num = 0;
-		int num2 = 0;
+		int roll = 0;
+		int cumulativeRate = 0;
 		for (int i = 0; i < _presentIndex.Count; i++)
 		{
-			num += _presentInfo[_presentIndex[i]]._rate;
+			roll += _presentInfo[_presentIndex[i]]._rate;
 		}
 		// The integer overload excludes the upper bound.
-		num = UnityEngine.Random.Range(0, num);
+		roll = UnityEngine.Random.Range(0, roll);
 		for (int j = 0; j < _presentIndex.Count; j++)
 		{
-			num2 += _presentInfo[_presentIndex[j]]._rate;
-			if (num <= num2)
+			cumulativeRate += _presentInfo[_presentIndex[j]]._rate;
+			if (roll <= cumulativeRate)
 			{
 				result = _presentInfo[_presentIndex[j]];
 				if (isFirstItem)
@@ -675,8 +675,8 @@ public class UIPopupDailyReward : UIPopupBase
 			// The coins were already added in OpenCardProc, so the counter animates up from the
 			// current total minus the reward.
 			count = UnitySingleton<AppManager>.Instance.GetDailyRewardCoin();
-			int end2 = UnitySingleton<AppManager>.Instance.GetCoinTheme();
-			int start = end2 - count;
+			int end = UnitySingleton<AppManager>.Instance.GetCoinTheme();
+			int start = end - count;
 			float fs = 0f;
 			// One flying-coin group per frame, clamped to 20..40. For example, 300 coins gives 15,
 			// raised to 20; 1000 coins gives 50, lowered to 40.
@@ -690,13 +690,13 @@ public class UIPopupDailyReward : UIPopupBase
 				{
 					// The coins start from the icon of the first card picked.
 					UnitySingleton<ObjectPool>.Instance.GetObject(POOL_NAME.FLYINGCOINGROUP).SetPosition(_oneItem[_selectedIndex[0]].transform);
-					UnitySingleton<TopUI>.Instance.InitGameCoin((int)Mathf.Lerp(start, end2, fs));
+					UnitySingleton<TopUI>.Instance.InitGameCoin((int)Mathf.Lerp(start, end, fs));
 					coinCount--;
 				}
 				yield return null;
 			}
 			// Snap to the exact total, since the lerp stops short of 1.
-			UnitySingleton<TopUI>.Instance.InitGameCoin(end2);
+			UnitySingleton<TopUI>.Instance.InitGameCoin(end);
 		}
 		// Refresh the bottom bar so the granted items show.
 		UnitySingleton<BotUI>.Instance.SetHint();
