@@ -118,19 +118,19 @@ public class UIPopupDailyReward : UIPopupBase
 			_oneItemIcon[n] = _oneItem[n].GetComponent<UISprite>();
 		}
 		_count = new UILabel[4];
-		for (int num = 0; num < 4; num++)
+		for (int i = 0; i < 4; i++)
 		{
-			_count[num] = _frontCard[num].transform.Find("Label").GetComponent<UILabel>();
+			_count[i] = _frontCard[i].transform.Find("Label").GetComponent<UILabel>();
 		}
 		_cardAni = new Animation[4];
-		for (int num2 = 0; num2 < 4; num2++)
+		for (int i = 0; i < 4; i++)
 		{
-			_cardAni[num2] = _frontCard[num2].GetComponent<Animation>();
+			_cardAni[i] = _frontCard[i].GetComponent<Animation>();
 		}
 		_audioSource = new AudioSource[4];
-		for (int num3 = 0; num3 < 4; num3++)
+		for (int i = 0; i < 4; i++)
 		{
-			_audioSource[num3] = _cards[num3].GetComponent<AudioSource>();
+			_audioSource[i] = _cards[i].GetComponent<AudioSource>();
 		}
 		_recvBtn = _transform.Find("popup/Bg/RecvBtn").gameObject;
 		Open();
@@ -620,32 +620,32 @@ public class UIPopupDailyReward : UIPopupBase
 			while (fs < 1f)
 			{
 				fs += Time.deltaTime * 6f;
-				for (int num = 0; num < 3; num++)
+				for (int i = 0; i < 3; i++)
 				{
-					_cards[cardIndex[num]].localPosition = Vector3.Lerp(startPos[num], endPos[num], fs);
+					_cards[cardIndex[i]].localPosition = Vector3.Lerp(startPos[i], endPos[i], fs);
 				}
 				yield return null;
 			}
 			idx2++;
 		}
-		for (int num3 = 0; num3 < 3; num3++)
+		for (int i = 0; i < 3; i++)
 		{
-			_cards[cardIndex[num3]].localPosition = endPos[num3];
-			_cardCollider[cardIndex[num3]].enabled = true;
+			_cards[cardIndex[i]].localPosition = endPos[i];
+			_cardCollider[cardIndex[i]].enabled = true;
 		}
 		int tempIndex = _rotIndex[0];
 		float x = _cards[_rotIndex[0]].localPosition.x;
-		for (int num4 = 0; num4 < _rotIndex.Count; num4++)
+		for (int i = 0; i < _rotIndex.Count; i++)
 		{
-			tempIndex = _rotIndex[num4];
-			x = _cards[_rotIndex[num4]].localPosition.x;
-			for (int num5 = num4 + 1; num5 < _rotIndex.Count; num5++)
+			tempIndex = _rotIndex[i];
+			x = _cards[_rotIndex[i]].localPosition.x;
+			for (int j = i + 1; j < _rotIndex.Count; j++)
 			{
-				if (_cards[_rotIndex[num5]].localPosition.x < x)
+				if (_cards[_rotIndex[j]].localPosition.x < x)
 				{
-					tempIndex = _rotIndex[num5 - 1];
-					_rotIndex[num5 - 1] = _rotIndex[num5];
-					_rotIndex[num5] = tempIndex;
+					tempIndex = _rotIndex[j - 1];
+					_rotIndex[j - 1] = _rotIndex[j];
+					_rotIndex[j] = tempIndex;
 				}
 			}
 		}
