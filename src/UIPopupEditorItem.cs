@@ -322,8 +322,7 @@ void OnClickFPS()
 
 			if (chage_bar)
 			{
-				int guage_col = GageMax - GageMin;
-				ui_slider.value = (float)(gageValue - GageMin) / (float)guage_col;
+				ui_slider.value = (float)(gageValue - GageMin) / (float)(GageMax - GageMin);
 			}
 		}
 
@@ -340,8 +339,7 @@ void OnClickFPS()
 		{
 			// The slider position maps linearly to the range and is truncated, e.g. min 0, max
 			// 1000 at 0.4567 gives 456. The bar is not reset, so the slider keeps its position.
-			int get_value = (int)Mathf.Lerp(GageMin, GageMax, ui_slider.value);
-			SetValueData(get_value, false);
+			SetValueData((int)Mathf.Lerp(GageMin, GageMax, ui_slider.value), false);
 		}
 
 		void OnClickLeft()
