@@ -150,21 +150,21 @@ void OnClickFPS()
 		// selected, so the player always owns one of each.
 		for (int i = appManager.UserItem.cardOwnDeck.Count - 1; i >= 0; i--)
 		{
-			if (appManager.UserItem.cardOwnDeck[i] != 1)
+			if (appManager.UserItem.cardOwnDeck[i] != UserItemData.DEFAULT_CARD_DECK)
 			{
 				appManager.UserItem.cardOwnDeck.RemoveAt(i);
 			}
 		}
-		appManager.UserItem.currentCardDeck = 1;
+		appManager.UserItem.currentCardDeck = UserItemData.DEFAULT_CARD_DECK;
 
 		for (int i = appManager.UserItem.tableOwn.Count - 1; i >= 0; i--)
 		{
-			if (appManager.UserItem.tableOwn[i] != 1)
+			if (appManager.UserItem.tableOwn[i] != UserItemData.DEFAULT_TABLE)
 			{
 				appManager.UserItem.tableOwn.RemoveAt(i);
 			}
 		}
-		appManager.UserItem.currentTable = 1;
+		appManager.UserItem.currentTable = UserItemData.DEFAULT_TABLE;
 	}
 
 	public void OnClickLuckyCard()
