@@ -95,7 +95,7 @@ public class UIPopupAttendance : UIPopupBase
         for (int i = 0; i < rewardList.Count; i++)
         {
             // At most 15 days are shown; rows past the 15th are dropped.
-            if(i >= 15)
+            if(i >= UserEventData.ATTEND_COUNT_MAX)
             {
                 break;
             }
