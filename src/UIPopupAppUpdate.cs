@@ -4,8 +4,7 @@ public class UIPopupAppUpdate : UIPopupBase
 {
     protected override void OnAwake ()
     {
-        Transform cacheTrans = transform;
-        UIButtonEvent.Get(cacheTrans.Find("btn_ok").gameObject).onClick = OnClickBtnOK;
+        UIButtonEvent.Get(transform.Find("btn_ok").gameObject).onClick = OnClickBtnOK;
     }
 
     private void OnClickBtnOK()
