@@ -27,9 +27,9 @@ public class UIPopupDataPolicy : UIPopupBase
 
 	private void OpenConfigPopup()
 	{
-		UIPopupBase uIPopupBase = Push("ui_popup_config", true);
+		UIPopupBase popup = Push("ui_popup_config", true);
 		// The config popup is removed again when it sends its message.
-		uIPopupBase.onPopupMessage = delegate(UIPopupBase popupBase)
+		popup.onPopupMessage = delegate(UIPopupBase popupBase)
 		{
 			Pop(popupBase);
 		};
