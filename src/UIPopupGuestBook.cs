@@ -95,8 +95,7 @@ public class UIPopupGuestBook : UIPopupBase
 
     public GuestBase GetGuestObjectByID(int _id)
     {
-        var data = UnitySingleton<DataManager>.Instance.GetCookGuestByID(_id);
-        return GetGuestObject(data);
+        return GetGuestObject(UnitySingleton<DataManager>.Instance.GetCookGuestByID(_id));
     }
 
     /// <summary>
