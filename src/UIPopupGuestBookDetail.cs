@@ -168,8 +168,7 @@ public class UIPopupGuestBookDetail : MonoBehaviour
 
     public void SetFocusItem(ExportCookGuest item)
     {
-        int index = ui_guest_book.guestDataListAll.IndexOf(item);
-        SetFocusIndex(index);
+        SetFocusIndex(ui_guest_book.guestDataListAll.IndexOf(item));
     }
 
     private int GetListItemCount()
@@ -394,8 +393,7 @@ public class UIPopupGuestBookDetail : MonoBehaviour
             // With no parent UIPanel the cell keeps its scale. boxCollider must exist on the cell.
             if (ui_panel != null)
             {
-                Vector2 clip_offset = ui_panel.clipOffset;
-                float offsetX = this.transCache.localPosition.x - clip_offset.x;
+                float offsetX = this.transCache.localPosition.x - ui_panel.clipOffset.x;
                 float width = Mathf.Abs(offsetX) / boxCollider.size.x;
                 width = Mathf.Clamp(width, 0f, 1f);
 
