@@ -245,7 +245,7 @@ public class UIPopupGuestBookDetail : MonoBehaviour
         ShareScreenShot(SHARE_KIND.INSTA);
     }
 
-    private void ShareScreenShot(SHARE_KIND _shard)
+    private void ShareScreenShot(SHARE_KIND kind)
     {
         // Only one share runs at a time. share_kind stays set until the capture callback, so taps
         // during a capture are dropped.
@@ -254,7 +254,7 @@ public class UIPopupGuestBookDetail : MonoBehaviour
             return;
         }
 
-        share_kind = _shard;
+        share_kind = kind;
 
         // The capture board is created once and reused, and it is hidden again after each share.
         if (ui_guest_capture == null)
