@@ -394,10 +394,10 @@ public class UIPopupGuestBookDetail : MonoBehaviour
             if (ui_panel != null)
             {
                 float offsetX = this.transCache.localPosition.x - ui_panel.clipOffset.x;
-                float width = Mathf.Abs(offsetX) / boxCollider.size.x;
-                width = Mathf.Clamp(width, 0f, 1f);
+                float distanceRatio = Mathf.Abs(offsetX) / boxCollider.size.x;
+                distanceRatio = Mathf.Clamp(distanceRatio, 0f, 1f);
 
-                float scale = 1f - width;
+                float scale = 1f - distanceRatio;
                 if (cook_guest != null)
                 {
                     scale = Mathf.Lerp(GuestScaleMin, GuestScaleMax, scale);
