@@ -10,7 +10,7 @@ using System;
 public class UIPopupGuestBookDetail : MonoBehaviour
 {
     private Transform transCache = null;
-    private UnityEngine.GameObject prefabs;
+    private UnityEngine.GameObject prefab;
 
     private UILabel ui_name;
     private UILabel ui_desc;
@@ -58,7 +58,7 @@ public class UIPopupGuestBookDetail : MonoBehaviour
         {
             ui_listview = new CUIListView();
             ui_listview.m_scItemList = ui_scrollview.gameObject;
-            ui_listview.m_pfItem = prefabs;
+            ui_listview.m_pfItem = prefab;
             ui_listview.OnUpdateItem = OnListUpdateItem;
             ui_listview.OnGetItemCount = GetListItemCount;
             ui_listview.Init();
@@ -77,8 +77,8 @@ public class UIPopupGuestBookDetail : MonoBehaviour
         }
 
         transCache = transform;
-        prefabs = transCache.Find("ui_scroll/ui_item").gameObject;
-        prefabs.AddComponent<GuestBookDetailItem>();
+        prefab = transCache.Find("ui_scroll/ui_item").gameObject;
+        prefab.AddComponent<GuestBookDetailItem>();
         ui_scrollview = transCache.Find("ui_scroll/ui_scrollview").GetComponent<UIScrollView>();
         ui_center_child = ui_scrollview.GetComponent<UICenterOnChild>();
         // Registered only once, because Init returns early after the first call.
