@@ -10,7 +10,7 @@ using System;
 public class UIPopupGuestBookList : MonoBehaviour
 {
     private Transform transCache = null;
-    private UnityEngine.GameObject prefabs;
+    private UnityEngine.GameObject prefab;
 
     private UIScrollView ui_scrollview;
     private CUIListView ui_listview;
@@ -39,7 +39,7 @@ public class UIPopupGuestBookList : MonoBehaviour
         {
             ui_listview = new CUIListView();
             ui_listview.m_scItemList = ui_scrollview.gameObject;
-            ui_listview.m_pfItem = prefabs;
+            ui_listview.m_pfItem = prefab;
             ui_listview.OnUpdateItem = OnListUpdateItem;
             ui_listview.OnGetItemCount = GetListItemCount;
             ui_listview.Init();
@@ -60,10 +60,10 @@ public class UIPopupGuestBookList : MonoBehaviour
         }
 
         transCache = transform;
-        prefabs = transCache.Find("ui_item").gameObject;
+        prefab = transCache.Find("ui_item").gameObject;
         // The template gets the item component before the list view clones it, so every cell
         // carries GuestBookListItem for OnListUpdateItem.
-        prefabs.AddComponent<GuestBookListItem>();
+        prefab.AddComponent<GuestBookListItem>();
         ui_scrollview = transCache.Find("ui_scrollview").GetComponent<UIScrollView>();
     }
 
