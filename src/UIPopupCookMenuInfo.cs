@@ -541,10 +541,10 @@ public class UIPopupCookMenuInfo : UIPopupBase
     /// <summary>
     /// 스크린 캡쳐 공유하기
     /// </summary>
-    /// <param name="_shard"></param>
-    private void ScreenShotShare(SHARE_KIND _shard)
+    /// <param name="kind"></param>
+    private void ScreenShotShare(SHARE_KIND kind)
     {
-        this.shareKind = _shard;
+        this.shareKind = kind;
 
         if (cookMenuCapture == null)
         {
