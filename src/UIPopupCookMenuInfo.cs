@@ -561,8 +561,7 @@ public class UIPopupCookMenuInfo : UIPopupBase
 
         cookMenuCapture.gameObject.SetActive(true);
 
-        ExportCookMenu cookMenu = cookStoreData.menuDataList[SelectIndex];
-        cookMenuCapture.SetMenuInfo(cookMenu);
+        cookMenuCapture.SetMenuInfo(cookStoreData.menuDataList[SelectIndex]);
 
         // 스크린샷 만들기
         cookMenuCapture.ScreenCapture(() =>
@@ -677,8 +676,7 @@ public class UIPopupCookMenuInfo : UIPopupBase
         EnableTweenScale(btn_ok.gameObject, false);
         btn_ok.gameObject.SetActive(false);
 
-        UIPopupCookMenuItem item = scrollItemList[SelectIndex];
-        item.DoBuyChefAniamtion(onComplete);
+        scrollItemList[SelectIndex].DoBuyChefAniamtion(onComplete);
     }
 
     /// <summary>
