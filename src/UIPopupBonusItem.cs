@@ -7,7 +7,7 @@ using UnityEngine;
 /// </summary>
 public class UIPopupBonusItem : UIPopupBase
 {
-	private UISprite _icons;
+	private UISprite _icon;
 
 	private UILabel _count;
 
@@ -19,24 +19,24 @@ public class UIPopupBonusItem : UIPopupBase
 	public void Init(CRecieveItem item)
 	{
 		UnitySingleton<TopUI>.Instance.PlayMenuPurchaseParticle(true, false, false);
-		_icons = transform.Find("Bg/item1/Icon").GetComponent<UISprite>();
+		_icon = transform.Find("Bg/item1/Icon").GetComponent<UISprite>();
 		_count = transform.Find("Bg/Count1").GetComponent<UILabel>();
 		// The checks run shuffle, hint, undo, so a later positive count overwrites an earlier one.
 		// With all three at zero the prefab's icon and text stay.
 		if (item._shuffle > 0)
 		{
-			_icons.spriteName = "dailyshuffle";
+			_icon.spriteName = "dailyshuffle";
 			// A count of 1500 shows as "x1,500".
 			_count.text = string.Format("{0} x{1:#,##0}", UnitySingleton<DataManager>.Instance.GetGameText("shuffle"), item._shuffle);
 		}
 		if (item._hint > 0)
 		{
-			_icons.spriteName = "dailyhint";
+			_icon.spriteName = "dailyhint";
 			_count.text = string.Format("{0} x{1:#,##0}", UnitySingleton<DataManager>.Instance.GetGameText("hint"), item._hint);
 		}
 		if (item._undo > 0)
 		{
-			_icons.spriteName = "dailyundo";
+			_icon.spriteName = "dailyundo";
 			_count.text = string.Format("{0} x{1:#,##0}", UnitySingleton<DataManager>.Instance.GetGameText("undo"), item._undo);
 		}
 	}
