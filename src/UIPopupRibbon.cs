@@ -185,7 +185,7 @@ public class UIPopupRibbon : UIPopupBase {
         sequence.Append(ui_play_cost.transform.DOLocalMoveY(35.0f, playTime));
         sequence.Join(ui_play_icon.transform.DOLocalMoveY(35.0f, playTime));
         // The timeline is a 0.5 s rise, a 0.3 s pause and a 0.25 s fade, about 1.05 s in total.
-        sequence.AppendInterval(0.3f);
+        sequence.AppendInterval(endDelay);
         sequence.Append(DOTween.To(() => ui_play_icon.alpha, (a) => ui_play_icon.alpha = a, 0.0f, 0.25f));
         sequence.Join(DOTween.To(() => ui_play_cost.alpha, (a) => ui_play_cost.alpha = a, 0.0f, 0.25f));
 
