@@ -71,12 +71,12 @@ public class UIPopupSupersale : UIPopupBase
 		_backTex = _setItems[1].transform.Find("Card/Back").GetComponent<UITexture>();
 		_priceBtn = _transform.Find("ui_bg/PriceBtn").gameObject;
 		_closeBtn = _transform.Find("ui_bg/Close").gameObject;
-		UIButtonEvent uIButtonEvent = UIButtonEvent.Get(_priceBtn);
-		uIButtonEvent.AddClickEvent(OnClickBuy);
-		uIButtonEvent.AddClickEvent(uIButtonEvent.PlaySoundClick);
-		uIButtonEvent = UIButtonEvent.Get(_closeBtn);
-		uIButtonEvent.AddClickEvent(OnClickClose);
-		uIButtonEvent.AddClickEvent(uIButtonEvent.PlaySoundClick);
+		UIButtonEvent btnEvent = UIButtonEvent.Get(_priceBtn);
+		btnEvent.AddClickEvent(OnClickBuy);
+		btnEvent.AddClickEvent(btnEvent.PlaySoundClick);
+		btnEvent = UIButtonEvent.Get(_closeBtn);
+		btnEvent.AddClickEvent(OnClickClose);
+		btnEvent.AddClickEvent(btnEvent.PlaySoundClick);
 	}
 
 	public void Init(EVENT_PACKAGE_ID eventId)
@@ -87,8 +87,8 @@ public class UIPopupSupersale : UIPopupBase
 		{
 			_noAdsInfoLabel.enabled = false;
 		}
-		UISprite[] array = null;
-		UILabel[] array2 = null;
+		UISprite[] icons = null;
+		UILabel[] counts = null;
 		// ID_01, ID_02 and ID_05 use the first item set. ID_03 and ID_04 use the second set, which
 		// also holds the card front and back textures.
 		switch (iabEventData.eid)
@@ -98,15 +98,15 @@ public class UIPopupSupersale : UIPopupBase
 		case EVENT_PACKAGE_ID.ID_05:
 			_setItems[0].SetActive(true);
 			_setItems[1].SetActive(false);
-			array = _item1Icon;
-			array2 = _item1Count;
+			icons = _item1Icon;
+			counts = _item1Count;
 			break;
 		case EVENT_PACKAGE_ID.ID_03:
 		case EVENT_PACKAGE_ID.ID_04:
 			_setItems[0].SetActive(false);
 			_setItems[1].SetActive(true);
-			array = _item2Icon;
-			array2 = _item2Count;
+			icons = _item2Icon;
+			counts = _item2Count;
 			break;
 		}
 		// Item i fills slot i of a two-slot array, so only the first two list entries can be icon
@@ -116,26 +116,26 @@ public class UIPopupSupersale : UIPopupBase
 			switch (iabEventData.itemList[i].item)
 			{
 			case ExportIABEventItem.Item.Coin:
-				array[i].spriteName = "resultCoin";
+				icons[i].spriteName = "resultCoin";
 				// The format adds thousands separators and no decimals, e.g. 12500 shows as
 				// "x12,500".
-				array2[i].text = string.Format("x{0:#,##0}", iabEventData.itemList[i].count);
+				counts[i].text = string.Format("x{0:#,##0}", iabEventData.itemList[i].count);
 				break;
 			case ExportIABEventItem.Item.Star:
-				array[i].spriteName = "shopstar";
-				array2[i].text = string.Format("x{0:#,##0}", iabEventData.itemList[i].count);
+				icons[i].spriteName = "shopstar";
+				counts[i].text = string.Format("x{0:#,##0}", iabEventData.itemList[i].count);
 				break;
 			case ExportIABEventItem.Item.Hint:
-				array[i].spriteName = "shophint";
-				array2[i].text = string.Format("x{0:#,##0}", iabEventData.itemList[i].count);
+				icons[i].spriteName = "shophint";
+				counts[i].text = string.Format("x{0:#,##0}", iabEventData.itemList[i].count);
 				break;
 			case ExportIABEventItem.Item.Undo:
-				array[i].spriteName = "shopundo";
-				array2[i].text = string.Format("x{0:#,##0}", iabEventData.itemList[i].count);
+				icons[i].spriteName = "shopundo";
+				counts[i].text = string.Format("x{0:#,##0}", iabEventData.itemList[i].count);
 				break;
 			case ExportIABEventItem.Item.Shuffle:
-				array[i].spriteName = "shopshuffle";
-				array2[i].text = string.Format("x{0:#,##0}", iabEventData.itemList[i].count);
+				icons[i].spriteName = "shopshuffle";
+				counts[i].text = string.Format("x{0:#,##0}", iabEventData.itemList[i].count);
 				break;
 			// A card item writes no icon or count. It only loads the deck textures
 			// "CardShop/<text_id>_F" and "CardShop/<text_id>_B".
@@ -157,10 +157,10 @@ public class UIPopupSupersale : UIPopupBase
 		// Otherwise the price comes from DataManager.
 		if (UnitySingleton<InappManager>.Instance.IsInitialized())
 		{
-			PRODUCT_INFO pRODUCT_INFO = UnitySingleton<InappManager>.Instance.LogMetaData(iabEventData.iab_id);
-			if (pRODUCT_INFO != null)
+			PRODUCT_INFO productInfo = UnitySingleton<InappManager>.Instance.LogMetaData(iabEventData.iab_id);
+			if (productInfo != null)
 			{
-				_finalPrice.text = pRODUCT_INFO._priceString;
+				_finalPrice.text = productInfo._priceString;
 			}
 			else
 			{
