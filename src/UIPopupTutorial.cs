@@ -40,9 +40,9 @@ public class UIPopupTutorial : UIPopupBase
 		_texture2Tr = base.transform.Find("Bg/Texture2");
 		_texture2 = _texture2Tr.GetComponent<UITexture>();
 		_nextBtn = base.transform.Find("Bg/NextBtn").gameObject;
-		UIButtonEvent uIButtonEvent = UIButtonEvent.Get(_nextBtn);
-		uIButtonEvent.AddClickEvent(OnClickNextBtn);
-		uIButtonEvent.AddClickEvent(uIButtonEvent.PlaySoundClick);
+		UIButtonEvent btnEvent = UIButtonEvent.Get(_nextBtn);
+		btnEvent.AddClickEvent(OnClickNextBtn);
+		btnEvent.AddClickEvent(btnEvent.PlaySoundClick);
 		// There are eight indicator dots, and OnGuageCount indexes them by page, so a category can
 		// have at most eight pages.
 		_guageCountSpr = new UISprite[8];
@@ -65,11 +65,11 @@ public class UIPopupTutorial : UIPopupBase
 
 	private void InitGuageCount(int count)
 	{
-		bool flag = count % 2 == 0;
-		int num = count / 2;
+		bool isEven = count % 2 == 0;
+		int half = count / 2;
 		// Dots are 30 apart and centred on x = 0. A count of 4 gives -45, -15, 15, 45, and a count
 		// of 3 gives -30, 0, 30.
-		Vector3 position = new Vector3((!flag) ? ((float)num * -30f) : ((float)num * -30f + 15f), 0f, 0f);
+		Vector3 position = new Vector3((!isEven) ? ((float)half * -30f) : ((float)half * -30f + 15f), 0f, 0f);
 		for (int i = 0; i < _guageCountSpr.Length; i++)
 		{
 			if (i < count)
