@@ -60,18 +60,18 @@ public class UIPopupTowerScreen : UIPopupBase
 			is_anchor = true;
 			if (UnitySingleton<AppManager>.Instance._isIphoneX)
 			{
-				UIWidget component = transGroup.GetComponent<UIWidget>();
+				UIWidget groupWidget = transGroup.GetComponent<UIWidget>();
 				// On iPhone X the button group stretches the full width and is anchored to the
 				// bottom with a height of 200.
-				component.leftAnchor.Set(0f, 0f);
-				component.rightAnchor.Set(1f, 0f);
-				component.bottomAnchor.Set(0f, 0f);
-				component.topAnchor.Set(0f, 200f);
+				groupWidget.leftAnchor.Set(0f, 0f);
+				groupWidget.rightAnchor.Set(1f, 0f);
+				groupWidget.bottomAnchor.Set(0f, 0f);
+				groupWidget.topAnchor.Set(0f, 200f);
 			}
-			UIWidget[] componentsInChildren = transGroup.GetComponentsInChildren<UIWidget>();
-			for (int i = 0; i < componentsInChildren.Length; i++)
+			UIWidget[] widgets = transGroup.GetComponentsInChildren<UIWidget>();
+			for (int i = 0; i < widgets.Length; i++)
 			{
-				componentsInChildren[i].UpdateAnchors();
+				widgets[i].UpdateAnchors();
 			}
 		}
 	}
@@ -104,8 +104,8 @@ public class UIPopupTowerScreen : UIPopupBase
 			// capture's aspect, e.g. height 900 with a 1080x1920 capture gives a scale of 0.46875
 			// and a width of 506.
 			ui_texture.ResetAndUpdateAnchors();
-			float num = (float)ui_texture.height / (float)ui_capture.height;
-			ui_texture.width = (int)((float)ui_capture.width * num);
+			float scale = (float)ui_texture.height / (float)ui_capture.height;
+			ui_texture.width = (int)((float)ui_capture.width * scale);
 		}
 	}
 
@@ -133,9 +133,9 @@ public class UIPopupTowerScreen : UIPopupBase
 		ScreenShotShare(SHARE_KIND.INSTA);
 	}
 
-	private void ScreenShotShare(SHARE_KIND _shard)
+	private void ScreenShotShare(SHARE_KIND kind)
 	{
-		shareKind = _shard;
+		shareKind = kind;
 		UnitySingleton<AppManager>.Instance.ShareScreenshot(shareKind, ui_capture, SHARE_CALL.TOWER, ShareResult);
 	}
 
