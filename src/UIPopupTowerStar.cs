@@ -62,8 +62,7 @@ public class UIPopupTowerStar : UIPopupBase
 		UICookingTower instance = UICookingTower.Instance;
 		if (!(instance == null))
 		{
-			int num = instance.CurrentStoreTimeRewardCount();
-			ui_text.text = string.Format(UnitySingleton<DataManager>.Instance.GetGameText("towerstar"), num);
+			ui_text.text = string.Format(UnitySingleton<DataManager>.Instance.GetGameText("towerstar"), instance.CurrentStoreTimeRewardCount());
 		}
 	}
 
