@@ -59,23 +59,23 @@ public class UIPopupTowerStar : UIPopupBase
 
 	private void SetTextInfo()
 	{
-		UICookingTower instance = UICookingTower.Instance;
-		if (!(instance == null))
+		UICookingTower tower = UICookingTower.Instance;
+		if (!(tower == null))
 		{
-			ui_text.text = string.Format(UnitySingleton<DataManager>.Instance.GetGameText("towerstar"), instance.CurrentStoreTimeRewardCount());
+			ui_text.text = string.Format(UnitySingleton<DataManager>.Instance.GetGameText("towerstar"), tower.CurrentStoreTimeRewardCount());
 		}
 	}
 
 	private void RewardProc()
 	{
-		UICookingTower instance = UICookingTower.Instance;
-		if (!(instance == null))
+		UICookingTower tower = UICookingTower.Instance;
+		if (!(tower == null))
 		{
 			// Turning off the OK collider prevents a second claim while the animation plays.
 			btn_ok.GetComponent<BoxCollider2D>().enabled = false;
 			// The old total is read before the reward call so that the count animates up from it.
 			int have_star = UnitySingleton<AppManager>.Instance.UserItem.star;
-			int add_star = instance.UserStoreTimeRewardProc();
+			int add_star = tower.UserStoreTimeRewardProc();
 			StartCoroutine(AniShowGetCoin(have_star, add_star));
 		}
 	}
