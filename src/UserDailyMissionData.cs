@@ -1075,8 +1075,7 @@ public class UserDailyMissionData
 		}
 		if (tableChange > 0 && _dailyTableChange)
 		{
-			int num2 = Mathf.Min(_currentDailyTableChange + tableChange, _descDailyTableChange);
-			SetCurrentDailyTableChange(num2);
+			SetCurrentDailyTableChange(Mathf.Min(_currentDailyTableChange + tableChange, _descDailyTableChange));
 			num++;
 		}
 		// Unlike the other counters, this one reacts only when a single game's amount reaches the
@@ -1085,20 +1084,17 @@ public class UserDailyMissionData
 		// sets progress to 3.
 		if (oneGameStar >= _descDailyOneGameStar && _dailyOneGameStar)
 		{
-			int num3 = Mathf.Min(_currentDailyOneGameStar + oneGameStar, _descDailyOneGameStar);
-			SetCurrentDailyOneGameWin(num3);
+			SetCurrentDailyOneGameWin(Mathf.Min(_currentDailyOneGameStar + oneGameStar, _descDailyOneGameStar));
 			num++;
 		}
 		if (noRetryWin > 0 && _dailyNoRetryWin)
 		{
-			int num4 = Mathf.Min(_currentDailyNoRetryWin + noRetryWin, _descDailyNoRetryWin);
-			SetCurrentDailyNoRetryWin(num4);
+			SetCurrentDailyNoRetryWin(Mathf.Min(_currentDailyNoRetryWin + noRetryWin, _descDailyNoRetryWin));
 			num++;
 		}
 		if (touchBear > 0 && _dailyTouchBear)
 		{
-			int num5 = Mathf.Min(_currentDailyTouchBear + touchBear, _descDailyTouchBear);
-			SetCurrentDailyTouchBear(num5);
+			SetCurrentDailyTouchBear(Mathf.Min(_currentDailyTouchBear + touchBear, _descDailyTouchBear));
 			num++;
 		}
 		return num > 0;
@@ -1117,56 +1113,47 @@ public class UserDailyMissionData
 		}
 		if (getStarRestaurant > 0 && _dailyGetStarRestaurant)
 		{
-			int num2 = Mathf.Min(_currentDailyStarRestaurant + getStarRestaurant, _descDailyStarRestaurant);
-			SetCurrentDailyGetStarRestaurant(num2);
+			SetCurrentDailyGetStarRestaurant(Mathf.Min(_currentDailyStarRestaurant + getStarRestaurant, _descDailyStarRestaurant));
 			num++;
 		}
 		if (play3Card > 0 && _dailyPlay3Card)
 		{
-			int num3 = Mathf.Min(_currentDailyPlay3Card + play3Card, _descDailyPlay3Card);
-			SetCurrentDailyPlay3Card(num3);
+			SetCurrentDailyPlay3Card(Mathf.Min(_currentDailyPlay3Card + play3Card, _descDailyPlay3Card));
 			num++;
 		}
 		if (play1Card > 0 && _dailyPlay1Card)
 		{
-			int num4 = Mathf.Min(_currentDailyPlay1Card + play1Card, _descDailyPlay1Card);
-			SetCurrentDailyPlay1Card(num4);
+			SetCurrentDailyPlay1Card(Mathf.Min(_currentDailyPlay1Card + play1Card, _descDailyPlay1Card));
 			num++;
 		}
 		if (changeCardDeck > 0 && _dailyChangeCardDeck)
 		{
-			int num5 = Mathf.Min(_currentDailyChangeCardDeck + changeCardDeck, _descDailyChangeCardDeck);
-			SetCurrentDailyChangeCardDeck(num5);
+			SetCurrentDailyChangeCardDeck(Mathf.Min(_currentDailyChangeCardDeck + changeCardDeck, _descDailyChangeCardDeck));
 			num++;
 		}
 		if (touchGuest > 0 && _dailyTouchGuest)
 		{
-			int num6 = Mathf.Min(_currentDailyTouchGuest + touchGuest, _descDailyTouchGuest);
-			SetCurrentDailyTouchGuest(num6);
+			SetCurrentDailyTouchGuest(Mathf.Min(_currentDailyTouchGuest + touchGuest, _descDailyTouchGuest));
 			num++;
 		}
 		if (visitShop > 0 && _dailyVisitShop)
 		{
-			int num7 = Mathf.Min(_currentDailyVisitShop + visitShop, _descDailyVisitShop);
-			SetCurrentDailyVisitShop(num7);
+			SetCurrentDailyVisitShop(Mathf.Min(_currentDailyVisitShop + visitShop, _descDailyVisitShop));
 			num++;
 		}
 		if (visitMoreGame > 0 && _dailyVisitMoreGame)
 		{
-			int num8 = Mathf.Min(_currentDailyVisitMoreGame + visitMoreGame, _descDailyVisitMoreGame);
-			SetCurrentDailyVisitMoreGame(num8);
+			SetCurrentDailyVisitMoreGame(Mathf.Min(_currentDailyVisitMoreGame + visitMoreGame, _descDailyVisitMoreGame));
 			num++;
 		}
 		if (visitFanPage > 0 && _dailyVisitFanpage)
 		{
-			int num9 = Mathf.Min(_currentDailyVisitFanpage + visitFanPage, _descDailyVisitFanpage);
-			SetCurrentDailyVisitFanPage(num9);
+			SetCurrentDailyVisitFanPage(Mathf.Min(_currentDailyVisitFanpage + visitFanPage, _descDailyVisitFanpage));
 			num++;
 		}
 		if (saveData > 0 && _dailySaveData)
 		{
-			int num10 = Mathf.Min(_currentDailySaveData + saveData, _descDailySaveData);
-			SetCurrentDailySaveData(num10);
+			SetCurrentDailySaveData(Mathf.Min(_currentDailySaveData + saveData, _descDailySaveData));
 			num++;
 		}
 		return num > 0;
@@ -1185,56 +1172,47 @@ public class UserDailyMissionData
 		}
 		if (ads > 0 && _dailyAds)
 		{
-			int num2 = Mathf.Min(_currentDailyAds + ads, _descDailyAds);
-			SetCurrentDailyAds(num2);
+			SetCurrentDailyAds(Mathf.Min(_currentDailyAds + ads, _descDailyAds));
 			num++;
 		}
 		if (gamePlay > 0 && _dailyGamePlay)
 		{
-			int num3 = Mathf.Min(_currentDailyGamePlay + gamePlay, _descDailyGamePlay);
-			SetCurrentDailyGamePlay(num3);
+			SetCurrentDailyGamePlay(Mathf.Min(_currentDailyGamePlay + gamePlay, _descDailyGamePlay));
 			num++;
 		}
 		if (menuOpen > 0 && _dailyMenuOpen)
 		{
-			int num4 = Mathf.Min(_currentDailyMenuOpen + menuOpen, _descDailyMenuOpen);
-			SetCurrentDailyMenuOpen(num4);
+			SetCurrentDailyMenuOpen(Mathf.Min(_currentDailyMenuOpen + menuOpen, _descDailyMenuOpen));
 			num++;
 		}
 		if (menuShare > 0 && _dailyMenuShare)
 		{
-			int num5 = Mathf.Min(_currentDailyMenuShare + menuShare, _descDailyMenuShare);
-			SetCurrentDailyMenuShare(num5);
+			SetCurrentDailyMenuShare(Mathf.Min(_currentDailyMenuShare + menuShare, _descDailyMenuShare));
 			num++;
 		}
 		if (towerShare > 0 && _dailyTowerShare)
 		{
-			int num6 = Mathf.Min(_currentDailyTowerShare + towerShare, _descDailyTowerShare);
-			SetCurrentDailyTowerShare(num6);
+			SetCurrentDailyTowerShare(Mathf.Min(_currentDailyTowerShare + towerShare, _descDailyTowerShare));
 			num++;
 		}
 		if (statShare > 0 && _dailyStatShare)
 		{
-			int num7 = Mathf.Min(_currentDailyStatShare + statShare, _descDailyStatShare);
-			SetCurrentDailyStatShare(num7);
+			SetCurrentDailyStatShare(Mathf.Min(_currentDailyStatShare + statShare, _descDailyStatShare));
 			num++;
 		}
 		if (shuffleUse > 0 && _dailyShuffleUse)
 		{
-			int num8 = Mathf.Min(_currentDailyShuffleUse + shuffleUse, _descDailyShuffleUse);
-			SetCurrentDailyShuffle(num8);
+			SetCurrentDailyShuffle(Mathf.Min(_currentDailyShuffleUse + shuffleUse, _descDailyShuffleUse));
 			num++;
 		}
 		if (hintUse > 0 && _dailyHintUse)
 		{
-			int num9 = Mathf.Min(_currentDailyHintUse + hintUse, _descDailyHintUse);
-			SetCurrentDailyHint(num9);
+			SetCurrentDailyHint(Mathf.Min(_currentDailyHintUse + hintUse, _descDailyHintUse));
 			num++;
 		}
 		if (undoUse > 0 && _dailyUndoUse)
 		{
-			int num10 = Mathf.Min(_currentDailyUndoUse + undoUse, _descDailyUndoUse);
-			SetCurrentDailyUndo(num10);
+			SetCurrentDailyUndo(Mathf.Min(_currentDailyUndoUse + undoUse, _descDailyUndoUse));
 			num++;
 		}
 		return num > 0;
@@ -1256,14 +1234,12 @@ public class UserDailyMissionData
 		{
 			// Adding and then clamping keeps progress at or below the target, so extra coins past
 			// the goal are dropped.
-			int num2 = Mathf.Min(_currentDailyCoin + coin, _descDailyCoin);
-			SetCurrentDailyCoin(num2);
+			SetCurrentDailyCoin(Mathf.Min(_currentDailyCoin + coin, _descDailyCoin));
 			num++;
 		}
 		if (continueWin > 0 && _dailyContinueWin)
 		{
-			int num3 = Mathf.Min(_currentDailyContinueWin + continueWin, _descDailyContinueWin);
-			SetCurrentDailyContinueWin(num3);
+			SetCurrentDailyContinueWin(Mathf.Min(_currentDailyContinueWin + continueWin, _descDailyContinueWin));
 			num++;
 		}
 		// For time attack the target field holds a time limit, not a count. Each clear at or under
@@ -1271,8 +1247,7 @@ public class UserDailyMissionData
 		// time of 0 or less is ignored.
 		if (time > 0f && _dailyTimeAttack && time <= (float)_descDailyTimeAttack)
 		{
-			int num4 = Mathf.Min(_currentDailyTimeAttack + 1, 3);
-			SetCurrentDailyTimeAttack(num4);
+			SetCurrentDailyTimeAttack(Mathf.Min(_currentDailyTimeAttack + 1, 3));
 			num++;
 		}
 		if (winsInARow > 0 && _dailyWinsInARow)
@@ -1281,20 +1256,17 @@ public class UserDailyMissionData
 			// comes from the stored streak point, and taking the max with the current value means
 			// this path never lowers progress. The result is capped at the target. For example,
 			// with a target of 5, a streak of 3 and a current of 4, progress stays 4.
-			int num5 = Mathf.Min(Mathf.Max(_dailyMissionWinningStreakPoint, _currentDailyWinsInARow), _descDailyWinsInARow);
-			SetCurrentDailyWinsInARow(num5);
+			SetCurrentDailyWinsInARow(Mathf.Min(Mathf.Max(_dailyMissionWinningStreakPoint, _currentDailyWinsInARow), _descDailyWinsInARow));
 			num++;
 		}
 		if (star > 0 && _dailyGetStar)
 		{
-			int num6 = Mathf.Min(_currentDailyGetStar + star, _descDailyGetStar);
-			SetCurrentDailyGetStar(num6);
+			SetCurrentDailyGetStar(Mathf.Min(_currentDailyGetStar + star, _descDailyGetStar));
 			num++;
 		}
 		if (combo > 0 && _dailyComboRun)
 		{
-			int num7 = Mathf.Min(_currentDailyComboRun + combo, _descDailyComboRun);
-			SetCurrentDailyComboRun(num7);
+			SetCurrentDailyComboRun(Mathf.Min(_currentDailyComboRun + combo, _descDailyComboRun));
 			num++;
 		}
 		return num > 0;
