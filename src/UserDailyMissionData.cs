@@ -937,124 +937,124 @@ public class UserDailyMissionData
 	/// </summary>
 	public bool CanRewardDailyMission()
 	{
-		int num = 0;
+		int doneCount = 0;
 		if (_dailyCoin && _currentDailyCoin >= _descDailyCoin)
 		{
-			num++;
+			doneCount++;
 		}
 		if (_dailyContinueWin && _currentDailyContinueWin >= _descDailyContinueWin)
 		{
-			num++;
+			doneCount++;
 		}
 		// The time-attack target is a time limit, not a count, so completion is a fixed 3
 		// qualifying clears.
 		if (_dailyTimeAttack && _currentDailyTimeAttack >= 3)
 		{
-			num++;
+			doneCount++;
 		}
 		if (_dailyWinsInARow && _currentDailyWinsInARow >= _descDailyWinsInARow)
 		{
-			num++;
+			doneCount++;
 		}
 		if (_dailyGetStar && _currentDailyGetStar >= _descDailyGetStar)
 		{
-			num++;
+			doneCount++;
 		}
 		if (_dailyComboRun && _currentDailyComboRun >= _descDailyComboRun)
 		{
-			num++;
+			doneCount++;
 		}
 		if (_dailyAds && _currentDailyAds >= _descDailyAds)
 		{
-			num++;
+			doneCount++;
 		}
 		if (_dailyGamePlay && _currentDailyGamePlay >= _descDailyGamePlay)
 		{
-			num++;
+			doneCount++;
 		}
 		if (_dailyMenuOpen && _currentDailyMenuOpen >= _descDailyMenuOpen)
 		{
-			num++;
+			doneCount++;
 		}
 		if (_dailyMenuShare && _currentDailyMenuShare >= _descDailyMenuShare)
 		{
-			num++;
+			doneCount++;
 		}
 		if (_dailyTowerShare && _currentDailyTowerShare >= _descDailyTowerShare)
 		{
-			num++;
+			doneCount++;
 		}
 		if (_dailyStatShare && _currentDailyStatShare >= _descDailyStatShare)
 		{
-			num++;
+			doneCount++;
 		}
 		if (_dailyShuffleUse && _currentDailyShuffleUse >= _descDailyShuffleUse)
 		{
-			num++;
+			doneCount++;
 		}
 		if (_dailyHintUse && _currentDailyHintUse >= _descDailyHintUse)
 		{
-			num++;
+			doneCount++;
 		}
 		if (_dailyUndoUse && _currentDailyUndoUse >= _descDailyUndoUse)
 		{
-			num++;
+			doneCount++;
 		}
 		if (_dailyGetStarRestaurant && _currentDailyStarRestaurant >= _descDailyStarRestaurant)
 		{
-			num++;
+			doneCount++;
 		}
 		if (_dailyPlay3Card && _currentDailyPlay3Card >= _descDailyPlay3Card)
 		{
-			num++;
+			doneCount++;
 		}
 		if (_dailyPlay1Card && _currentDailyPlay1Card >= _descDailyPlay1Card)
 		{
-			num++;
+			doneCount++;
 		}
 		if (_dailyChangeCardDeck && _currentDailyChangeCardDeck >= _descDailyChangeCardDeck)
 		{
-			num++;
+			doneCount++;
 		}
 		if (_dailyTouchGuest && _currentDailyTouchGuest >= _descDailyTouchGuest)
 		{
-			num++;
+			doneCount++;
 		}
 		if (_dailyVisitShop && _currentDailyVisitShop >= _descDailyVisitShop)
 		{
-			num++;
+			doneCount++;
 		}
 		if (_dailyVisitMoreGame && _currentDailyVisitMoreGame >= _descDailyVisitMoreGame)
 		{
-			num++;
+			doneCount++;
 		}
 		if (_dailyVisitFanpage && _currentDailyVisitFanpage >= _descDailyVisitFanpage)
 		{
-			num++;
+			doneCount++;
 		}
 		if (_dailySaveData && _currentDailySaveData >= _descDailySaveData)
 		{
-			num++;
+			doneCount++;
 		}
 		if (_dailyTableChange && _currentDailyTableChange >= _descDailyTableChange)
 		{
-			num++;
+			doneCount++;
 		}
 		if (_dailyOneGameStar && _currentDailyOneGameStar >= _descDailyOneGameStar)
 		{
-			num++;
+			doneCount++;
 		}
 		if (_dailyNoRetryWin && _currentDailyNoRetryWin >= _descDailyNoRetryWin)
 		{
-			num++;
+			doneCount++;
 		}
 		if (_dailyTouchBear && _currentDailyTouchBear >= _descDailyTouchBear)
 		{
-			num++;
+			doneCount++;
 		}
 		// NewMission selects exactly three, so this needs all of them done. It also needs the
 		// reward to be still unclaimed.
-		if (num >= 3 && !_isGetRewardDailyMission)
+		if (doneCount >= 3 && !_isGetRewardDailyMission)
 		{
 			return true;
 		}
@@ -1067,7 +1067,7 @@ public class UserDailyMissionData
 	/// </summary>
 	public bool UpdateDailyMission4(int tableChange = 0, int oneGameStar = 0, int noRetryWin = 0, int touchBear = 0)
 	{
-		int num = 0;
+		int touchedCount = 0;
 		// Progress freezes once the reward is taken, until the next roll clears the claimed flag.
 		if (_isGetRewardDailyMission)
 		{
@@ -1076,7 +1076,7 @@ public class UserDailyMissionData
 		if (tableChange > 0 && _dailyTableChange)
 		{
 			SetCurrentDailyTableChange(Mathf.Min(_currentDailyTableChange + tableChange, _descDailyTableChange));
-			num++;
+			touchedCount++;
 		}
 		// Unlike the other counters, this one reacts only when a single game's amount reaches the
 		// target by itself. When it does, the sum is clamped, so progress jumps straight to the
@@ -1085,19 +1085,19 @@ public class UserDailyMissionData
 		if (oneGameStar >= _descDailyOneGameStar && _dailyOneGameStar)
 		{
 			SetCurrentDailyOneGameWin(Mathf.Min(_currentDailyOneGameStar + oneGameStar, _descDailyOneGameStar));
-			num++;
+			touchedCount++;
 		}
 		if (noRetryWin > 0 && _dailyNoRetryWin)
 		{
 			SetCurrentDailyNoRetryWin(Mathf.Min(_currentDailyNoRetryWin + noRetryWin, _descDailyNoRetryWin));
-			num++;
+			touchedCount++;
 		}
 		if (touchBear > 0 && _dailyTouchBear)
 		{
 			SetCurrentDailyTouchBear(Mathf.Min(_currentDailyTouchBear + touchBear, _descDailyTouchBear));
-			num++;
+			touchedCount++;
 		}
-		return num > 0;
+		return touchedCount > 0;
 	}
 
 	/// <summary>
@@ -1106,7 +1106,7 @@ public class UserDailyMissionData
 	/// </summary>
 	public bool UpdateDailyMission3(int getStarRestaurant = 0, int play3Card = 0, int play1Card = 0, int changeCardDeck = 0, int touchGuest = 0, int visitShop = 0, int visitMoreGame = 0, int visitFanPage = 0, int saveData = 0)
 	{
-		int num = 0;
+		int touchedCount = 0;
 		if (_isGetRewardDailyMission)
 		{
 			return false;
@@ -1114,49 +1114,49 @@ public class UserDailyMissionData
 		if (getStarRestaurant > 0 && _dailyGetStarRestaurant)
 		{
 			SetCurrentDailyGetStarRestaurant(Mathf.Min(_currentDailyStarRestaurant + getStarRestaurant, _descDailyStarRestaurant));
-			num++;
+			touchedCount++;
 		}
 		if (play3Card > 0 && _dailyPlay3Card)
 		{
 			SetCurrentDailyPlay3Card(Mathf.Min(_currentDailyPlay3Card + play3Card, _descDailyPlay3Card));
-			num++;
+			touchedCount++;
 		}
 		if (play1Card > 0 && _dailyPlay1Card)
 		{
 			SetCurrentDailyPlay1Card(Mathf.Min(_currentDailyPlay1Card + play1Card, _descDailyPlay1Card));
-			num++;
+			touchedCount++;
 		}
 		if (changeCardDeck > 0 && _dailyChangeCardDeck)
 		{
 			SetCurrentDailyChangeCardDeck(Mathf.Min(_currentDailyChangeCardDeck + changeCardDeck, _descDailyChangeCardDeck));
-			num++;
+			touchedCount++;
 		}
 		if (touchGuest > 0 && _dailyTouchGuest)
 		{
 			SetCurrentDailyTouchGuest(Mathf.Min(_currentDailyTouchGuest + touchGuest, _descDailyTouchGuest));
-			num++;
+			touchedCount++;
 		}
 		if (visitShop > 0 && _dailyVisitShop)
 		{
 			SetCurrentDailyVisitShop(Mathf.Min(_currentDailyVisitShop + visitShop, _descDailyVisitShop));
-			num++;
+			touchedCount++;
 		}
 		if (visitMoreGame > 0 && _dailyVisitMoreGame)
 		{
 			SetCurrentDailyVisitMoreGame(Mathf.Min(_currentDailyVisitMoreGame + visitMoreGame, _descDailyVisitMoreGame));
-			num++;
+			touchedCount++;
 		}
 		if (visitFanPage > 0 && _dailyVisitFanpage)
 		{
 			SetCurrentDailyVisitFanPage(Mathf.Min(_currentDailyVisitFanpage + visitFanPage, _descDailyVisitFanpage));
-			num++;
+			touchedCount++;
 		}
 		if (saveData > 0 && _dailySaveData)
 		{
 			SetCurrentDailySaveData(Mathf.Min(_currentDailySaveData + saveData, _descDailySaveData));
-			num++;
+			touchedCount++;
 		}
-		return num > 0;
+		return touchedCount > 0;
 	}
 
 	/// <summary>
@@ -1165,7 +1165,7 @@ public class UserDailyMissionData
 	/// </summary>
 	public bool UpdateDailyMission2(int ads = 0, int gamePlay = 0, int menuOpen = 0, int menuShare = 0, int towerShare = 0, int statShare = 0, int shuffleUse = 0, int hintUse = 0, int undoUse = 0)
 	{
-		int num = 0;
+		int touchedCount = 0;
 		if (_isGetRewardDailyMission)
 		{
 			return false;
@@ -1173,49 +1173,49 @@ public class UserDailyMissionData
 		if (ads > 0 && _dailyAds)
 		{
 			SetCurrentDailyAds(Mathf.Min(_currentDailyAds + ads, _descDailyAds));
-			num++;
+			touchedCount++;
 		}
 		if (gamePlay > 0 && _dailyGamePlay)
 		{
 			SetCurrentDailyGamePlay(Mathf.Min(_currentDailyGamePlay + gamePlay, _descDailyGamePlay));
-			num++;
+			touchedCount++;
 		}
 		if (menuOpen > 0 && _dailyMenuOpen)
 		{
 			SetCurrentDailyMenuOpen(Mathf.Min(_currentDailyMenuOpen + menuOpen, _descDailyMenuOpen));
-			num++;
+			touchedCount++;
 		}
 		if (menuShare > 0 && _dailyMenuShare)
 		{
 			SetCurrentDailyMenuShare(Mathf.Min(_currentDailyMenuShare + menuShare, _descDailyMenuShare));
-			num++;
+			touchedCount++;
 		}
 		if (towerShare > 0 && _dailyTowerShare)
 		{
 			SetCurrentDailyTowerShare(Mathf.Min(_currentDailyTowerShare + towerShare, _descDailyTowerShare));
-			num++;
+			touchedCount++;
 		}
 		if (statShare > 0 && _dailyStatShare)
 		{
 			SetCurrentDailyStatShare(Mathf.Min(_currentDailyStatShare + statShare, _descDailyStatShare));
-			num++;
+			touchedCount++;
 		}
 		if (shuffleUse > 0 && _dailyShuffleUse)
 		{
 			SetCurrentDailyShuffle(Mathf.Min(_currentDailyShuffleUse + shuffleUse, _descDailyShuffleUse));
-			num++;
+			touchedCount++;
 		}
 		if (hintUse > 0 && _dailyHintUse)
 		{
 			SetCurrentDailyHint(Mathf.Min(_currentDailyHintUse + hintUse, _descDailyHintUse));
-			num++;
+			touchedCount++;
 		}
 		if (undoUse > 0 && _dailyUndoUse)
 		{
 			SetCurrentDailyUndo(Mathf.Min(_currentDailyUndoUse + undoUse, _descDailyUndoUse));
-			num++;
+			touchedCount++;
 		}
-		return num > 0;
+		return touchedCount > 0;
 	}
 
 	/// <summary>
@@ -1225,7 +1225,7 @@ public class UserDailyMissionData
 	/// </summary>
 	public bool UpdateDailyMission(int coin = 0, int star = 0, int combo = 0, float time = 0f, int continueWin = 0, int winsInARow = 0)
 	{
-		int num = 0;
+		int touchedCount = 0;
 		if (_isGetRewardDailyMission)
 		{
 			return false;
@@ -1235,12 +1235,12 @@ public class UserDailyMissionData
 			// Adding and then clamping keeps progress at or below the target, so extra coins past
 			// the goal are dropped.
 			SetCurrentDailyCoin(Mathf.Min(_currentDailyCoin + coin, _descDailyCoin));
-			num++;
+			touchedCount++;
 		}
 		if (continueWin > 0 && _dailyContinueWin)
 		{
 			SetCurrentDailyContinueWin(Mathf.Min(_currentDailyContinueWin + continueWin, _descDailyContinueWin));
-			num++;
+			touchedCount++;
 		}
 		// For time attack the target field holds a time limit, not a count. Each clear at or under
 		// the limit adds one, capped at 3, the fixed count that CanRewardDailyMission checks. A
@@ -1248,7 +1248,7 @@ public class UserDailyMissionData
 		if (time > 0f && _dailyTimeAttack && time <= (float)_descDailyTimeAttack)
 		{
 			SetCurrentDailyTimeAttack(Mathf.Min(_currentDailyTimeAttack + 1, 3));
-			num++;
+			touchedCount++;
 		}
 		if (winsInARow > 0 && _dailyWinsInARow)
 		{
@@ -1257,18 +1257,18 @@ public class UserDailyMissionData
 			// this path never lowers progress. The result is capped at the target. For example,
 			// with a target of 5, a streak of 3 and a current of 4, progress stays 4.
 			SetCurrentDailyWinsInARow(Mathf.Min(Mathf.Max(_dailyMissionWinningStreakPoint, _currentDailyWinsInARow), _descDailyWinsInARow));
-			num++;
+			touchedCount++;
 		}
 		if (star > 0 && _dailyGetStar)
 		{
 			SetCurrentDailyGetStar(Mathf.Min(_currentDailyGetStar + star, _descDailyGetStar));
-			num++;
+			touchedCount++;
 		}
 		if (combo > 0 && _dailyComboRun)
 		{
 			SetCurrentDailyComboRun(Mathf.Min(_currentDailyComboRun + combo, _descDailyComboRun));
-			num++;
+			touchedCount++;
 		}
-		return num > 0;
+		return touchedCount > 0;
 	}
 }
