@@ -666,11 +666,11 @@ public class UserDailyMissionData
 		SetDailyMissionLevel(UnitySingleton<DataManager>.Instance.GetCookStoreUnlockMaxID() - 1);
 		SetLevelData();
 		InitDailyMissionValue();
-		List<int> list = new List<int>();
-		List<int> list2 = new List<int>();
+		List<int> coreIds = new List<int>();
+		List<int> poolIds = new List<int>();
 		for (int i = 0; i < 6; i++)
 		{
-			list.Add(i);
+			coreIds.Add(i);
 		}
 		// Covers ids 6 to 27, 22 candidates before filtering.
 		for (int j = 6; j < 28; j++)
@@ -716,7 +716,7 @@ public class UserDailyMissionData
 				}
 				break;
 			}
-			list2.Add(j);
+			poolIds.Add(j);
 		}
 		int index = 0;
 		for (int k = 0; k < 3; k++)
@@ -726,8 +726,8 @@ public class UserDailyMissionData
 			{
 				// The upper bound of the int overload of Random.Range is exclusive, so the index
 				// stays within the list.
-				index = UnityEngine.Random.Range(0, list.Count);
-				switch ((DAILY_MISSION)list[index])
+				index = UnityEngine.Random.Range(0, coreIds.Count);
+				switch ((DAILY_MISSION)coreIds[index])
 				{
 				case DAILY_MISSION.GET_COIN:
 					SetDailyCoin(value: true);
@@ -749,12 +749,12 @@ public class UserDailyMissionData
 					break;
 				}
 				// Removing the drawn id keeps the second core pick different from the first.
-				list.RemoveAt(index);
+				coreIds.RemoveAt(index);
 			}
 			else
 			{
-				index = UnityEngine.Random.Range(0, list2.Count);
-				switch ((DAILY_MISSION)list2[index])
+				index = UnityEngine.Random.Range(0, poolIds.Count);
+				switch ((DAILY_MISSION)poolIds[index])
 				{
 				case DAILY_MISSION.SHOW_ADS:
 					SetDailyAds(value: true);
@@ -823,7 +823,7 @@ public class UserDailyMissionData
 					SetDailyTouchBear(value: true);
 					break;
 				}
-				list2.RemoveAt(index);
+				poolIds.RemoveAt(index);
 			}
 		}
 		// Persists the new selection together with the cleared progress.
