@@ -229,9 +229,9 @@ public class UIPopupPlatform : UIPopupBase
     void PlatformLoginSuccess()
     {
         var appMgr = UnitySingleton<AppManager>.Instance;
-        var saveMgr = appMgr.UserSystem;
-        saveMgr.syncPlatform = platformKind;
-        saveMgr.syncID = PlatformUserID;
+        var userSystem = appMgr.UserSystem;
+        userSystem.syncPlatform = platformKind;
+        userSystem.syncID = PlatformUserID;
         appMgr.UserSystemSave();
         OnPopupOk();
     }
