@@ -127,30 +127,30 @@ public class UIPopupRewardCard : UIPopupBase
             _guestPoses = new Transform[5];
 
         int rndNum = 0;
-        ExportCookGuest temp = null;
-        GameObject _tempPrefab = null;
+        ExportCookGuest guestData = null;
+        GameObject guestPrefab = null;
 
         for (int i = 0; i < _guestPoses.Length; ++i)
         {
             _guestPoses[i] = _transform.Find(string.Format("Guest/{0}", i));
 
-            _tempPrefab = null;
+            guestPrefab = null;
             // Keeps drawing random guests until one has a prefab that loads. Each guest drawn is
             // removed, so no guest appears twice and the loop ends once the list runs out.
-            while (null == _tempPrefab && arr_guests.Count > 0)
+            while (null == guestPrefab && arr_guests.Count > 0)
             {
                 rndNum = UnityEngine.Random.Range(0, arr_guests.Count);
-                temp = arr_guests[rndNum];
+                guestData = arr_guests[rndNum];
 
-                _tempPrefab = ResourceHelper.LoadResource<GameObject>(string.Format("Prefab/Guest/{0}", temp.res));
+                guestPrefab = ResourceHelper.LoadResource<GameObject>(string.Format("Prefab/Guest/{0}", guestData.res));
 
                 arr_guests.RemoveAt(rndNum);
             }
 
             // If the list runs out first, that slot stays empty.
-            if (null != _tempPrefab)
+            if (null != guestPrefab)
             {
-                _guests[i] = GameObject.Instantiate(_tempPrefab).GetComponent<CookGuest>();
+                _guests[i] = GameObject.Instantiate(guestPrefab).GetComponent<CookGuest>();
                 _guests[i].Init();
                 _guests[i].SetSpeed(1);
 
