@@ -247,37 +247,37 @@ public class UIPopupRecord : UIPopupBase
 
         // Collects the distinct positive counts so that days with equal counts share a rank and
         // colour.
-        List<int> tempValue = new List<int>();
+        List<int> distinctCounts = new List<int>();
         for (int i = 0; i < data.Count; i++)
         {
             if (data[i].count <= 0) continue;
 
-            if (tempValue.Count <= 0)
+            if (distinctCounts.Count <= 0)
             {
-                tempValue.Add(data[i].count);
+                distinctCounts.Add(data[i].count);
             }
             else
             {
-                if (tempValue.Contains(data[i].count) == false)
+                if (distinctCounts.Contains(data[i].count) == false)
                 {
-                    tempValue.Add(data[i].count);
+                    distinctCounts.Add(data[i].count);
                 }
             }
         }
         // The comparer sorts in descending order, so the first entries are the three highest
         // distinct counts.
-        tempValue.Sort(new PlayCountGraphComparer());
+        distinctCounts.Sort(new PlayCountGraphComparer());
 
         // Stays -1 when there are fewer distinct counts; no real count is negative, so an unused
         // rank never matches a bar.
         int max = -1;
         int sub1 = -1;
         int sub2 = -1;
-        for (int i = 0; i < tempValue.Count; i++)
+        for (int i = 0; i < distinctCounts.Count; i++)
         {
-            if (i == 0) max = tempValue[i];
-            else if (i == 1) sub1 = tempValue[i];
-            else if (i == 2) sub2 = tempValue[i];
+            if (i == 0) max = distinctCounts[i];
+            else if (i == 1) sub1 = distinctCounts[i];
+            else if (i == 2) sub2 = distinctCounts[i];
         }
 
         float rate = 0;
