@@ -385,7 +385,7 @@ public class UserDailyMissionData
 		_currentDailyTableChange = value;
 	}
 
-	public void SetCurrentDailyOneGameWin(int value)
+	public void SetCurrentDailyOneGameStar(int value)
 	{
 		_currentDailyOneGameStar = value;
 	}
@@ -1084,7 +1084,7 @@ public class UserDailyMissionData
 		// sets progress to 3.
 		if (oneGameStar >= _descDailyOneGameStar && _dailyOneGameStar)
 		{
-			SetCurrentDailyOneGameWin(Mathf.Min(_currentDailyOneGameStar + oneGameStar, _descDailyOneGameStar));
+			SetCurrentDailyOneGameStar(Mathf.Min(_currentDailyOneGameStar + oneGameStar, _descDailyOneGameStar));
 			touchedCount++;
 		}
 		if (noRetryWin > 0 && _dailyNoRetryWin)
