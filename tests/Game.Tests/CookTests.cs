@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-// Jobs J10-J12: the cooking tower (menus, stores, guests, ribbons, match game, themes, share), store-time stars, guest book.
+// The cooking tower (menus, stores, guests, ribbons, match game, themes, share), store-time stars, guest book.
 public class CookTests
 {
     static AppManager App { get { return UnitySingleton<AppManager>.Instance; } }
