@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-// Jobs J6-J9: missions, daily gift, attendance, lucky cards. Dates move by AppManager's own clock offset.
+// Missions, daily gift, attendance, lucky cards. Dates move by AppManager's own clock offset.
 public class RewardTests
 {
     static AppManager App { get { return UnitySingleton<AppManager>.Instance; } }
