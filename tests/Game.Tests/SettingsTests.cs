@@ -5,7 +5,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Jobs J13-J18: settings, sound, records, cloud save, coupon, push messages and mailbox.
+// Settings, sound, records, cloud save, coupon, push messages and mailbox.
 public class SettingsTests
 {
     static AppManager App { get { return UnitySingleton<AppManager>.Instance; } }
