@@ -203,7 +203,6 @@ namespace UnityEngine
 		public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
 		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
 		{
-			List<GameObject> all = new List<GameObject>();
 			List<Transform> ts = new List<Transform>();
 			Collect(typeof(Transform), ts, true, false, false);
 			bool any = false;
