@@ -333,16 +333,16 @@ public class CardManager : UnitySingleton<CardManager> {
     /// the fixed defaults in CardManagerAwake. _APPEARONECIRCLE is a negative value there, charged
     /// when the stock is recycled.
     /// </summary>
-    public static int _ROTATEOREMPTY { get { return _coin1; } }
-    public static int _UPTORESULT { get { return _coin2; } }
-    public static int _DOWNFROMWASTE { get { return _coin3; } }
-    public static int _APPEARONECIRCLE { get { return _coin4; } }
-    public static int _COMBOCOMPLETE { get { return _coin5; } }
-    private static int _coin1;
-    private static int _coin2;
-    private static int _coin3;
-    private static int _coin4;
-    private static int _coin5;
+    public static int _ROTATEOREMPTY { get { return _rotateOrEmptyCoin; } }
+    public static int _UPTORESULT { get { return _upToResultCoin; } }
+    public static int _DOWNFROMWASTE { get { return _downFromWasteCoin; } }
+    public static int _APPEARONECIRCLE { get { return _appearOneCircleCoin; } }
+    public static int _COMBOCOMPLETE { get { return _comboCompleteCoin; } }
+    private static int _rotateOrEmptyCoin;
+    private static int _upToResultCoin;
+    private static int _downFromWasteCoin;
+    private static int _appearOneCircleCoin;
+    private static int _comboCompleteCoin;
 
     // 셔플시 한번에 몇장 움직였는지 체크
     private List<int> _isMoveOneMoreCard = new List<int>();
@@ -531,18 +531,18 @@ public class CardManager : UnitySingleton<CardManager> {
         // These fallback numbers must stay in step with RefreshScoreData, which repeats the same
         // defaults.
         if (UnitySingleton<FirebaseDatabaseManager>.Instance._successGetFirebaseData) {
-            _coin1 = UnitySingleton<FirebaseDatabaseManager>.Instance._coin1;
-            _coin2 = UnitySingleton<FirebaseDatabaseManager>.Instance._coin2;
-            _coin3 = UnitySingleton<FirebaseDatabaseManager>.Instance._coin3;
-            _coin4 = UnitySingleton<FirebaseDatabaseManager>.Instance._coin4;
-            _coin5 = UnitySingleton<FirebaseDatabaseManager>.Instance._coin5;
+            _rotateOrEmptyCoin = UnitySingleton<FirebaseDatabaseManager>.Instance._rotateOrEmptyCoin;
+            _upToResultCoin = UnitySingleton<FirebaseDatabaseManager>.Instance._upToResultCoin;
+            _downFromWasteCoin = UnitySingleton<FirebaseDatabaseManager>.Instance._downFromWasteCoin;
+            _appearOneCircleCoin = UnitySingleton<FirebaseDatabaseManager>.Instance._appearOneCircleCoin;
+            _comboCompleteCoin = UnitySingleton<FirebaseDatabaseManager>.Instance._comboCompleteCoin;
         }
         else {
-            _coin1 = 2;
-            _coin2 = 5;
-            _coin3 = 1;
-            _coin4 = -3;
-            _coin5 = 7;
+            _rotateOrEmptyCoin = 2;
+            _upToResultCoin = 5;
+            _downFromWasteCoin = 1;
+            _appearOneCircleCoin = -3;
+            _comboCompleteCoin = 7;
         }
 
         _noMoreLabel = _newUITopPosTr.Find("nomorehint").GetComponent<UILabel>();
@@ -598,18 +598,18 @@ public class CardManager : UnitySingleton<CardManager> {
     /// </summary>
     public void RefreshScoreData() {
         if (UnitySingleton<FirebaseDatabaseManager>.Instance._successGetFirebaseData) {
-            _coin1 = UnitySingleton<FirebaseDatabaseManager>.Instance._coin1;
-            _coin2 = UnitySingleton<FirebaseDatabaseManager>.Instance._coin2;
-            _coin3 = UnitySingleton<FirebaseDatabaseManager>.Instance._coin3;
-            _coin4 = UnitySingleton<FirebaseDatabaseManager>.Instance._coin4;
-            _coin5 = UnitySingleton<FirebaseDatabaseManager>.Instance._coin5;
+            _rotateOrEmptyCoin = UnitySingleton<FirebaseDatabaseManager>.Instance._rotateOrEmptyCoin;
+            _upToResultCoin = UnitySingleton<FirebaseDatabaseManager>.Instance._upToResultCoin;
+            _downFromWasteCoin = UnitySingleton<FirebaseDatabaseManager>.Instance._downFromWasteCoin;
+            _appearOneCircleCoin = UnitySingleton<FirebaseDatabaseManager>.Instance._appearOneCircleCoin;
+            _comboCompleteCoin = UnitySingleton<FirebaseDatabaseManager>.Instance._comboCompleteCoin;
         }
         else {
-            _coin1 = 2;
-            _coin2 = 5;
-            _coin3 = 1;
-            _coin4 = -3;
-            _coin5 = 7;
+            _rotateOrEmptyCoin = 2;
+            _upToResultCoin = 5;
+            _downFromWasteCoin = 1;
+            _appearOneCircleCoin = -3;
+            _comboCompleteCoin = 7;
         }
     }
 

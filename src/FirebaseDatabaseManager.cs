@@ -30,11 +30,11 @@ public class FirebaseDatabaseManager : UnitySingleton<FirebaseDatabaseManager>
     private const string _dailyMissionStar = "DailyMissionStar";
     private const string _winsInARowReward = "WInsInARowReward";
     private const string _strThreeCardBonus = "ThreeCardBonus";
-    private const string _strCoin1 = "RotateOrEmpty";
-    private const string _strCoin2 = "UpToResult";
-    private const string _strCoin3 = "DownFromWaste";
-    private const string _strCoin4 = "AppearOneCircle";
-    private const string _strCoin5 = "ComboComplete";
+    private const string _strRotateOrEmpty = "RotateOrEmpty";
+    private const string _strUpToResult = "UpToResult";
+    private const string _strDownFromWaste = "DownFromWaste";
+    private const string _strAppearOneCircle = "AppearOneCircle";
+    private const string _strComboComplete = "ComboComplete";
 
     private const string _strGameCountFullBanner = "GameCountFullBanner";
     private const string _strDailyRewardCoin = "DailyRewardCoin";
@@ -80,11 +80,11 @@ public class FirebaseDatabaseManager : UnitySingleton<FirebaseDatabaseManager>
     /// 승리 연승시 보상
     /// </summary>
     public int _winsInARowRewardCount { get; private set; }
-    public int _coin1 { get; private set; }
-    public int _coin2 { get; private set; }
-    public int _coin3 { get; private set; }
-    public int _coin4 { get; private set; }
-    public int _coin5 { get; private set; }
+    public int _rotateOrEmptyCoin { get; private set; }
+    public int _upToResultCoin { get; private set; }
+    public int _downFromWasteCoin { get; private set; }
+    public int _appearOneCircleCoin { get; private set; }
+    public int _comboCompleteCoin { get; private set; }
     public float _threeCardBonus { get; private set; }
 
     /// <summary>
@@ -164,12 +164,12 @@ public class FirebaseDatabaseManager : UnitySingleton<FirebaseDatabaseManager>
         _dailyMissionStarCount = 5;
         _dailyMissionRewardCount = 5;
         _winsInARowRewardCount = 10;
-        _coin1 = 2;
-        _coin2 = 5;
-        _coin3 = 1;
+        _rotateOrEmptyCoin = 2;
+        _upToResultCoin = 5;
+        _downFromWasteCoin = 1;
         // This default is negative, unlike the other coin values.
-        _coin4 = -3;
-        _coin5 = 7;
+        _appearOneCircleCoin = -3;
+        _comboCompleteCoin = 7;
 
         _threeCardBonus = 0.5f;
         _gameCountFullBanner = new int[3] { 5, 4, 3 };
@@ -405,11 +405,11 @@ public class FirebaseDatabaseManager : UnitySingleton<FirebaseDatabaseManager>
                 _dailyMissionRewardCount = System.Convert.ToInt32(task.Result.Child(string.Format("{0}/{1}", _common, _dailyMissionReward)).Value.ToString());
                 _dailyMissionStarCount = System.Convert.ToInt32(task.Result.Child(string.Format("{0}/{1}", _common, _dailyMissionStar)).Value.ToString());
                 _winsInARowRewardCount = System.Convert.ToInt32(task.Result.Child(string.Format("{0}/{1}", _common, _winsInARowReward)).Value.ToString());
-                _coin1 = System.Convert.ToInt32(task.Result.Child(string.Format("{0}/{1}", _common, _strCoin1)).Value.ToString());
-                _coin2 = System.Convert.ToInt32(task.Result.Child(string.Format("{0}/{1}", _common, _strCoin2)).Value.ToString());
-                _coin3 = System.Convert.ToInt32(task.Result.Child(string.Format("{0}/{1}", _common, _strCoin3)).Value.ToString());
-                _coin4 = System.Convert.ToInt32(task.Result.Child(string.Format("{0}/{1}", _common, _strCoin4)).Value.ToString());
-                _coin5 = System.Convert.ToInt32(task.Result.Child(string.Format("{0}/{1}", _common, _strCoin5)).Value.ToString());
+                _rotateOrEmptyCoin = System.Convert.ToInt32(task.Result.Child(string.Format("{0}/{1}", _common, _strRotateOrEmpty)).Value.ToString());
+                _upToResultCoin = System.Convert.ToInt32(task.Result.Child(string.Format("{0}/{1}", _common, _strUpToResult)).Value.ToString());
+                _downFromWasteCoin = System.Convert.ToInt32(task.Result.Child(string.Format("{0}/{1}", _common, _strDownFromWaste)).Value.ToString());
+                _appearOneCircleCoin = System.Convert.ToInt32(task.Result.Child(string.Format("{0}/{1}", _common, _strAppearOneCircle)).Value.ToString());
+                _comboCompleteCoin = System.Convert.ToInt32(task.Result.Child(string.Format("{0}/{1}", _common, _strComboComplete)).Value.ToString());
 
                 _threeCardBonus = System.Convert.ToSingle(task.Result.Child(string.Format("{0}/{1}", _common, _strThreeCardBonus)).Value.ToString());
 
