@@ -154,7 +154,7 @@ namespace UnityEngine
 		}
 
 		// ---------------- objects ----------------
-		// Marks an object the stand-ins make for what a scene held (NGUITools.CreateUI...) as a placeholder (DESIGN.md rule 3).
+		// Marks an object the stand-ins make for what a scene held (NGUITools.CreateUI...) as a placeholder.
 		public static void MarkPlaceholder(GameObject go) { if (!Object.IsNull(go)) go.m_Placeholder = true; }
 		public static bool IsPlaceholder(GameObject go) { return !Object.IsNull(go) && go.m_Placeholder; }
 
@@ -197,7 +197,7 @@ namespace UnityEngine
 			if (!b.m_Awoken)
 			{
 				b.m_Awoken = true;
-				// rule 4 fills the fields of the game's own components only (not of engine/NGUI ones)
+				// blank placeholders fill the fields of the game's own components only (not of engine/NGUI ones)
 				if (b.m_GameObject.m_Placeholder && !b.m_NoFill && b.GetType().Assembly != s_StubAssembly) Placeholders.FillFields(b);
 				Call(b, "Awake");
 			}

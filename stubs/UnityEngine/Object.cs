@@ -74,7 +74,7 @@ namespace UnityEngine
 		internal Transform m_Transform;
 		internal bool m_ActiveSelf = true;
 		internal bool m_IsAsset;        // part of a template (prefab/resource) that is not in the scene
-		internal bool m_Placeholder;    // made from a prefab or scene list (DESIGN.md rules 3 and 4)
+		internal bool m_Placeholder;    // made from a prefab or scene list
 		internal bool m_DontDestroy;
 		public int layer;
 		public string tag = "Untagged";
@@ -228,7 +228,7 @@ namespace UnityEngine
 	public class Component : Object
 	{
 		internal GameObject m_GameObject;
-		internal bool m_NoFill;  // added by the code or by placeholder rule 4: its own fields are not filled
+		internal bool m_NoFill;  // added by the code or as a blank placeholder: its own fields are not filled
 
 		public GameObject gameObject { get { return m_GameObject; } }
 		public Transform transform { get { return m_GameObject == null ? null : m_GameObject.m_Transform; } }

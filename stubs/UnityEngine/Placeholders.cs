@@ -1,4 +1,4 @@
-// Stand-in for the game's missing scene and prefab assets: the plain list loader, DESIGN.md placeholder rules 3 and 4,
+// Stand-in for the game's missing scene and prefab assets: the plain list loader, blank placeholders for unset fields,
 // and the field copy that Instantiate does (headless engine stand-in).
 //
 // List format (prefab files src/Resources/<path>.prefab and scene lists stubs/Player/Scenes/<index>.scene):
@@ -9,7 +9,7 @@
 //   Root: TypeA, TypeB            (scene) a root object named Root with its components
 //   Root/child/path: TypeC        (scene) a child of that root
 //   path: TypeC(field=Value; f2=V) the inspector values the asset held, for fields the code never sets itself
-//   path: TypeC(field=null)       the asset left this reference unassigned: rule 4 does not fill it
+//   path: TypeC(field=null)       the asset left this reference unassigned: no blank placeholder fills it
 //   path: TypeC(f.g=V; h=@a/b)    a field of a [Serializable] field; a reference to the object a/b under the root
 //   path: TypeC(arr=@a @b/c)      an array field: references, space-separated
 //   path: UIButton(onClick=@a/b.Method) an event list: the method of a component on the object a/b under the root that
@@ -71,7 +71,7 @@ namespace UnityEngine
 		}
 		static bool IsEngineBase(Type t) { return t == typeof(MonoBehaviour) || t == typeof(Behaviour) || t == typeof(Component) || t == typeof(Object) || t == typeof(object); }
 
-		// Rule 4: a null serialized field of an engine/NGUI type gets a blank child named after it.
+		// A null serialized field of an engine/NGUI type gets a blank child named after it.
 		internal static void FillFields(MonoBehaviour b)
 		{
 			for (Type t = b.GetType(); t != null && !IsEngineBase(t); t = t.BaseType)
