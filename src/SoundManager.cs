@@ -368,6 +368,7 @@ public sealed class SoundManager : UnitySingleton<SoundManager> {
 
     public void UnPauseETF() {
         audioSourceEFT.UnPause();
+        audioSourceEFTGuest.UnPause();
     }     
 
     public void PauseEFTLoop() {
